@@ -1,0 +1,107 @@
+using System.Collections;
+using UnityEngine;
+
+public class AIFishingLogic : PlayerFishingLogic
+{
+	public AIFishingLogic()
+	{
+	}
+
+	public static AIFishingLogic AttachToPlayer(Player player, float miscBonus)
+	{
+		AIFishingLogic aIFishingLogic = player.gameObject.AddComponent<AIFishingLogic>();
+		aIFishingLogic.SetPlayer(player);
+		aIFishingLogic.miscBonus = miscBonus;
+		return aIFishingLogic;
+	}
+
+	public static float GetMiscBonus()
+	{
+		return UnityEngine.Random.Range(1f, 1.5f);
+	}
+
+	public override void Start()
+	{
+		base.Start();
+		OnJigEquipped(ItemManager.Instance.GetItem(player.Inventory.EquippedJig));
+		OnHookEquipped(ItemManager.Instance.GetItem(player.Inventory.EquippedHook));
+	}
+
+	public override void StartFishing(int holeSize)
+	{
+		base.StartFishing(holeSize);
+		Fishes fishType = (player as AIPlayer).WantedFish;
+		Fish fish = FishStats.GetFish(fishType);
+		float b = fish.myDepth.max * 0.95f;
+		switch (Game.CurrentCompetition.competitionType)
+		{
+			case CompetitionType.Total_Amount:
+			case CompetitionType.Only_Perch_Quantity:
+			case CompetitionType.Only_Ruffe_Quantity:
+			case CompetitionType.Only_Pike_Quantity:
+			case CompetitionType.Most_Species:
+			case CompetitionType.Only_Smelt:
+			case CompetitionType.Total_Amount_Smelt:
+				b = fish.myDepth.optimal;
+				break;
+		}
+		HookDepth = Mathf.Clamp(b, 0f, player.WaterDepth);
+		MyRodState = PlayerFishingLogic.RodState.Down;
+	}
+
+	public override void ExitFishing()
+	{
+		base.ExitFishing();
+		MyRodState = PlayerFishingLogic.RodState.Up;
+	}
+
+	protected override void Eat()
+	{
+		base.Eat();
+		PullUp();
+		MyRodState = PlayerFishingLogic.RodState.Down;
+	}
+
+	protected override IEnumerator FishFight(CaughtFish fish)
+	{
+		float weightLimit = float.MaxValue;
+		ItemManager.Item rod = ItemManager.Instance.GetItem(player.Inventory.EquippedRod);
+		if (rod.HasDetail("ultralight"))
+		{
+			weightLimit = LINE_BREAK_ULTRALIGHT;
+		}
+		else if (rod.HasDetail("medium"))
+		{
+			weightLimit = 2500f;
+		}
+		if (fish.Size > weightLimit)
+		{
+			ResetNibblingFish();
+			EndFishFight(4, fish);
+			yield break;
+		}
+		else if (HoleSize == 1 && fish.Size > 2500f || HoleSize == 2 && fish.Size > MEDIUM_HOLE_SIZE_LIMIT)
+		{
+			ResetNibblingFish();
+			EndFishFight(3, fish);
+			yield break;
+		}
+		else if (fish.Size < 0f)
+		{
+			ResetNibblingFish();
+			EndFishFight(0, fish);
+			yield break;
+		}
+
+		EndFishFight(1, fish);
+		yield break;
+	}
+
+	protected override void EndFishFight(int result, CaughtFish fish)
+	{
+		if (result == 1)
+		{
+			GotFish(fish);
+		}
+	}
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class ActiveOn_LureButton : ActiveOnRodState
+{
+	private PlayerInventory inv;
+
+	protected override void Start()
+	{
+		base.Start();
+		if (inv == null)
+		{
+			inv = UserPlayerConfigure.Instance.UserInventory;
+		}
+
+		inv.onLureUsed += CheckState;
+
+		SetState(PlayerFishingLogic.RodState.InTransition);
+	}
+
+
+	void CheckState(ItemManager.Item item)
+	{
+		SetState(prevState);
+	}
+
+	bool CheckLures()
+	{
+		if (inv == null)
+		{
+			inv = UserPlayerConfigure.Instance.UserInventory;
+		}
+
+		for (int i = 0; i < ItemManager.Instance.AmountOfLures; ++i)
+		{
+			if (inv.Contains(ItemManager.Instance.GetItemID((int)ItemManager.ItemType.Lure, i)))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	protected override void SetState(PlayerFishingLogic.RodState rodState)
+	{
+		if (CheckLures() == true)
+		{
+			base.SetState(rodState);
+		}
+		else
+		{
+			SetState(false);
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class EquipmentSprites {
+
+	private static bool initialized = false;
+
+	private static Dictionary<string, Sprite> dict = null;
+	public static Sprite GetSprite(string name) {
+		if (!initialized) {
+			Init();
+		}
+
+		if (dict.ContainsKey(name)) {
+			return dict[name];
+		}
+		else {
+			Debug.Log("No Sprite with name " + name);
+			return null;
+		}
+	}
+
+	private static void Init() {
+		initialized = true;
+		dict = new Dictionary<string, Sprite>();
+		var list = Resources.LoadAll<Sprite>("Sprites");
+		var arr = new string[list.Length];
+		for (int i = 0; i < list.Length; i++)
+		{
+			arr[i] = list[i].name;
+			dict.Add(arr[i], list[i]);
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using NorvaDex;
+using UnityEngine;
+
+public class FishingUIController:MonoBehaviour
+{
+	private void Start()
+	{
+	}
+	private void Update()
+	{
+	}
+}

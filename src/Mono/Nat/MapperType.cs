@@ -1,0 +1,11 @@
+/*
+ * Selects a port-mapping mapper, either NAT-PMP (0) or UPnP (1).
+ */
+namespace Mono.Nat
+{
+    public enum MapperType
+    {
+        Pmp,
+        Upnp
+    }
+}

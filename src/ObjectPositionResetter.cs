@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class ObjectPositionResetter : MonoBehaviour
+{
+	public Vector3 startPos { get; protected set; }
+
+	public Quaternion startRot { get; protected set; }
+
+	private Transform originalParent;
+
+	protected virtual void Awake()
+	{
+		originalParent = transform.parent;
+		startPos = transform.position;
+		startRot = transform.rotation;
+		FishingScene.onEnterScene += ResetPosition;
+	}
+
+	protected virtual void OnDestroy()
+	{
+		FishingScene.onEnterScene -= ResetPosition;
+	}
+
+	public virtual void ResetPosition()
+	{
+		transform.parent = originalParent;
+		transform.position = startPos;
+		transform.rotation = startRot;
+		Rigidbody component = gameObject.GetComponent<Rigidbody>();
+		if ((bool)component)
+		{
+			component.velocity = Vector3.zero;
+			component.angularVelocity = Vector3.zero;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+/*
+ * Declares an empty MonoBehaviour component with no fields or methods.
+ */
+using UnityEngine;
+
+public class ServerConsole : MonoBehaviour {
+}

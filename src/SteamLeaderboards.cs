@@ -1,0 +1,7 @@
+public class SteamLeaderboards : LeaderboardManager
+{
+    public static void Initialize()
+    {
+        LeaderboardManager.instance = new SteamLeaderboards();
+    }
+}

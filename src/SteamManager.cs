@@ -1,0 +1,7 @@
+/*
+ * Declares another empty MonoBehaviour component with no fields or methods.
+ */
+using UnityEngine;
+
+public class SteamManager : MonoBehaviour {
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SubcategoryPanel : MonoBehaviour {
+
+	public GameObject contentHolder;
+
+	public Text text;
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine.Networking;
+
+public class SyncCaughtFishesMessage : MessageBase
+{
+    public int[] types;
+    public float[] sizes;
+    public string[] playerNames;
+}

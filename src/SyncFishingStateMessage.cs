@@ -1,0 +1,7 @@
+using UnityEngine.Networking;
+
+public class SyncFishingStateMessage : MessageBase
+{
+    public string[] playerNames;
+    public int playerFishingFlag;
+}
