@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using DG.Tweening;
 
 using NorvaDex;
 
-using Bellelin.IAP;
 
-using Bellelin;
 using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(Selectable))]

@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using DG.Tweening;
 
 
 
-using Bellelin.IAP;
 
-using Bellelin;
 
 public class LureButtonController : ActiveOnRodState
 {

@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using NorvaDex;
-using SQLite4Unity3d;
+using SQLite;
 
 public class MainMenuScene : GameScreen
 {

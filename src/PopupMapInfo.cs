@@ -9,7 +9,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using NorvaDex;
-using SQLite4Unity3d;
+using SQLite;
 
 public class PopupMapInfo : PopupWithOkSubmit
 {

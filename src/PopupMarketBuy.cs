@@ -1,5 +1,4 @@
 using NorvaDex;
-using IceMiddle;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Bellelin.IAP;
-using Bellelin;
 
 public class RefreshBaitButtonController : ActiveOnRodState
 {

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using NorvaDex;
-using Ice.UI;
-using SQLite4Unity3d;
+using SQLite;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;

@@ -2,7 +2,6 @@
 #pragma warning disable 168
 using System.Collections;
 using NorvaDex;
-using NorvaDex.Util;
 using UnityEngine;
 using UnityEngine.Networking;
 
