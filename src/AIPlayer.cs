@@ -60,39 +60,39 @@ public class AIPlayer : Player
             equipmentInitialized = true;
 
             this.drill.EquipDrill(UnityEngine.Random.Range(1, ItemManager.Instance.AmountOfDrills + 1));
-            Inventory.EquipItem(ItemManager.Instance.GetItemID((int)ItemManager.ITEM_TYPE.ROD, UnityEngine.Random.Range(1, ItemManager.Instance.AmountOfRods + 1)));
+            Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.ROD, UnityEngine.Random.Range(1, ItemManager.Instance.AmountOfRods + 1)));
         }
 
         float rand = UnityEngine.Random.value;
         int bait = 0;
         if (rand < MIN_WATER_DEPTH)
         {
-            bait = (int)ItemManager.ITEM_TYPE.JIG;
+            bait = ItemManager.JIG_MORMUSHKA;
         }
         else if (rand < 0.4f)
         {
-            bait = (int)ItemManager.ITEM_TYPE.LIGHT_LURE;
+            bait = ItemManager.JIG_BALANCE;
         }
         else if (rand < 0.6f)
         {
-            bait = (int)ItemManager.ITEM_TYPE.HEAVY_LURE;
+            bait = ItemManager.JIG_SPOON;
         }
         else if (rand < 0.8f)
         {
-            bait = (int)ItemManager.ITEM_TYPE.HEAVY_JIG;
+            bait = ItemManager.JIG_VERTICAL;
         }
         else
         {
-            bait = (int)ItemManager.ITEM_TYPE.WOBBLER;
+            bait = ItemManager.JIG_SPINNER;
         }
 
         if (Game.CurrentCompetition.competitionType == CompetitionType.Only_Mormushka)
         {
-            bait = (int)ItemManager.ITEM_TYPE.JIG;
+            bait = ItemManager.JIG_MORMUSHKA;
         }
         else if (Game.CurrentCompetition.competitionType == CompetitionType.Only_Balanced)
         {
-            bait = (int)ItemManager.ITEM_TYPE.LIGHT_LURE;
+            bait = ItemManager.JIG_BALANCE;
         }
 
         Fishes wantedFish = GetWantedFish();
@@ -100,10 +100,10 @@ public class AIPlayer : Player
 
         switch (bait)
         {
-            case (int)ItemManager.ITEM_TYPE.LIGHT_LURE:
-            case (int)ItemManager.ITEM_TYPE.HEAVY_LURE:
-            case (int)ItemManager.ITEM_TYPE.HEAVY_JIG:
-                ItemManager.Item feeder = GetBestItem((int)ItemManager.ITEM_TYPE.FEEDER, wantedFish);
+            case ItemManager.JIG_BALANCE:
+            case ItemManager.JIG_SPOON:
+            case ItemManager.JIG_VERTICAL:
+                ItemManager.Item feeder = GetBestItem(ItemManager.HOOK, wantedFish);
                 Inventory.EquipItem(feeder.id);
                 break;
             default:

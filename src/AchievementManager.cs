@@ -248,7 +248,7 @@ public abstract class AchievementManager : MonoBehaviour
 
 		// Counts the distinct map names stored in FishStatistics.db. The stat is sent only once at
 		// least one map exists.
-		List<FishStatistic> distinctMaps = DatabaseConnection.GetConnection("FishStatistics.db", true).Query<FishStatistic>("SELECT DISTINCT Map FROM FishStatistic");
+		List<FishStatistic> distinctMaps = DatabaseConnection.GetConnection("FishStatistics.db", true).Query("SELECT DISTINCT Map FROM FishStatistic");
 		if (distinctMaps.Count > 0)
 		{
 			SetStats(Statistics.STAT_FISHED_FROM_MAP, distinctMaps.Count);

@@ -67,7 +67,7 @@ public class ActiveOnRodState: ButtonToggler
 	protected virtual void OnHookEquip(ItemManager.Item item)
 	{
 		if (item == null) return;
-		colorHook = item.index != 1 && jigType != (int)PlayerFishingLogic.JigType.Mor;
+		colorHook = item.index != 1 && jigType != ItemManager.JIG_MORMUSHKA;
 	}
 
 	protected virtual void SetState(PlayerFishingLogic.RodState rodState)
@@ -78,9 +78,9 @@ public class ActiveOnRodState: ButtonToggler
 
         switch (jigType)
         {
-            case (int)PlayerFishingLogic.JigType.Balanced: jigActive = onJigBalanced; break;
-            case (int)PlayerFishingLogic.JigType.Mor: jigActive = onJigMor; break;
-            case (int)PlayerFishingLogic.JigType.Vertical: jigActive = onJigVertical; break;
+            case ItemManager.JIG_BALANCE: jigActive = onJigBalanced; break;
+            case ItemManager.JIG_MORMUSHKA: jigActive = onJigMor; break;
+            case ItemManager.JIG_VERTICAL: jigActive = onJigVertical; break;
             case 8: jigActive = onJigSpoon; break;
             case 9: jigActive = onJigSpinner; break;
         }

@@ -32,7 +32,7 @@ public class ActiveOn_LureButton : ActiveOnRodState
 
 		for (int i = 0; i < ItemManager.Instance.AmountOfLures; ++i)
 		{
-			if (inv.Contains(ItemManager.Instance.GetItemID((int)ItemManager.ItemType.Lure, i)))
+			if (inv.Contains(ItemManager.Instance.GetItemID(ItemManager.LURE, i)))
 			{
 				return true;
 			}

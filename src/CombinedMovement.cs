@@ -136,13 +136,13 @@ public class CombinedMovement : UserMovement
         }
 
         //  drill and move at once
-        else if (Input.GetMouseButtonUp(1) && Configure.Instance.MouseSecondary != (int)Configure.MOUSE_SECONDARY.Nothing
+        else if (Input.GetMouseButtonUp(1) && Configure.Instance.MouseSecondary != SettingsMisc.MOUSE_SECONDARY_NONE
             && Vector3.Distance(this.prevMousePos, Input.mousePosition) < 40f && this.drillButtonDownTime + 0.5f > Time.time)//   short button press
         {
             RaycastHit hit = RayToWorld(Input.mousePosition);
             bool canDrill = this.player.CanDrillAtPoint(hit.point);
             this.canDrillPrevious = canDrill;
-            if (Configure.Instance.MouseSecondary == (int)Configure.MOUSE_SECONDARY.Move)
+            if (Configure.Instance.MouseSecondary == SettingsMisc.MOUSE_SECONDARY_MOVE)
             {
                 this.player.MoveToMouse(hit);
             }

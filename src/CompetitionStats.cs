@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
+using NorvaDex;
 
 public class CompetitionStats
 {

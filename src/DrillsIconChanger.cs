@@ -17,7 +17,7 @@ public class DrillsIconChanger : MonoBehaviour {
 
     void ChangeDrillIcon(ItemManager.Item item)
     {
-        if (item.type != (int)ItemManager.ItemType.Drill)
+        if (item.type != ItemManager.DRILL)
         {
             return;
         }

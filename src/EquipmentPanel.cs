@@ -67,7 +67,7 @@ public class EquipmentPanel : MonoBehaviour
 			canvasGroup = gameObject.AddComponent<CanvasGroup>();
 		}
 		hidden = false;
-		Hide(0);
+		Hide(0f);
 		if (btn_equipOk)
 		{
 			KeyBindings.ActionKey key = KeyBindings.Instance.GetKey("accept");
@@ -249,19 +249,19 @@ public class EquipmentPanel : MonoBehaviour
 				}
 				break;
 			case EquipmentType.Bait:
-				shouldSetDirty = item.type == (int)ItemManager.ItemTypes.Bait;
+				shouldSetDirty = item.type == ItemManager.BAIT;
 				break;
 			case EquipmentType.Hook:
-				shouldSetDirty = item.type == (int)ItemManager.ItemTypes.Hook;
+				shouldSetDirty = item.type == ItemManager.HOOK;
 				break;
 			case EquipmentType.Lure:
-				shouldSetDirty = item.type == (int)ItemManager.ItemTypes.Lure;
+				shouldSetDirty = item.type == ItemManager.LURE;
 				break;
 			case EquipmentType.Drill:
-				shouldSetDirty = item.type == (int)ItemManager.ItemTypes.Drill;
+				shouldSetDirty = item.type == ItemManager.DRILL;
 				break;
 			case EquipmentType.Rod:
-				shouldSetDirty = item.type == (int)ItemManager.ItemTypes.Rod;
+				shouldSetDirty = item.type == ItemManager.ROD;
 				break;
 		}
 		if (shouldSetDirty)
@@ -495,19 +495,19 @@ public class EquipmentPanel : MonoBehaviour
 		CompetitionType type = Game.CurrentCompetition.competitionType;
 		if (type == CompetitionType.Only_Mormushka)
 		{
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Mormushka);
+			FetchJigs(ItemManager.JIG_MORMUSHKA);
 		}
 		else if (type == CompetitionType.Only_Balanced)
 		{
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Balanced);
+			FetchJigs(ItemManager.JIG_BALANCE);
 		}
 		else
 		{
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Mormushka);
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Balanced);
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Plyashka);
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Simple);
-			FetchJigs((int)ItemManager.ItemTypes.Jig_Float);
+			FetchJigs(ItemManager.JIG_MORMUSHKA);
+			FetchJigs(ItemManager.JIG_BALANCE);
+			FetchJigs(ItemManager.JIG_VERTICAL);
+			FetchJigs(ItemManager.JIG_SPOON);
+			FetchJigs(ItemManager.JIG_SPINNER);
 		}
 	}
 
@@ -545,13 +545,13 @@ public class EquipmentPanel : MonoBehaviour
 				btnScript.Select();
 				equippedItem = btnScript;
 			}
-			if (defaultMormushka == null && jigType == (int)ItemManager.ItemTypes.Jig_Mormushka)
+			if (defaultMormushka == null && jigType == ItemManager.JIG_MORMUSHKA)
 			{
 				defaultMormushka = btnScript;
 			}
 			var button = tmp.GetComponent<Button>();
 			Image img = tmp.GetComponent<Image>();
-			if (jigType == (int)ItemManager.ItemTypes.Jig_Balanced || jigType == (int)ItemManager.ItemTypes.Jig_Simple)
+			if (jigType == ItemManager.JIG_BALANCE || jigType == ItemManager.JIG_SPOON)
 			{
 				if (rod.HasDetail("ultralight"))
 				{
@@ -599,11 +599,11 @@ public class EquipmentPanel : MonoBehaviour
 	{
 		GameObject sp = Instantiate(subcategoryPrefab) as GameObject;
 		SubcategoryPanel myPanel = sp.GetComponent<SubcategoryPanel>();
-		myPanel.text.text = ItemManager.GetItemGroupName((int)ItemManager.ItemTypes.Bait);
+		myPanel.text.text = ItemManager.GetItemGroupName(ItemManager.BAIT);
 		ItemManager manager = ItemManager.Instance;
 		PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
 		ItemManager.Item item;
-		List<ItemManager.Item> list = manager.GetItemList((int)ItemManager.ItemTypes.Bait);
+		List<ItemManager.Item> list = manager.GetItemList(ItemManager.BAIT);
 		int itemCount = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
@@ -642,7 +642,7 @@ public class EquipmentPanel : MonoBehaviour
 			};
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{
-				OnBaitEquip((int)ItemManager.ItemTypes.Bait, baitIndex, btnScript);
+				OnBaitEquip(ItemManager.BAIT, baitIndex, btnScript);
 			});
 			tmp.transform.SetParent(myPanel.contentHolder.transform, false);
 		}
@@ -663,8 +663,8 @@ public class EquipmentPanel : MonoBehaviour
 		ItemManager manager = ItemManager.Instance;
 		PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
 
-		List<ItemManager.Item> list = manager.GetItemList((int)ItemManager.ItemTypes.Hook);
-		myPanel.text.text = ItemManager.GetItemGroupName((int)ItemManager.ItemTypes.Hook);
+		List<ItemManager.Item> list = manager.GetItemList(ItemManager.HOOK);
+		myPanel.text.text = ItemManager.GetItemGroupName(ItemManager.HOOK);
 
 		ItemManager.Item item;
 
@@ -683,7 +683,7 @@ public class EquipmentPanel : MonoBehaviour
 			int hookIndex = item.index;
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{
-				OnGearEquip((int)ItemManager.ItemTypes.Hook, hookIndex, btnScript);
+				OnGearEquip(ItemManager.HOOK, hookIndex, btnScript);
 			});
 			tmp.transform.SetParent(myPanel.contentHolder.transform, false);
 			if (inventory.EquippedHook == item.id)
@@ -709,8 +709,8 @@ public class EquipmentPanel : MonoBehaviour
 		ItemManager manager = ItemManager.Instance;
 		PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
 
-		List<ItemManager.Item> list = manager.GetItemList((int)ItemManager.ItemTypes.Drill);
-		myPanel.text.text = ItemManager.GetItemGroupName((int)ItemManager.ItemTypes.Drill);
+		List<ItemManager.Item> list = manager.GetItemList(ItemManager.DRILL);
+		myPanel.text.text = ItemManager.GetItemGroupName(ItemManager.DRILL);
 
 		ItemManager.Item item;
 
@@ -729,7 +729,7 @@ public class EquipmentPanel : MonoBehaviour
 			int drillIndex = item.index;
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{
-				OnDrillEquip((int)ItemManager.ItemTypes.Drill, drillIndex, btnScript);
+				OnDrillEquip(ItemManager.DRILL, drillIndex, btnScript);
 			});
 			tmp.transform.SetParent(myPanel.contentHolder.transform, false);
 			if (inventory.EquippedDrill == item.id)
@@ -759,14 +759,14 @@ public class EquipmentPanel : MonoBehaviour
 		int itemCount = 0;
 		for (int i = 1; i <= manager.AmountOfLures; i++)
 		{
-			if (!inventory.Contains(manager.GetItemID((int)ItemManager.ItemTypes.Lure, i)))
+			if (!inventory.Contains(manager.GetItemID(ItemManager.LURE, i)))
 			{
 				continue;
 			}
 			itemCount++;
 			GameObject tmp = Instantiate(buttonPrefab) as GameObject;
 			EquipmentButton btnScript = tmp.GetComponent<EquipmentButton>();
-			string key = manager.GetItemID((int)ItemManager.ItemTypes.Lure, i);
+			string key = manager.GetItemID(ItemManager.LURE, i);
 			InitButton(btnScript, key, lureString + i);
 			inventory.onLureUsed += (usedItem) =>
 			{
@@ -785,7 +785,7 @@ public class EquipmentPanel : MonoBehaviour
 			int lureIndex = i;
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{
-				OnLureEquip((int)ItemManager.ItemTypes.Lure, lureIndex, btnScript);
+				OnLureEquip(ItemManager.LURE, lureIndex, btnScript);
 			});
 			tmp.transform.SetParent(myPanel.contentHolder.transform, false);
 		}
@@ -806,8 +806,8 @@ public class EquipmentPanel : MonoBehaviour
 		ItemManager manager = ItemManager.Instance;
 		PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
 
-		List<ItemManager.Item> list = manager.GetItemList((int)ItemManager.ItemTypes.Rod);
-		myPanel.text.text = ItemManager.GetItemGroupName((int)ItemManager.ItemTypes.Rod);
+		List<ItemManager.Item> list = manager.GetItemList(ItemManager.ROD);
+		myPanel.text.text = ItemManager.GetItemGroupName(ItemManager.ROD);
 
 		ItemManager.Item item;
 
@@ -881,7 +881,7 @@ public class EquipmentPanel : MonoBehaviour
 		windowClose = () =>
 		{
 			equippedItem = btnScript;
-			string key = ItemManager.Instance.GetItemID((int)ItemManager.ItemTypes.Bait, baitIndex);
+			string key = ItemManager.Instance.GetItemID(ItemManager.BAIT, baitIndex);
 			UserPlayerConfigure.Instance.UserInventory.EquipItem(key);
 			JigController.Instance.SetNewBait(baitIndex);
 		};
@@ -897,7 +897,7 @@ public class EquipmentPanel : MonoBehaviour
 		windowClose = () =>
 		{
 			equippedItem = btnScript;
-			string key = ItemManager.Instance.GetItemID((int)ItemManager.ItemTypes.Lure, lureIndex);
+			string key = ItemManager.Instance.GetItemID(ItemManager.LURE, lureIndex);
 			UserPlayerConfigure.Instance.UserInventory.EquipItem(key);
 		};
 		if (Configure.Instance.VR && GetType() == typeof(EquipmentPanel))
@@ -932,7 +932,7 @@ public class EquipmentPanel : MonoBehaviour
 		windowClose = () =>
 		{
 			equippedItem = btnScript;
-			string key = ItemManager.Instance.GetItemID((int)ItemManager.ItemTypes.Drill, drillIndex);
+			string key = ItemManager.Instance.GetItemID(ItemManager.DRILL, drillIndex);
 			UserPlayerConfigure.Instance.UserInventory.EquipItem(key);
 			user.drill.EquipDrill(drillIndex);
 		};

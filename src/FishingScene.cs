@@ -335,7 +335,7 @@ public class FishingScene : MonoBehaviour, ITutorial
 
         if (Configure.Instance.VR)
         {
-            Transform goggles = cameraRig.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
+            Transform goggles = cameraRig.transform.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
             Transform ears = Configure.Instance.CurrentLevel.AudioListenerObject.transform;
             ears.position = goggles.position;
             ears.rotation = goggles.rotation;
@@ -1774,10 +1774,10 @@ public class FishingScene : MonoBehaviour, ITutorial
     IEnumerator WaitForCameraChange()
     {
         yield return null;
-        Transform goggles = cameraRig.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
+        Transform goggles = cameraRig.transform.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
         while (goggles != SteamVR_Render.Top().head)
         {
-            goggles = cameraRig.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
+            goggles = cameraRig.transform.GetComponentFromChildrenRecursive<SteamVR_Camera>().transform;
             yield return null;
         }
 

@@ -52,7 +52,7 @@ public static class Formatter {
 	/// </summary>
 	/// <returns>The weight.</returns>
 	/// <param name="weight">Weight in grams</param>
-	public static string FishWeightRounded(float weight) {
+	public static string FishWeightRounded(this float weight) {
 		if (weight <= 0) {
 			return "-";
 		}

@@ -71,19 +71,19 @@ public class JigController:MonoBehaviour
 		}
 		switch(equippedJig.type)
 		{
-		case ItemManager.ItemType.Balanced:
+		case ItemManager.JIG_BALANCE:
 			jig=balanceJigBase;
 			break;
-		case ItemManager.ItemType.MormyshkaBalanced:
+		case ItemManager.JIG_MORMUSHKA:
 			jig=mormushkaJigBase;
 			break;
-		case ItemManager.ItemType.Vertical:
+		case ItemManager.JIG_VERTICAL:
 			jig=verticalJigBase;
 			break;
-		case ItemManager.ItemType.Spoon:
+		case ItemManager.JIG_SPOON:
 			jig=spoonJigBase;
 			break;
-		case ItemManager.ItemType.Spinner:
+		case ItemManager.JIG_SPINNER:
 			jig=spinnerJigBase;
 			break;
 		}
@@ -184,7 +184,7 @@ public class JigController:MonoBehaviour
 			jigEquip(item.type,item.index);
 		}
 		RemoveBait();
-		if(item.type==ItemManager.ItemType.MormyshkaBalanced)
+		if(item.type==ItemManager.JIG_MORMUSHKA)
 		{
 			//Get Bait from Mormyshka
 			GameObject baitParent=mormushkaJigBase.GetComponent<Jig>().baitParent;
@@ -193,7 +193,7 @@ public class JigController:MonoBehaviour
 				baitObject=baitParent.transform.GetChild(0).gameObject;
 			}
 		}
-		else if(item.type==ItemManager.ItemType.Vertical)
+		else if(item.type==ItemManager.JIG_VERTICAL)
 		{
 			//Jig bait from Vertical Jig
 			GameObject baitParent=verticalJigBase.GetComponent<Jig>().baitParent;
@@ -216,7 +216,7 @@ public class JigController:MonoBehaviour
 	public void SetHook(ItemManager.Item item)
 	{
 		RemoveBait();
-		float changeTime=ItemManager.ItemChangeTime(ItemManager.ItemType.Hook);
+		float changeTime=ItemManager.ItemChangeTime(ItemManager.HOOK);
 		FishingSceneTimer.ShowTimer(Translate.String("#CHANGING_HOOK"),changeTime,EquipmentSprites.GetSprite(item.sprite));
 		if(gameObject.activeInHierarchy)
 		{
@@ -237,7 +237,7 @@ public class JigController:MonoBehaviour
 		scene.playerLogic.EquippedBait=item.index;
 		scene.playerLogic.BaitState=1;
 		UserPlayerConfigure.Instance.UserInventory.UseConsumable(item.id);
-		float changeTime=ItemManager.ItemChangeTime(ItemManager.ItemType.Bait);
+		float changeTime=ItemManager.ItemChangeTime(ItemManager.BAIT);
 		FishingSceneTimer.ShowTimer(Translate.String("#CHANGING_BAIT"),changeTime,EquipmentSprites.GetSprite(item.sprite));
 		StartCoroutine(ChangingBait(newBait,changeTime));
 	}
@@ -311,22 +311,22 @@ public class JigController:MonoBehaviour
 		jig.SetActive(false);
 		switch(ItemManager.Instance.GetItemType(UserPlayerConfigure.Instance.UserInventory.EquippedJig))
 		{
-		case ItemManager.ItemType.MormyshkaBalanced:
+		case ItemManager.JIG_MORMUSHKA:
 			jig=mormushkaJigBase;
 			break;
-		case ItemManager.ItemType.Balanced:
+		case ItemManager.JIG_BALANCE:
 			jig=balanceJigBase;
 			ModifyCurrentHook(scene.playerLogic.equippedHookIndex);
 			break;
-		case ItemManager.ItemType.Vertical:
+		case ItemManager.JIG_VERTICAL:
 			jig=verticalJigBase;
 			ModifyCurrentHook(scene.playerLogic.equippedHookIndex);
 			break;
-		case ItemManager.ItemType.Spoon:
+		case ItemManager.JIG_SPOON:
 			jig=spoonJigBase;
 			ModifyCurrentHook(scene.playerLogic.equippedHookIndex);
 			break;
-		case ItemManager.ItemType.Spinner:
+		case ItemManager.JIG_SPINNER:
 			jig=spinnerJigBase;
 			ModifyCurrentHook(scene.playerLogic.equippedHookIndex);
 			break;
@@ -352,9 +352,9 @@ public class JigController:MonoBehaviour
 	private void ModifyCurrentHook(int hookIndex)
 	{
 		//Changes the color of the current hook used on Balanced, Vertical and Spoon Jigs
-		if(scene.playerLogic.equippedJigType==ItemManager.ItemType.Balanced
-			|| scene.playerLogic.equippedJigType==ItemManager.ItemType.Vertical
-			|| scene.playerLogic.equippedJigType==ItemManager.ItemType.Spoon)
+		if(scene.playerLogic.equippedJigType==ItemManager.JIG_BALANCE
+			|| scene.playerLogic.equippedJigType==ItemManager.JIG_VERTICAL
+			|| scene.playerLogic.equippedJigType==ItemManager.JIG_SPOON)
 		{
 			jig.GetComponent<Jig>().colorHook.SetActive(false);
 		}
@@ -369,7 +369,7 @@ public class JigController:MonoBehaviour
 		}
 		else
 		{
-			string currentHook=ItemManager.Instance.GetItemPath(ItemManager.ItemType.Hook,hookIndex);
+			string currentHook=ItemManager.Instance.GetItemPath(ItemManager.HOOK,hookIndex);
 			if(string.IsNullOrEmpty(currentHook))
 			{
 				return;
@@ -399,7 +399,7 @@ public class JigController:MonoBehaviour
 		if(baitObject==null)
 		{
 			ItemManager.Item equippedJig=ItemManager.Instance.GetItem(UserPlayerConfigure.Instance.UserInventory.EquippedJig);
-			if(equippedJig.type==ItemManager.ItemType.MormyshkaBalanced)
+			if(equippedJig.type==ItemManager.JIG_MORMUSHKA)
 			{
 				//Get Bait from Mormyshka
 				GameObject baitParent=mormushkaJigBase.GetComponent<Jig>().baitParent;
@@ -408,7 +408,7 @@ public class JigController:MonoBehaviour
 					baitObject=baitParent.transform.GetChild(0).gameObject;
 				}
 			}
-			else if(equippedJig.type==ItemManager.ItemType.Vertical)
+			else if(equippedJig.type==ItemManager.JIG_VERTICAL)
 			{
 				//Jig bait from Vertical Jig
 				GameObject baitParent=verticalJigBase.GetComponent<Jig>().baitParent;
@@ -448,15 +448,15 @@ public class JigController:MonoBehaviour
 		{
 			switch(scene.playerLogic.equippedJigType)
 			{
-			case ItemManager.ItemType.Balanced:
+			case ItemManager.JIG_BALANCE:
 				return balancedHook.GetComponent<Rigidbody>();
-			case ItemManager.ItemType.MormyshkaBalanced:
+			case ItemManager.JIG_MORMUSHKA:
 				return mormushkaHook.GetComponent<Rigidbody>();
-			case ItemManager.ItemType.Vertical:
+			case ItemManager.JIG_VERTICAL:
 				return verticalHook.GetComponent<Rigidbody>();
-			case ItemManager.ItemType.Spoon:
+			case ItemManager.JIG_SPOON:
 				return spoonHook.GetComponent<Rigidbody>();
-			case ItemManager.ItemType.Spinner:
+			case ItemManager.JIG_SPINNER:
 				return spinnerHook.GetComponent<Rigidbody>();
 			default:
 				return lineEnd.GetComponent<Rigidbody>();

@@ -11,7 +11,7 @@ public static class JigData
 	}
     public static GameObject GetBait(int baitType,int baitState)
     {
-		string prefabPath=ItemManager.Instance.GetItemPath(ItemManager.ItemType.Bait,baitType);
+		string prefabPath=ItemManager.Instance.GetItemPath(ItemManager.BAIT,baitType);
 		if(string.IsNullOrEmpty(prefabPath))
 		{
 			return null;
@@ -39,19 +39,19 @@ public static class JigData
 		ItemManager.Item item=ItemManager.Instance.GetItem(key);
         switch(item.type)
         {
-        case ItemManager.ItemType.Balanced:
+        case ItemManager.JIG_BALANCE:
             path+="Balanced/balanced"+item.index;
             break;
-        case ItemManager.ItemType.MormyshkaBalanced:
+        case ItemManager.JIG_MORMUSHKA:
             path+="MormyshkaBalanced/MorBal"+item.index;
             break;
-        case ItemManager.ItemType.Vertical:
+        case ItemManager.JIG_VERTICAL:
             path+="Vertical/Vertical"+item.index;
             break;
-        case ItemManager.ItemType.Spoon:
+        case ItemManager.JIG_SPOON:
             path+="Spoons/Spoon"+item.index;
             break;
-        case ItemManager.ItemType.Spinner:
+        case ItemManager.JIG_SPINNER:
             path+="Spinners/Spinner"+item.index+"_1";
             break;
         }
@@ -65,19 +65,19 @@ public static class JigData
 		ItemManager.Item item=ItemManager.Instance.GetItem(key);
         switch(item.type)
         {
-        case ItemManager.ItemType.Balanced:
+        case ItemManager.JIG_BALANCE:
             path+="Balanced/Materials/balanced"+item.index;
             break;
-        case ItemManager.ItemType.MormyshkaBalanced:
+        case ItemManager.JIG_MORMUSHKA:
             path+="MormyshkaBalanced/Materials/MorBal"+item.index;
             break;
-        case ItemManager.ItemType.Vertical:
+        case ItemManager.JIG_VERTICAL:
             path+="Vertical/Materials/Vertical"+item.index;
             break;
-        case ItemManager.ItemType.Spoon:
+        case ItemManager.JIG_SPOON:
             path+="Spoons/Materials/Spoon"+item.index;
             break;
-        case ItemManager.ItemType.Spinner:
+        case ItemManager.JIG_SPINNER:
             path+="Spinners/Materials/Spinner"+item.index;
             break;
         }
@@ -98,12 +98,12 @@ public static class JigData
 		}
 		PlayerInventory inventory=UserPlayerConfigure.Instance.UserInventory;
 		ItemManager manager=ItemManager.Instance;
-		string baitKey=manager.GetItemID(ItemManager.ItemType.Bait,baitIndex);
+		string baitKey=manager.GetItemID(ItemManager.BAIT,baitIndex);
 		if(!inventory.Contains(baitKey))
 		{
 			return null;
 		}
-		string path=manager.GetItemPath(ItemManager.ItemType.Bait,baitIndex);
+		string path=manager.GetItemPath(ItemManager.BAIT,baitIndex);
 		return Object.Instantiate(Resources.Load(path+1)as GameObject);
     }
 }

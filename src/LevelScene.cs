@@ -7,8 +7,6 @@ using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
 using NorvaDex;
 
-public delegate void PlayerJoinLeaveEvent(Player player);
-
 /// <summary>
 /// The scene where the video game takes place
 /// </summary>
@@ -626,7 +624,7 @@ public class LevelScene : GameScreen
         get
         {
             if (fishArray == null)
-                fishArray = FishStats.GetFishArray(Fishes.Any);
+                fishArray = FishStats.GetFishArray((Fishes)~0); // every species
             return fishArray;
         }
         set

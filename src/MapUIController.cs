@@ -174,7 +174,7 @@ public class MapUIController : MonoBehaviour
 
         // if show the drill tutorial, check if player managed to go to a fishing position.
         Player player = Configure.Instance.CurrentLevel.LocalPlayer;
-        if (player.CurrentState == Player.PlayerState.Idle || player.CurrentState == Player.PlayerState.Walking)
+        if (player.CurrentState == Player.PlayerState.Idle || player.CurrentState == Player.PlayerState.Running)
         {
             // drill if player is in a good spot
             if (Configure.Instance.Tutorials)

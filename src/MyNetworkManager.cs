@@ -541,7 +541,7 @@ public class MyNetworkManager : NetworkManager
 		case ChatMessageType.GotFish:
 			{
 				string[] split = msg.message.Split (':');
-				msg.message = string.Format ("{0} {1} {2}({3}).", msg.sender, Translate.String ("#GOT_FISH"), ((Fishes)int.Parse (split [0])).GetFishName (), float.Parse (split [1]).FishWeightRounded ());
+				msg.message = string.Format ("{0} {1} {2}({3}).", msg.sender, Translate.String ("#GOT_FISH"), FishStats.GetFishName ((Fishes)int.Parse (split [0])), float.Parse (split [1]).FishWeightRounded ());
 				onChatReceive (msg);
 				break;
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
+using NetworkSystem = UnityEngine.Networking.NetworkSystem;
 using System.Collections;
 
 public class OnlineGameManager : NetworkBehaviour
@@ -124,6 +125,11 @@ public class OnlineGameManager : NetworkBehaviour
     public void Cmd_GetServerWeather()
     {
         Rpc_RefreshWeather(Instance.sky, Instance.temperature, Instance.windSpeed, Instance.windRotation);
+    }
+
+    public void CallCmd_RefreshWeather(WeatherType sky, short temperature, short windStr, short windRotation)
+    {
+        Cmd_RefreshWeather(sky, temperature, windStr, windRotation);
     }
 
     [Command]

@@ -3,6 +3,7 @@ using NorvaDex;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
+using NetworkSystem = UnityEngine.Networking.NetworkSystem;
 
 public class OnlinePlayerManager : NetworkBehaviour
 {
@@ -14,21 +15,28 @@ public class OnlinePlayerManager : NetworkBehaviour
 
     [SyncVar]
     public ulong myID;
+    public ulong NetworkmyID { get { return myID; } set { myID = value; } }
 
     [SyncVar(hook = "Hook_NameChange")]
     public string Name;
+    private bool nameHookGuard;
+    public string NetworkName { get { return Name; } set { if (!nameHookGuard) { nameHookGuard = true; Hook_NameChange(value); nameHookGuard = false; } Name = value; } }
 
     [SyncVar]
     bool lobbyReady;
+    public bool NetworklobbyReady { get { return lobbyReady; } set { lobbyReady = value; } }
 
     [SyncVar]
     public bool dedicated = false;
+    public bool Networkdedicated { get { return dedicated; } set { dedicated = value; } }
 
     [SyncVar]
     public bool fishFights = false;
+    public bool NetworkfishFights { get { return fishFights; } set { fishFights = value; } }
 
     [SyncVar]
     bool isReady = false;
+    public bool NetworkisReady { get { return isReady; } set { isReady = value; } }
 
     public bool IsAdmin
     {
@@ -70,6 +78,8 @@ public class OnlinePlayerManager : NetworkBehaviour
         }
     }
 
+    public void CallCmd_SetReadyState(bool value) { Cmd_SetReadyState(value); }
+
     [Command]
     void Cmd_SetReadyState(bool value)
     {
@@ -88,6 +98,8 @@ public class OnlinePlayerManager : NetworkBehaviour
         }
     }
 
+
+    public void CallCmd_SetLobbyReady(bool ready) { Cmd_SetLobbyReady(ready); }
 
     [Command]
     void Cmd_SetLobbyReady(bool ready)
@@ -150,6 +162,8 @@ public class OnlinePlayerManager : NetworkBehaviour
         Debug.Log("OnlineReplaceScene to " + message.value + ", !isServer:" + !isServer + ", NetworkManager.singleton.client.isConnected:" + NetworkManager.singleton.client.isConnected);
         ScreenManager.Instance.PushScene(message.value, false, false);
     }
+
+    public void CallCmd_MyNameChanged(string newName) { Cmd_MyNameChanged(newName); }
 
     [Command]
     void Cmd_MyNameChanged(string newName)

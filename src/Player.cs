@@ -11,7 +11,8 @@ public abstract class Player : NetworkBehaviour
         Drilling,
         Fishing,
         Idle,
-        Disabled
+        Disabled,
+        Aiming
     }
 
     public const float WORLD_UNIT_SCALE = 1.6f;
@@ -30,6 +31,7 @@ public abstract class Player : NetworkBehaviour
     public int ping = 0;
     [SyncVar (hook = "Hook_NameChanged")]
     public string playerName = "";   
+    public string NetworkplayerName { get { return playerName; } set { Hook_NameChanged(value); playerName = value; } }
     public Backbag backbag;
     public Drill drill;
     [SerializeField]

@@ -172,7 +172,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         else
         {
             SetMultipliers(ref baitMultipliers, 
-                ItemManager.Instance.GetItem((int)Accessory.AccessoryType.Bait, equippedBait));
+                ItemManager.Instance.GetItem(ItemManager.BAIT, equippedBait));
         }
     }
 
@@ -273,10 +273,10 @@ public class PlayerFishingLogic : NetworkBehaviour
         equippedJigType = item.type;
         equippedJigIndex = item.index;
 
-        //if no jig or a float is equipped, the hook is irrelevant
-        if (item.type == (int)Accessory.AccessoryType.NoJig || item.type == (int)Accessory.AccessoryType.Float)
+        //if no jig or a float is equipped, the hook is irrelevant (a mormyshka and a spinner take no separate hook)
+        if (item.type == ItemManager.JIG_MORMUSHKA || item.type == ItemManager.JIG_SPINNER)
         {
-            SetMultipliers(ref hookMultipliers, ItemManager.Instance.GetItem((int)ItemManager.DefaultItemTypes.hook, (int)ItemManager.DefaultItemIndices.hook));
+            SetMultipliers(ref hookMultipliers, ItemManager.Instance.GetItem(ItemManager.HOOK, ItemManager.DEFAULT_HOOK));
         }
         else
         {
@@ -291,11 +291,11 @@ public class PlayerFishingLogic : NetworkBehaviour
     {
         if (item == null)
         {
-            SetMultipliers(ref hookMultipliers, ItemManager.Instance.GetItem((int)ItemManager.DefaultItemTypes.hook, (int)ItemManager.DefaultItemIndices.hook));
+            SetMultipliers(ref hookMultipliers, ItemManager.Instance.GetItem(ItemManager.HOOK, ItemManager.DEFAULT_HOOK));
             return;
         }
 
-        if (item.type != (int)Accessory.AccessoryType.Hook)
+        if (item.type != ItemManager.HOOK)
             return;
 
         equippedHook = item;

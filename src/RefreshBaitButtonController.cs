@@ -43,9 +43,9 @@ public class RefreshBaitButtonController : ActiveOnRodState
 
         switch (jigType)
         {
-            case (int)PlayerFishingLogic.JigType.Balanced: jigActive = onJigBalanced; break;
-            case (int)PlayerFishingLogic.JigType.Mor: jigActive = onJigMor; break;
-            case (int)PlayerFishingLogic.JigType.Vertical: jigActive = onJigVertical; break;
+            case ItemManager.JIG_BALANCE: jigActive = onJigBalanced; break;
+            case ItemManager.JIG_MORMUSHKA: jigActive = onJigMor; break;
+            case ItemManager.JIG_VERTICAL: jigActive = onJigVertical; break;
             case 8: jigActive = onJigSpoon; break;
             case 9: jigActive = onJigSpinner; break;
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using NorvaDex;
 
 /// <summary>
 /// Handles the initialization of the items in the Shop panel.

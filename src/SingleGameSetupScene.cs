@@ -314,7 +314,7 @@ public class SingleGameSetupScene : GameScreen
 			boutTimeLabel.text = string.Format ("{0} {1}", boutTime, Translate.String ("#MINUTES"));
 		}
 
-		CompetitionSetup.Instance.competitionTime = boutTime * 60;
+		CompetitionSetup.Instance.competitionTime = boutTime;
 	}
 
 	public void OnBoutSeasonChange(int direction) {

@@ -252,7 +252,7 @@ public class SteamServerManager : LobbyManager
                         {
                             id = message.id,
                             ip = ipaddress,
-                            port = message.port
+                            port = (int)message.port
                         };
                         networkManager.CreateClient(hostData);
                     }
@@ -635,5 +635,54 @@ public class SteamServerManager : LobbyManager
             networkManager.networkPort = host.port;
             networkManager.StartClient();
         }
+    }
+
+    /// <summary>
+    /// The lobby values are the fields of the hosted game's HostData, published to Steam as its game tags.
+    /// </summary>
+    public override void SetValue(string key, string val)
+    {
+        if (key == HOST_NAME) currentHost.name = val;
+        else if (key == MAP) currentHost.map = val;
+        else if (key == GAME_MODE) currentHost.gameMode = int.Parse(val);
+        else if (key == SEASON) currentHost.season = val;
+        else if (key == DAY_TIME) currentHost.dayTime = val;
+        else if (key == COMPETITION_TIME) currentHost.time = val;
+        RefreshGameTags();
+    }
+
+    public override string GetValue(string key)
+    {
+        if (key == HOST_NAME) return currentHost.name;
+        if (key == MAP) return currentHost.map;
+        if (key == GAME_MODE) return currentHost.gameMode.ToString();
+        if (key == SEASON) return currentHost.season;
+        if (key == DAY_TIME) return currentHost.dayTime;
+        if (key == COMPETITION_TIME) return currentHost.time;
+        return string.Empty;
+    }
+
+    public override bool Connected
+    {
+        get { return m_bConnectedToSteam; }
+    }
+
+    /// <summary>
+    /// The game server to join: its address and port, and its Steam ID as the end point.
+    /// </summary>
+    public override void SetGameServer(string ip, int port, object endPoint)
+    {
+        currentHost.ip = ip;
+        currentHost.port = port;
+        if (endPoint is CSteamID)
+            hostSteamID = (CSteamID)endPoint;
+    }
+
+    public override bool GetGameServer(out string ip, out int port, out object endPoint)
+    {
+        ip = currentHost.ip;
+        port = currentHost.port;
+        endPoint = hostSteamID;
+        return !string.IsNullOrEmpty(ip);
     }
 }

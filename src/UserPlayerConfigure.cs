@@ -63,9 +63,9 @@ public class UserPlayerConfigure {
 
         //Write equipment
         storage.Write(UserInventory.EquippedDrill);
-        storage.Write(UserInventory.EquippedJig);
         storage.Write(UserInventory.EquippedRod);
         storage.Write(UserInventory.EquippedLure);
+        storage.Write(UserInventory.EquippedJig);
         storage.Write(UserInventory.EquippedHook);
 
         // Handedness is kept in PlayerPrefs rather than in the binary section, as an int where 1
@@ -117,16 +117,16 @@ public class UserPlayerConfigure {
                 string id = storage.ReadString();
                 // Each equipped ID is read in turn; an empty ID falls back to the ID ItemManager
                 // returns for that item type with argument 1.
-                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemType.Drill, 1) : id);
+                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemManager.DRILL, 1) : id);
 
                 id = storage.ReadString();
-                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemType.Rod, 1) : id);
+                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemManager.ROD, 1) : id);
                 id = storage.ReadString();
-                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemType.Lure, 1) : id);
+                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemManager.LURE, 1) : id);
                 id = storage.ReadString();
-                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemType.Jig, 1) : id);
+                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemManager.JIG_MORMUSHKA, 1) : id);
                 id = storage.ReadString();
-                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemType.Hook, 1) : id);
+                UserInventory.EquipItem(string.IsNullOrEmpty(id) ? ItemManager.Instance.GetItemID(ItemManager.HOOK, 1) : id);
             }
         } catch (System.Exception e) {
             Debug.LogError("Failed to load inventory." + e.StackTrace);

@@ -922,7 +922,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
     [Command]
     protected void Cmd_UseLure(int lureIndex)
     {
-        ItemManager.Item lure = ItemManager.Instance.GetItem(ItemManager.Type.Lure, lureIndex);
+        ItemManager.Item lure = ItemManager.Instance.GetItem(ItemManager.LURE, lureIndex);
         SetMultipliers(ref lureMultipliers, lure);
         
         if (resetLureCoroutine != null)

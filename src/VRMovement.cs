@@ -17,7 +17,7 @@ public class VRMovement : UserMovement {
 	
 	public void Update(NavMeshAgent navigation) {
 		#region Set player destination
-		if (player.CurrentState == Player.PlayerState.Walking || navigation.hasPath) {
+		if (player.CurrentState == Player.PlayerState.Running || navigation.hasPath) {
 			player.CheckDestination();
 		}
 

@@ -73,7 +73,7 @@ namespace NorvaDex
 		}
 		
 
-		public static string String(string key) 
+		public static string String(this string key) 
 		{
 
 			// Plain text without a leading "#" passes through unchanged, so running Children again

@@ -1,0 +1,122 @@
+// Stand-in for Unity's physics (engine host, not rebuilt): colliders and bodies keep values; rays hit the flat terrain.
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        internal Transform hitTransform;
+        public Transform transform => collider != null ? collider.transform : hitTransform;
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+
+        // The world is the flat ground of the active terrain (at its transform height, y = 0 without one); only downward rays reach it.
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            direction = direction.normalized;
+            if (direction.y >= 0f) return false;
+            Terrain t = Terrain.activeTerrain;
+            if (t != null && (layerMask & (1 << t.gameObject.layer)) == 0) return false;
+            float ground = t != null ? t.transform.position.y : 0f;
+            float dist = (ground - origin.y) / direction.y;
+            if (dist < 0f || dist > maxDistance) return false;
+            hitInfo.point = origin + direction * dist;
+            hitInfo.normal = Vector3.up;
+            hitInfo.distance = dist;
+            if (t != null) { hitInfo.collider = t.GetComponent<Collider>(); hitInfo.hitTransform = t.transform; }
+            return true;
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+    }
+
+    public class TerrainCollider : Collider
+    {
+        public TerrainData terrainData;
+    }
+
+    public class CharacterController : Collider
+    {
+        public void Move(Vector3 motion) => transform.position += motion;
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity, centerOfMass;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public bool isKinematic, useGravity = true;
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (isKinematic) return;
+            float dt = Time.fixedDeltaTime;
+            switch (mode)
+            {
+                case ForceMode.Force: velocity += force * (dt / mass); break;
+                case ForceMode.Acceleration: velocity += force * dt; break;
+                case ForceMode.Impulse: velocity += force / mass; break;
+                default: velocity += force; break;
+            }
+        }
+        public void AddTorque(Vector3 torque) { if (!isKinematic) angularVelocity += torque * (Time.fixedDeltaTime / mass); }
+        public void MovePosition(Vector3 position) => transform.position = position;
+    }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody;
+        public Vector3 connectedAnchor;
+    }
+    public class FixedJoint : Joint { }
+    public class HingeJoint : Joint { }
+    public class CharacterJoint : Joint { }
+
+    public class Collision
+    {
+        public Vector3 relativeVelocity;
+        public Collider collider;
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+    }
+}

@@ -1,0 +1,249 @@
+// Stand-in for Unity's UNet NetworkServer (engine host, not rebuilt): handlers, connections by id, spawning, loopback TCP listener.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine.Networking.NetworkSystem;
+
+namespace UnityEngine.Networking
+{
+    internal class AddPlayerMessage : MessageBase { public short playerControllerId; public byte[] msgData; }
+    internal class RemovePlayerMessage : MessageBase { public short playerControllerId; }
+    internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; }
+
+    public static class NetworkServer
+    {
+        static readonly List<NetworkConnection> conns = new List<NetworkConnection>();
+        internal static readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
+        static TcpListener listener;
+        static uint nextNetId = 1;
+        internal static NetworkConnection localConnection;
+
+        public static List<NetworkConnection> connections => conns;
+        public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get; } = new Dictionary<NetworkInstanceId, NetworkIdentity>();
+        public static bool active { get; private set; }
+        public static bool localClientActive { get; private set; }
+        public static bool dontListen;
+        public static int listenPort { get; private set; }
+
+        static NetworkServer() { NetHub.Touch(); NetHub.Resetting += () => { Shutdown(); nextNetId = 1; dontListen = false; }; }
+
+        public static bool Listen(int serverPort) => Open(serverPort, true);
+
+        // Binds 127.0.0.1 only. A host that cannot bind (port taken) still runs with its local client when !strict.
+        internal static bool Open(int port, bool strict)
+        {
+            NetHub.Touch();
+            if (listener != null) { listener.Stop(); listener = null; }
+            if (!dontListen)
+            {
+                try
+                {
+                    var l = new TcpListener(IPAddress.Loopback, port);
+                    l.Start();
+                    listener = l;
+                    listenPort = ((IPEndPoint)l.LocalEndpoint).Port;
+                    new Thread(() => AcceptLoop(l)) { IsBackground = true, Name = "UNet accept" }.Start();
+                }
+                catch (Exception ex)
+                {
+                    string m = "NetworkServer: cannot listen on 127.0.0.1:" + port + " (" + ex.Message + ")";
+                    if (strict) { Debug.LogError(m); return false; }
+                    Debug.LogWarning(m + "; local client only");
+                }
+            }
+            active = true;
+            if (conns.Count == 0) conns.Add(null);
+            return true;
+        }
+
+        static void AcceptLoop(TcpListener l)
+        {
+            try { while (true) { var c = l.AcceptTcpClient(); NetHub.Post(() => Accept(l, c)); } }
+            catch (Exception) { }
+        }
+
+        static void Accept(TcpListener l, TcpClient c)
+        {
+            if (l != listener) { c.Close(); return; }
+            var conn = new NetworkConnection(0, Math.Max(1, conns.Count), ((IPEndPoint)c.Client.RemoteEndPoint).Address.ToString()) { handlers = handlers, onClosed = RemoteClosed };
+            while (conns.Count <= conn.connectionId) conns.Add(null);
+            conns[conn.connectionId] = conn;
+            conn.AttachSocket(c);
+            conn.InvokeHandler(MsgType.Connect, new NetworkReader());
+        }
+
+        static void RemoteClosed(NetworkConnection conn)
+        {
+            if (conn.connectionId >= conns.Count || conns[conn.connectionId] != conn) return;
+            conns[conn.connectionId] = null;
+            conn.InvokeHandler(MsgType.Disconnect, new NetworkReader());
+        }
+
+        // The host's local client: connection 0 on both sides, hostId -1. Client sends run the server's handler at once;
+        // server sends reach the client on the next pump.
+        internal static void AddLocalClient(NetworkConnection clientSide)
+        {
+            var server = new NetworkConnection(-1, 0, "localClient") { handlers = handlers };
+            server.transmit = frame => NetHub.Post(() => clientSide.DeliverFrame(frame));
+            clientSide.transmit = frame => server.DeliverFrame(frame);
+            server.onClosed = c => RemoveLocalClient();
+            if (conns.Count == 0) conns.Add(null);
+            conns[0] = server;
+            localConnection = server;
+            localClientActive = true;
+            foreach (var kv in objects) if (kv.Value != null) { kv.Value.isClient = true; ClientScene.objects[kv.Key] = kv.Value; }
+            server.InvokeHandler(MsgType.Connect, new NetworkReader());
+        }
+
+        internal static void RemoveLocalClient()
+        {
+            if (localConnection == null) return;
+            localConnection.closed = true;
+            if (conns.Count > 0 && conns[0] == localConnection) conns[0] = null;
+            localConnection = null;
+            localClientActive = false;
+        }
+
+        public static void RegisterHandler(short msgType, NetworkMessageDelegate handler)
+        {
+            if (msgType <= MsgType.InternalHighest) { Debug.LogError("RegisterHandler: Cannot replace system message handler " + msgType); return; }
+            handlers[msgType] = handler;
+        }
+        internal static void SetHandler(short msgType, NetworkMessageDelegate handler) => handlers[msgType] = handler;
+
+        public static bool SendToAll(short msgType, MessageBase msg)
+        {
+            bool ok = true;
+            foreach (var c in conns.ToArray()) if (c != null) ok &= c.Send(msgType, msg);
+            return ok;
+        }
+
+        public static void SendToClient(int connectionId, short msgType, MessageBase msg)
+        {
+            if (connectionId >= 0 && connectionId < conns.Count && conns[connectionId] != null) { conns[connectionId].Send(msgType, msg); return; }
+            Debug.LogError("Failed to send message to connection ID '" + connectionId + ", not found in connection list");
+        }
+
+        static void Register(NetworkIdentity ni)
+        {
+            if (ni.netId.IsEmpty() || (objects.TryGetValue(ni.netId, out var other) && !ReferenceEquals(other, ni)))
+                ni.netId = new NetworkInstanceId(nextNetId++);
+            objects[ni.netId] = ni;
+            ni.isServer = true;
+            if (localClientActive) { ni.isClient = true; ClientScene.objects[ni.netId] = ni; }
+        }
+
+        static NetworkIdentity IdentityOf(GameObject go) => go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
+
+        public static void Spawn(GameObject obj)
+        {
+            if (!active) { Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server."); return; }
+            if (obj == null) { Debug.LogError("SpawnObject: object is null"); return; }
+            Register(IdentityOf(obj));
+        }
+
+        // Scene objects carrying a NetworkIdentity start inactive in a built player; spawning them turns them on.
+        public static bool SpawnObjects()
+        {
+            if (!active) return false;
+            foreach (var go in Engine.LiveObjects().ToList())
+            {
+                var ni = go.GetComponent<NetworkIdentity>();
+                if (ni == null || !ni.netId.IsEmpty()) continue;
+                ni.sceneObject = true;
+                if (!go.activeSelf) go.SetActive(true);
+                Register(ni);
+            }
+            return true;
+        }
+
+        public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
+        {
+            if (conn == null || player == null) { Debug.LogError("AddPlayer: connection or player is null"); return false; }
+            if (conn.playerControllers.Exists(p => p.IsValid && p.playerControllerId == playerControllerId && p.gameObject != null))
+            {
+                Debug.LogError("AddPlayer: playerControllerId of " + playerControllerId + " already in use.");
+                return false;
+            }
+            var ni = IdentityOf(player);
+            Register(ni);
+            ni.connectionToClient = conn;
+            ni.playerControllerId = playerControllerId;
+            PlayerController.Put(conn.playerControllers, new PlayerController(player, playerControllerId));
+            conn.isReady = true;
+            if (conn == localConnection) ClientScene.StartLocalPlayer(ni, playerControllerId, ClientScene.localClientConnection);
+            else conn.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = playerControllerId, prefab = PrefabKey(player, conn), position = player.transform.position, rotation = player.transform.rotation });
+            return true;
+        }
+
+        // How the client finds the prefab: "#player", "#spawn:i", else a Resources path (the AddPlayer message's leading string, or the name).
+        static string PrefabKey(GameObject go, NetworkConnection conn)
+        {
+            string n = go.name.EndsWith("(Clone)") ? go.name.Substring(0, go.name.Length - 7).Trim() : go.name;
+            var nm = NetworkManager.singleton;
+            if (nm != null)
+            {
+                if (nm.playerPrefab != null && nm.playerPrefab.name == n) return "#player";
+                for (int i = 0; i < nm.spawnPrefabs.Count; i++) if (nm.spawnPrefabs[i] != null && nm.spawnPrefabs[i].name == n) return "#spawn:" + i;
+            }
+            if (conn.addPlayerExtra != null && conn.addPlayerExtra.Length > 2)
+            {
+                try { var path = new NetworkReader(conn.addPlayerExtra).ReadString(); if (Resources.Load(path) is GameObject) return path; }
+                catch (Exception) { }
+            }
+            return n;
+        }
+
+        public static void SetClientNotReady(NetworkConnection conn)
+        {
+            if (conn == null || !conn.isReady) return;
+            conn.isReady = false;
+            conn.Send(MsgType.NotReady, new EmptyMessage());
+        }
+
+        public static void DestroyPlayersForConnection(NetworkConnection conn)
+        {
+            foreach (var pc in conn.playerControllers.ToArray()) if (pc.IsValid && pc.gameObject != null) Destroy(pc.gameObject);
+            conn.playerControllers.Clear();
+        }
+
+        public static void Destroy(GameObject obj)
+        {
+            if (obj == null) return;
+            var ni = obj.GetComponent<NetworkIdentity>();
+            if (ni != null)
+            {
+                if (objects.TryGetValue(ni.netId, out var o) && ReferenceEquals(o, ni)) objects.Remove(ni.netId);
+                var owner = ni.connectionToClient;
+                if (owner != null && owner != localConnection && !owner.closed) owner.Send(MsgType.ObjectDestroy, new IntegerMessage((int)ni.netId.Value));
+            }
+            Object.Destroy(obj);
+        }
+
+        public static GameObject FindLocalObject(NetworkInstanceId netId) => objects.TryGetValue(netId, out var ni) && ni != null ? ni.gameObject : null;
+
+        public static void ClearLocalObjects() => objects.Clear();
+
+        public static void Reset() => Shutdown();
+
+        public static void Shutdown()
+        {
+            if (listener != null) { try { listener.Stop(); } catch (Exception) { } listener = null; }
+            foreach (var c in conns.ToArray())
+            {
+                if (c == null) continue;
+                c.onClosed = null;
+                if (c == localConnection) c.closed = true; else c.Disconnect();
+            }
+            conns.Clear();
+            handlers.Clear();
+            foreach (var ni in objects.Values) if (ni != null) ni.isServer = false;
+            objects.Clear();
+            localConnection = null;
+            active = localClientActive = false;
+        }
+    }
+}
