@@ -6,7 +6,6 @@ namespace UnityEngine
     public struct NavMeshHit
     {
         public Vector3 position, normal;
-        public float distance;
         public int mask;
         public bool hit;
     }
@@ -14,9 +13,6 @@ namespace UnityEngine
     public class NavMeshPath
     {
         public NavMeshPathStatus status = NavMeshPathStatus.PathComplete;
-        internal Vector3[] points = new Vector3[0];
-        public Vector3[] corners => points;
-        public void ClearCorners() { points = new Vector3[0]; }
     }
 
     public static class NavMesh
@@ -27,34 +23,23 @@ namespace UnityEngine
             hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = areaMask, hit = true };
             return true;
         }
-        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
-        {
-            path.status = NavMeshPathStatus.PathComplete;
-            path.points = new[] { sourcePosition, targetPosition };
-            return true;
-        }
     }
 
     public class NavMeshAgent : Behaviour
     {
         Vector3 dest;
         bool pathSet;
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool updateRotation = true, updatePosition = true, autoBraking = true, isStopped;
+        public float speed = 3.5f, stoppingDistance, radius = 0.5f;
+        public bool updateRotation = true, isStopped;
         public int areaMask = -1, avoidancePriority = 50;
         public Vector3 velocity { get; set; }
         public bool pathPending => false;
         public bool hasPath => pathSet;
         public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
         public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
-        public NavMeshPath path
-        {
-            get { var p = new NavMeshPath(); if (pathSet) p.points = new[] { transform.position, dest }; return p; }
-            set { if (value != null && value.points.Length > 0) SetDestination(value.points[value.points.Length - 1]); }
-        }
+        public NavMeshPath path => new NavMeshPath();
         public Vector3 destination { get => pathSet ? dest : transform.position; set => SetDestination(value); }
         public float remainingDistance => pathSet ? Vector3.Distance(transform.position, dest) : 0f;
-        public Vector3 desiredVelocity => pathSet && !isStopped ? (dest - transform.position).normalized * speed : Vector3.zero;
 
         public bool SetDestination(Vector3 target) { dest = target; pathSet = true; return true; }
         public void ResetPath() { pathSet = false; velocity = Vector3.zero; }
@@ -62,7 +47,6 @@ namespace UnityEngine
         public void Resume() { isStopped = false; }
         public void Move(Vector3 offset) { transform.position += offset; }
         public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath p) => NavMesh.CalculatePath(transform.position, targetPosition, areaMask, p);
 
         void Update()
         {
@@ -73,7 +57,7 @@ namespace UnityEngine
             float step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
             Vector3 dir = to / dist;
             velocity = dir * speed;
-            if (updatePosition) transform.position = pos + dir * step;
+            transform.position = pos + dir * step;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);
             if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
             if (dist - step <= Mathf.Max(stoppingDistance, 0.0001f)) pathSet = false;
@@ -82,8 +66,7 @@ namespace UnityEngine
 
     public class NavMeshObstacle : Behaviour
     {
-        public bool carving, carveOnlyStationary = true;
-        public Vector3 center, size = Vector3.one;
-        public float radius = 0.5f, height = 1f;
+        public bool carving;
+        public Vector3 size = Vector3.one;
     }
 }

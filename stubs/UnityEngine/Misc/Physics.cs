@@ -100,7 +100,7 @@ namespace UnityEngine
                 default: velocity += force; break;
             }
         }
-        public void AddTorque(Vector3 torque) { if (!isKinematic) angularVelocity += torque * (Time.fixedDeltaTime / mass); }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += torque * (Time.fixedDeltaTime / mass); }
         public void MovePosition(Vector3 position) => transform.position = position;
     }
 
