@@ -60,9 +60,11 @@ public class ButtonToggler: MonoBehaviour
 
     #region Animation
 
+    // Runs once the group's hide or show has had its time: a shown button takes input, a hidden
+    // one does not.
     void SetAvailable()
     {
-
+        uiElement.enabled = !hidden;
     }
 
     public void HideObject(float time= -1)
@@ -73,6 +75,7 @@ public class ButtonToggler: MonoBehaviour
         }
 
         hidden = true;
+        Invoke("SetAvailable", time);
     }
 
     public void DisplayObject(float time= -1)
@@ -83,6 +86,7 @@ public class ButtonToggler: MonoBehaviour
         }
 
         hidden = false;
+        Invoke("SetAvailable", time);
     }
 
 	public bool Hidden

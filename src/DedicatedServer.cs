@@ -16,6 +16,7 @@ public class DedicatedServer : MonoBehaviour
     void Awake()
     {
         serverConsole = gameObject.AddComponent<ServerConsole>();
+        serverConsole.OnInputText += Input_OnInputText;
         ////Obtain command line arguments here
         try
         {

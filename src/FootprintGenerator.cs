@@ -22,7 +22,7 @@ public class FootprintGenerator : MonoBehaviour
 
     Vector3[] corners;
 
-    private void Awake()
+    protected virtual void Awake()
     {
         if (instance != null)
         {
@@ -35,7 +35,7 @@ public class FootprintGenerator : MonoBehaviour
         }
     }
 
-    private void InitMesh()
+    protected void InitMesh()
     {
         terrain = Terrain.activeTerrain;
         meshRenderer = GetComponent<MeshRenderer>();
@@ -105,7 +105,7 @@ public class FootprintGenerator : MonoBehaviour
             instance.DrawImage(point, direction);
     }
 
-    void DrawImage(Vector3 point, Vector3 direction)
+    protected void DrawImage(Vector3 point, Vector3 direction)
     {
         corners[0] = new Vector3(point.x - printScale.x, 0, point.z - printScale.z);
         corners[1] = new Vector3(point.x - printScale.x, 0, point.z + printScale.z);

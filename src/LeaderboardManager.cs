@@ -28,9 +28,10 @@ public class LeaderboardManager
         return board;
     }
 
+    // No leaderboard service here: the board comes back empty.
     public virtual void DownloadLeaderboard(string boardName, Action<LeaderboardEntry[], int> callback, LeaderboardType leaderboardType, int page)
     {
-
+        callback(new LeaderboardEntry[0], 0);
     }
 
     public virtual void UploadScore(string map ,Fishes fish, float fishSize)

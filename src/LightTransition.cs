@@ -20,19 +20,49 @@ public class LightTransition : MonoBehaviour {
 	private static LightTransition instance;
 	private static GameObject lightObj;
 
+	/// <summary>
+	/// The object every blend runs on, made the first time one starts (again after a scene change).
+	/// </summary>
+	private static LightTransition Runner() {
+		if (instance == null)
+			instance = new GameObject("LightTransition").AddComponent<LightTransition>();
+		return instance;
+	}
+
+	/// <summary>
+	/// The temporary light a blend carries through its targets; Clear destroys the latest one.
+	/// </summary>
+	private static Light NewLight() {
+		lightObj = new GameObject("TransitionLight");
+		return lightObj.AddComponent<Light>();
+	}
+
 	public static void SimpleLerp(Light fromLight, Light toLight, float time) {
+		LightTransition r = Runner();
+		r.lightCoroutine = r.StartCoroutine(r.SingleDirectionalLerp(NewLight(), fromLight, toLight, time));
 	}
 
 	public static void SimpleLerp(Light[] lights, float time) {
+		LightTransition r = Runner();
+		r.lightCoroutine = r.StartCoroutine(r.ArrayDirectionalLerp(NewLight(), lights, time));
 	}
 
+	/// <summary>
+	/// Stops every running light and skybox blend and removes the temporary light.
+	/// </summary>
 	public static void Clear() {
+		Runner().StopAllCoroutines();
+		Destroy(lightObj);
 	}
 
 	public static void LerpAtmosphere(float from, float to, float time) {
+		LightTransition r = Runner();
+		r.StartCoroutine(r.LerpSkybox(from, to, time));
 	}
 
 	public static void LerpAtmosphere(float[] targetValues, float time) {
+		LightTransition r = Runner();
+		r.StartCoroutine(r.ArrayLerpSkybox(targetValues, time));
 	}
 
 	/// <summary>

@@ -242,5 +242,6 @@ public class MainMenuScene : GameScreen
     }
 
     public void OpenDemoScene(){
+        ScreenManager.Instance.PushScene("DemoMenu");
 	}
 }

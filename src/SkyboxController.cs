@@ -17,7 +17,20 @@ public class SkyboxController : MonoBehaviour {
 
     
 
-    public static void Init(Player localPlayer) {}
+    /// <summary>
+    /// Joins the sky layers of the local player's scene to the game's sky-change event, each
+    /// fading its own renderer's material.
+    /// </summary>
+    public static void Init(Player localPlayer) {
+        foreach(SkyboxController s in FindObjectsOfType<SkyboxController>()) {
+            s.skyMat = s.GetComponent<Renderer>().material;
+            OnlineGameManager.onSkyChange += s.OnSkyChange;
+        }
+    }
+
+    void OnDestroy() {
+        OnlineGameManager.onSkyChange -= OnSkyChange;
+    }
 
     void Awake() {
         RenderSettings.skybox = null;

@@ -15,7 +15,8 @@ namespace UnityEngine
     //                                             loaded without a type; a Name ending in * matches every path it starts)
     // Types are component class names (simple or full), added in order to a root GameObject named after the last
     // segment of <Name>. field=Prefab sets that serialized field of the first root component having it to the named
-    // prefab (its GameObject, or its component of the field's type; comma-separated for arrays and lists).
+    // prefab (its GameObject, or its component of the field's type; comma-separated for arrays and lists); for an art
+    // field (AudioClip, Texture2D...) a blank asset of that name.
     internal static class AssetList
     {
         internal sealed class Entry { public string kind, name; public List<string> types = new List<string>(); public List<(string field, string value)> fields = new List<(string, string)>(); }
@@ -133,6 +134,7 @@ namespace UnityEngine
         static object PrefabAs(string name, Type t)
         {
             var p = Prefab(name);
+            if (p == null && Resources.IsBlankAssetType(t)) return Resources.Load(name, t);
             if (p == null) { Debug.LogError("Assets.txt: unknown prefab " + name); return null; }
             return t == typeof(GameObject) || t == typeof(Object) ? p : (object)p.GetComponent(t);
         }

@@ -46,7 +46,6 @@ namespace UnityEngine
         public void Stop() { isStopped = true; velocity = Vector3.zero; }
         public void Resume() { isStopped = false; }
         public void Move(Vector3 offset) { transform.position += offset; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
 
         void Update()
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
         public Collider collider;
         internal Transform hitTransform;
         public Transform transform => collider != null ? collider.transform : hitTransform;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
@@ -46,7 +45,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
 
     public class BoxCollider : Collider
@@ -85,7 +83,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
         public void AddForce(Vector3 force, ForceMode mode)

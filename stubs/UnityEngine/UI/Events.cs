@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEvent/UnityAction (engine host, not rebuilt): runtime listeners only, invoked in order.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
@@ -12,13 +13,13 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Runtime listeners are not serialized in Unity, so a clone of the owner starts without them.
-        [NonSerialized] List<Delegate> calls;
-        List<Delegate> Calls => calls ??= new List<Delegate>();
+        // Runtime listeners are not serialized in Unity, so they live outside the event's fields and a copy made by Instantiate starts without them.
+        static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> listeners = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
+        List<Delegate> Calls => listeners.GetOrCreateValue(this);
         protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        protected void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
-        protected Delegate[] Snapshot() => calls == null ? Array.Empty<Delegate>() : calls.ToArray();
-        public void RemoveAllListeners() => calls?.Clear();
+        protected void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
+        protected Delegate[] Snapshot() => Calls.ToArray();
+        public void RemoveAllListeners() => Calls.Clear();
     }
 
     [Serializable]

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using NorvaDex;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+using Xunit;
+
+public class DedicatedServerTests
+{
+    static string Temp()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "icefishing-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    static void Fresh()
+    {
+        Engine.Reset();
+        Engine.DataPath = Temp();
+        NetworkServer.dontListen = true;
+    }
+
+    // The -configure file and server.cfg go through the same lines (Path.Combine with the working folder, then
+    // INIParser.Open); the test host's command line cannot be changed, so server.cfg in the working folder stands for both.
+    [Fact]
+    public void ServerConfigReadsServerCfgInTheWorkingFolderElseTheBundledResource()
+    {
+        Fresh();
+        NetworkManager.singleton = new GameObject("MyNetworkManager").AddComponent<MyNetworkManager>();
+        string cwd = Directory.GetCurrentDirectory();
+        int port = LobbyManager.DEFAULT_PORT, outPort = LobbyManager.OUT_PORT;
+        bool fights = Configure.Instance.FishFights;
+        try
+        {
+            Directory.SetCurrentDirectory(Temp());
+            var bundled = new ServerConfig();
+            bundled.Load();
+            Assert.Equal("admin", bundled.AdminPassword); // null until a [Server] section is read
+            Assert.Equal("Icelakes Server", bundled.Name);
+            Assert.Equal("Level_Forest_Lake", Assert.Single(bundled.Maps).Level);
+
+            string dir = Temp();
+            File.WriteAllText(Path.Combine(dir, "server.cfg"),
+                "[Server]\nName=Test Lake\nMaxPlayers=8\nPort=7790\nOutPort=7791\nAdminPassword=secret\nFishNotifications=true\nFishFight=false\n" +
+                "[Map1]\nLevel=Level_Duck_Pond\nGameMode=Biggest_Fish\nTimeLimit=10\nSeason=Spring\nDayTime=Night\n" +
+                "[Map2]\nLevel=No_Such_Lake\n[Map4]\nLevel=Level_Duck_Pond\n");
+            Directory.SetCurrentDirectory(dir);
+            var config = new ServerConfig();
+            config.Load();
+            Assert.Equal("Test Lake", config.Name);
+            Assert.Equal(8, config.MaxPlayers);
+            Assert.Equal(7790, config.Port);
+            Assert.Equal("secret", config.AdminPassword);
+            Assert.Equal(7790, LobbyManager.DEFAULT_PORT);
+            Assert.Equal(7791, LobbyManager.OUT_PORT);
+            Assert.True(((MyNetworkManager)NetworkManager.singleton).ShowNotifications);
+            Assert.False(Configure.Instance.FishFights);
+            Assert.Equal(2, config.Maps.Length); // Map4 is past the gap
+            Assert.Equal(new ServerConfig.ServerMapConfig { Level = "Level_Duck_Pond", GameMode = CompetitionType.Biggest_Fish, TimeLimit = 10, Season = Season.Spring, DayTime = TimeOfDay.Night }, config.Maps[0]);
+            Assert.Equal(new ServerConfig.ServerMapConfig { Level = "Level_Forest_Lake", GameMode = CompetitionType.Total_Weight, TimeLimit = 30, Season = Season.Winter, DayTime = TimeOfDay.Evening }, config.Maps[1]);
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(cwd);
+            LobbyManager.DEFAULT_PORT = port;
+            LobbyManager.OUT_PORT = outPort;
+            Configure.Instance.FishFights = fights;
+        }
+    }
+
+    [Fact]
+    public void GetNextMapCyclesThroughTheMaps()
+    {
+        Fresh();
+        var config = new ServerConfig();
+        config.Maps = new ServerConfig.ServerMapConfig[3];
+        Assert.Equal(new[] { 0, 1, 2, 0, 1 }, new[] { config.GetNextMap(), config.GetNextMap(), config.GetNextMap(), config.GetNextMap(), config.GetNextMap() });
+    }
+
+    [Fact]
+    public void AnOperatorLineReachesTheChatOfTheHostedServer()
+    {
+        Fresh();
+        TextReader stdin = Console.In;
+        Configure conf = Configure.Instance;
+        bool dedicated = conf.Dedicated, online = conf.IsOnline;
+        var seen = new List<ChatMessage>();
+        MyNetworkManager.ChatEvent onChat = m => { lock (seen) seen.Add(m); };
+        try
+        {
+            // The first scene's roots, as the start builds them.
+            GameObject screens = new GameObject("ScreenManager", typeof(EventSystem), typeof(StandaloneInputModule), typeof(AudioListener),
+                typeof(SoundManager), typeof(ScreenManager));
+            GameObject game = new GameObject("Game");
+            game.AddComponent<Game>();
+            UnityEngine.Object.DontDestroyOnLoad(game);
+            MyNetworkManager manager = (MyNetworkManager)NetworkManager.singleton;
+            MyNetworkManager.onChatReceive += onChat;
+
+            // Hosting as DedicatedServer.Start and NextMap do (Start itself stops without -batchmode on the command line).
+            conf.Dedicated = conf.IsOnline = true;
+            Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Evening, CompetitionType.Total_Weight, Season.Winter, 30, false);
+            manager.CreateHost(new HostData { name = "Test Lake", maxPlayers = 4, map = "Level_Forest_Lake", season = "Winter", dayTime = "Evening", time = "30" });
+            for (int i = 0; i < 100 && manager.playerManager == null; i++) Engine.Step(0.02f);
+            Assert.NotNull(manager.playerManager);
+
+            // The operator types an empty line and a message; DedicatedServer's Awake adds the console that reads them.
+            Console.SetIn(new StringReader("\nhello from the operator\n"));
+            screens.AddComponent<DedicatedServer>();
+            for (int i = 0; i < 200 && !seen.Exists(m => m.message == "hello from the operator"); i++)
+            {
+                Engine.Step(0.02f);
+                Thread.Sleep(5);
+            }
+            ChatMessage got = seen.Find(m => m.message == "hello from the operator");
+            Assert.NotNull(got);
+            Assert.Equal(ChatMessageType.Chat, got.type);
+            Assert.Equal("SERVER", got.sender);
+            Assert.DoesNotContain(seen, m => m.type == ChatMessageType.Chat && string.IsNullOrEmpty(m.message));
+        }
+        finally
+        {
+            Console.SetIn(stdin);
+            MyNetworkManager.onChatReceive -= onChat;
+            conf.Dedicated = dedicated;
+            conf.IsOnline = online;
+            Engine.Reset();
+        }
+    }
+}

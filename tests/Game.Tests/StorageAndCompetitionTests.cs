@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StorageAndCompetitionTests
+{
+    static string FreshRun()
+    {
+        Engine.Reset();
+        Engine.DataPath = Path.Combine(Path.GetTempPath(), "icefishing-tests", Guid.NewGuid().ToString("N"));
+        return Engine.DataPath;
+    }
+
+    // UserPlayerConfigure's lazy singleton outlives Engine.Reset and the game offers no way to drop it; a new run starts without it.
+    static void ForgetUserPlayerConfigure()
+    {
+        typeof(UserPlayerConfigure).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+    }
+
+    [Fact]
+    public void SavedSectionsComeBackThroughDataManagerLoad()
+    {
+        string folder = FreshRun();
+        ForgetUserPlayerConfigure();
+        new GameObject("Game").AddComponent<NullAchievementManager>();
+
+        UserPlayerConfigure.UserName = "Tester";
+        PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
+        inventory.InitInventory();
+        inventory.AddGear("#ROD_2");
+        inventory.EquipItem("#ROD_2");
+        inventory.Money = 1234;
+        AchievementManager.Instance.HolesDrilled = 7;
+        AchievementManager.Instance.CompetitionsWon = 2;
+        AchievementManager.Instance.CompetitionCompleted(false);
+        TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record = 3;
+        DataManager.Instance.Save();
+        Assert.True(File.Exists(Path.Combine(folder, "IceLakesData.bytes")));
+
+        // A new run on the same data folder.
+        Engine.Reset();
+        Engine.DataPath = folder;
+        ForgetUserPlayerConfigure();
+        TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record = 0;
+        new GameObject("Game").AddComponent<NullAchievementManager>();
+        Assert.Equal(0, AchievementManager.Instance.HolesDrilled);
+
+        DataManager.Instance.Load();
+
+        inventory = UserPlayerConfigure.Instance.UserInventory;
+        Assert.Equal("Tester", UserPlayerConfigure.UserName);
+        Assert.Equal(1234, inventory.Money);
+        Assert.True(inventory.Contains("#ROD_2"));
+        Assert.Equal("#ROD_2", inventory.EquippedRod);
+        Assert.Equal("#JIG_MOR_1", inventory.EquippedJig);
+        Assert.Equal(20, inventory.GetConsumableAmount("#BAIT_1"));
+        Assert.Equal(7, AchievementManager.Instance.HolesDrilled);
+        Assert.Equal(2, AchievementManager.Instance.CompetitionsWon);
+        Assert.Equal(1, AchievementManager.Instance.CompetitionsCompleted);
+        Assert.Equal(3, TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record);
+    }
+
+    [Theory]
+    [InlineData(CompetitionType.Total_Weight, "Big")]
+    [InlineData(CompetitionType.Total_Amount, "Many")]
+    public void CompetitionStatsRanksPlayersByTheCompetitionType(CompetitionType type, string winner)
+    {
+        FreshRun();
+        Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Noon, type, Season.Winter, 5, false);
+        CompetitionStats stats = CompetitionStats.Instance;
+        stats.Clear();
+        stats.AddPlayer("Many", Enumerable.Repeat(new CaughtFish(Fishes.Perch, 200f, 1.1f), 3).ToArray(), false);
+        stats.AddPlayer("Big", new[] { new CaughtFish(Fishes.Pike, 3000f, 1.3f) }, false);
+        stats.AddPlayer("Gone", Enumerable.Repeat(new CaughtFish(Fishes.Pike, 9000f, 1.8f), 4).ToArray(), true);
+
+        string[] ranking = stats.GetPlayerResults().Select(p => p.name).ToArray();
+
+        Assert.Equal(winner, ranking[0]);
+        Assert.Equal("Gone", ranking[2]);
+    }
+}
