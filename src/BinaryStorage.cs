@@ -3,7 +3,8 @@
  * section of the file into memory; Seek then picks a section to read, or starts writing it anew,
  * and the values are read back in the order they were written. Flush ends the section being
  * written, and Save writes the sections to the file. A read past the end of a section, or from a
- * section that is not there, gives the default passed in, or throws when there is none.
+ * section that is not there, gives the default passed in (0 or an empty string without one), as on a
+ * first run with no save file.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -107,8 +108,8 @@ public class BinaryStorage
 	public void Write(bool value) { writer.Write(value); }
 	public void Write(string value) { writer.Write(value ?? string.Empty); }
 
-	public int ReadInt() { return reader.ReadInt32(); }
-	public string ReadString() { return reader.ReadString(); }
+	public int ReadInt() { return ReadInt(0); }
+	public string ReadString() { return ReadString(string.Empty); }
 
 	public int ReadInt(int defaultValue) { return Left(4) ? reader.ReadInt32() : defaultValue; }
 	public float ReadFloat(float defaultValue) { return Left(4) ? reader.ReadSingle() : defaultValue; }

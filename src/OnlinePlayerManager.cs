@@ -78,7 +78,7 @@ public class OnlinePlayerManager : NetworkBehaviour
         }
     }
 
-    public void CallCmd_SetReadyState(bool value) { Cmd_SetReadyState(value); }
+    public void CallCmd_SetReadyState(bool value) { if (!SendCommand("Cmd_SetReadyState", value)) Cmd_SetReadyState(value); }
 
     [Command]
     void Cmd_SetReadyState(bool value)
@@ -99,7 +99,7 @@ public class OnlinePlayerManager : NetworkBehaviour
     }
 
 
-    public void CallCmd_SetLobbyReady(bool ready) { Cmd_SetLobbyReady(ready); }
+    public void CallCmd_SetLobbyReady(bool ready) { if (!SendCommand("Cmd_SetLobbyReady", ready)) Cmd_SetLobbyReady(ready); }
 
     [Command]
     void Cmd_SetLobbyReady(bool ready)
@@ -163,7 +163,7 @@ public class OnlinePlayerManager : NetworkBehaviour
         ScreenManager.Instance.PushScene(message.value, false, false);
     }
 
-    public void CallCmd_MyNameChanged(string newName) { Cmd_MyNameChanged(newName); }
+    public void CallCmd_MyNameChanged(string newName) { if (!SendCommand("Cmd_MyNameChanged", newName)) Cmd_MyNameChanged(newName); }
 
     [Command]
     void Cmd_MyNameChanged(string newName)

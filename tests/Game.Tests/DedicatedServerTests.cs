@@ -1,26 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Threading;
-using NorvaDex;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using Xunit;
 
 public class DedicatedServerTests
 {
-    static string Temp()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "icefishing-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     static void Fresh()
     {
         Engine.Reset();
-        Engine.DataPath = Temp();
+        Engine.DataPath = GameFixture.NewDataFolder();
         NetworkServer.dontListen = true;
     }
 
@@ -36,14 +28,14 @@ public class DedicatedServerTests
         bool fights = Configure.Instance.FishFights;
         try
         {
-            Directory.SetCurrentDirectory(Temp());
+            Directory.SetCurrentDirectory(GameFixture.NewDataFolder());
             var bundled = new ServerConfig();
             bundled.Load();
             Assert.Equal("admin", bundled.AdminPassword); // null until a [Server] section is read
             Assert.Equal("Icelakes Server", bundled.Name);
             Assert.Equal("Level_Forest_Lake", Assert.Single(bundled.Maps).Level);
 
-            string dir = Temp();
+            string dir = GameFixture.NewDataFolder();
             File.WriteAllText(Path.Combine(dir, "server.cfg"),
                 "[Server]\nName=Test Lake\nMaxPlayers=8\nPort=7790\nOutPort=7791\nAdminPassword=secret\nFishNotifications=true\nFishFight=false\n" +
                 "[Map1]\nLevel=Level_Duck_Pond\nGameMode=Biggest_Fish\nTimeLimit=10\nSeason=Spring\nDayTime=Night\n" +
@@ -84,46 +76,45 @@ public class DedicatedServerTests
     [Fact]
     public void AnOperatorLineReachesTheChatOfTheHostedServer()
     {
-        Fresh();
         TextReader stdin = Console.In;
         Configure conf = Configure.Instance;
         bool dedicated = conf.Dedicated, online = conf.IsOnline;
         var seen = new List<ChatMessage>();
-        MyNetworkManager.ChatEvent onChat = m => { lock (seen) seen.Add(m); };
+        MyNetworkManager.ChatEvent onChat = m => seen.Add(m);
+        var typed = new AnonymousPipeServerStream(PipeDirection.Out);
         try
         {
-            // The first scene's roots, as the start builds them.
-            GameObject screens = new GameObject("ScreenManager", typeof(EventSystem), typeof(StandaloneInputModule), typeof(AudioListener),
-                typeof(SoundManager), typeof(ScreenManager));
-            GameObject game = new GameObject("Game");
-            game.AddComponent<Game>();
-            UnityEngine.Object.DontDestroyOnLoad(game);
-            MyNetworkManager manager = (MyNetworkManager)NetworkManager.singleton;
+            // Standard input is a pipe the test types into once the server is up, as an operator would.
+            Console.SetIn(new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, typed.ClientSafePipeHandle)));
+            // -batchmode builds DedicatedServerScreen, whose Start adds DedicatedServer, whose Awake adds the ServerConsole.
+            GameFixture.Boot(null, "-batchmode");
+            NetworkServer.dontListen = true;
+            Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<ServerConsole>() != null, 10), GameFixture.Log.ToString());
             MyNetworkManager.onChatReceive += onChat;
 
-            // Hosting as DedicatedServer.Start and NextMap do (Start itself stops without -batchmode on the command line).
+            // DedicatedServer.Start stops without -batchmode on the test host's command line: host as it and NextMap do.
             conf.Dedicated = conf.IsOnline = true;
+            MyNetworkManager manager = (MyNetworkManager)NetworkManager.singleton;
             Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Evening, CompetitionType.Total_Weight, Season.Winter, 30, false);
             manager.CreateHost(new HostData { name = "Test Lake", maxPlayers = 4, map = "Level_Forest_Lake", season = "Winter", dayTime = "Evening", time = "30" });
-            for (int i = 0; i < 100 && manager.playerManager == null; i++) Engine.Step(0.02f);
-            Assert.NotNull(manager.playerManager);
+            Assert.True(GameFixture.RunUntil(() => manager.playerManager != null), GameFixture.Log.ToString());
 
-            // The operator types an empty line and a message; DedicatedServer's Awake adds the console that reads them.
-            Console.SetIn(new StringReader("\nhello from the operator\n"));
-            screens.AddComponent<DedicatedServer>();
+            var operatorInput = new StreamWriter(typed) { AutoFlush = true };
+            operatorInput.Write("\nhello from the operator\n");
             for (int i = 0; i < 200 && !seen.Exists(m => m.message == "hello from the operator"); i++)
             {
                 Engine.Step(0.02f);
                 Thread.Sleep(5);
             }
             ChatMessage got = seen.Find(m => m.message == "hello from the operator");
-            Assert.NotNull(got);
+            Assert.True(got != null, GameFixture.Log.ToString());
             Assert.Equal(ChatMessageType.Chat, got.type);
             Assert.Equal("SERVER", got.sender);
             Assert.DoesNotContain(seen, m => m.type == ChatMessageType.Chat && string.IsNullOrEmpty(m.message));
         }
         finally
         {
+            typed.Dispose();
             Console.SetIn(stdin);
             MyNetworkManager.onChatReceive -= onChat;
             conf.Dedicated = dedicated;

@@ -8,13 +8,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("Engine")]
 public class EmptyBodiesTests
 {
     public EmptyBodiesTests()
     {
         Engine.Reset();
-        Engine.DataPath = Directory.CreateTempSubdirectory("emptybodies").FullName;
+        Engine.DataPath = GameFixture.NewDataFolder();
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
     }
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,13 +6,6 @@ using Xunit;
 
 public class StorageAndCompetitionTests
 {
-    static string FreshRun()
-    {
-        Engine.Reset();
-        Engine.DataPath = Path.Combine(Path.GetTempPath(), "icefishing-tests", Guid.NewGuid().ToString("N"));
-        return Engine.DataPath;
-    }
-
     // UserPlayerConfigure's lazy singleton outlives Engine.Reset and the game offers no way to drop it; a new run starts without it.
     static void ForgetUserPlayerConfigure()
     {
@@ -23,15 +15,14 @@ public class StorageAndCompetitionTests
     [Fact]
     public void SavedSectionsComeBackThroughDataManagerLoad()
     {
-        string folder = FreshRun();
         ForgetUserPlayerConfigure();
-        new GameObject("Game").AddComponent<NullAchievementManager>();
-
+        string folder = GameFixture.Boot();
+        GameFixture.Frames(2);
         UserPlayerConfigure.UserName = "Tester";
         PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
-        inventory.InitInventory();
         inventory.AddGear("#ROD_2");
         inventory.EquipItem("#ROD_2");
+        inventory.EquipItem("#JIG_MOR_1");
         inventory.Money = 1234;
         AchievementManager.Instance.HolesDrilled = 7;
         AchievementManager.Instance.CompetitionsWon = 2;
@@ -40,15 +31,10 @@ public class StorageAndCompetitionTests
         DataManager.Instance.Save();
         Assert.True(File.Exists(Path.Combine(folder, "IceLakesData.bytes")));
 
-        // A new run on the same data folder.
-        Engine.Reset();
-        Engine.DataPath = folder;
+        // A new run on the same data folder: its Game loads the save file.
         ForgetUserPlayerConfigure();
         TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record = 0;
-        new GameObject("Game").AddComponent<NullAchievementManager>();
-        Assert.Equal(0, AchievementManager.Instance.HolesDrilled);
-
-        DataManager.Instance.Load();
+        GameFixture.Boot(folder);
 
         inventory = UserPlayerConfigure.Instance.UserInventory;
         Assert.Equal("Tester", UserPlayerConfigure.UserName);
@@ -68,7 +54,8 @@ public class StorageAndCompetitionTests
     [InlineData(CompetitionType.Total_Amount, "Many")]
     public void CompetitionStatsRanksPlayersByTheCompetitionType(CompetitionType type, string winner)
     {
-        FreshRun();
+        Engine.Reset();
+        Engine.DataPath = GameFixture.NewDataFolder();
         Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Noon, type, Season.Winter, 5, false);
         CompetitionStats stats = CompetitionStats.Instance;
         stats.Clear();

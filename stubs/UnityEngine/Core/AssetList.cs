@@ -16,7 +16,11 @@ namespace UnityEngine
     // Types are component class names (simple or full), added in order to a root GameObject named after the last
     // segment of <Name>. field=Prefab sets that serialized field of the first root component having it to the named
     // prefab (its GameObject, or its component of the field's type; comma-separated for arrays and lists); for an art
-    // field (AudioClip, Texture2D...) a blank asset of that name.
+    // field (AudioClip, Texture2D...) a blank asset of that name. field=+Prefab puts an instance of the prefab in as a child
+    // of the root (an object of the scene or prefab itself, as Unity scenes hold more objects than one root) and sets the field
+    // to it; a lone +Prefab token adds such a child without a field. A field of a plain type (number, bool, string, struct,
+    // serializable class, or arrays of them) takes a JSON value without spaces, e.g. positions=[{"radius":40}]. layer=<Name>
+    // and tag=<Tag> set the root object's own layer and tag when no root component has a field of that name.
     internal static class AssetList
     {
         internal sealed class Entry { public string kind, name; public List<string> types = new List<string>(); public List<(string field, string value)> fields = new List<(string, string)>(); }
@@ -66,21 +70,23 @@ namespace UnityEngine
             && path.StartsWith(e.name.TrimEnd('*'), StringComparison.OrdinalIgnoreCase)).OrderByDescending(e => e.name.Length).FirstOrDefault();
         internal static IEnumerable<Entry> All(string kind) => Entries.Where(e => e.kind == kind);
 
-        internal static Type ResolveType(string name)
+        internal static Type ResolveType(string name, Type baseType = null)
         {
+            baseType ??= typeof(Component);
+            string key = baseType == typeof(Component) ? name : baseType.Name + ":" + name;
             lock (types)
             {
-                if (types.TryGetValue(name, out var t)) return t;
+                if (types.TryGetValue(key, out var t)) return t;
                 try { Assembly.Load("Assembly-CSharp"); } catch { }
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     Type[] ts;
                     try { ts = asm.GetTypes(); } catch (ReflectionTypeLoadException ex) { ts = ex.Types.Where(x => x != null).ToArray(); }
-                    t = ts.FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Component).IsAssignableFrom(x));
+                    t = ts.FirstOrDefault(x => (x.FullName == name || x.Name == name) && baseType.IsAssignableFrom(x));
                     if (t != null) break;
                 }
-                if (t == null) Debug.LogError("Assets.txt: unknown component type " + name);
-                return types[name] = t;
+                if (t == null) Debug.LogError("Assets.txt: unknown " + baseType.Name + " type " + name);
+                return types[key] = t;
             }
         }
 
@@ -111,6 +117,7 @@ namespace UnityEngine
                 var root = new GameObject(e.name.Substring(e.name.LastIndexOf('/') + 1), true);
                 foreach (var tn in e.types)
                 {
+                    if (tn.StartsWith("+")) { PrefabAs(tn, typeof(GameObject), root); continue; }
                     var t = ResolveType(tn);
                     if (t != null) root.AddComponent(t);
                 }
@@ -131,9 +138,12 @@ namespace UnityEngine
             return null;
         }
 
-        static object PrefabAs(string name, Type t)
+        static object PrefabAs(string name, Type t, GameObject root)
         {
+            bool child = name.StartsWith("+");
+            if (child) name = name.Substring(1);
             var p = Prefab(name);
+            if (child && p != null) { p = Cloner.Copy(p); p.tf.SetParent(root.tf, false); }
             if (p == null && Resources.IsBlankAssetType(t)) return Resources.Load(name, t);
             if (p == null) { Debug.LogError("Assets.txt: unknown prefab " + name); return null; }
             return t == typeof(GameObject) || t == typeof(Object) ? p : (object)p.GetComponent(t);
@@ -146,24 +156,34 @@ namespace UnityEngine
                 var f = FieldOf(c.GetType(), field);
                 if (f == null) continue;
                 var ft = f.FieldType;
+                var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : ft;
+                if (!typeof(Object).IsAssignableFrom(et))
+                {
+                    try { f.SetValue(c, System.Text.Json.JsonSerializer.Deserialize(value, ft, Json)); }
+                    catch (Exception ex) { Debug.LogError("Assets.txt: bad value for " + field + " on " + root.name + ": " + ex.Message); }
+                    return;
+                }
                 var names = value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (ft.IsArray)
                 {
                     var a = Array.CreateInstance(ft.GetElementType(), names.Length);
-                    for (int i = 0; i < names.Length; i++) a.SetValue(PrefabAs(names[i], ft.GetElementType()), i);
+                    for (int i = 0; i < names.Length; i++) a.SetValue(PrefabAs(names[i], ft.GetElementType(), root), i);
                     f.SetValue(c, a);
                 }
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     var l = (IList)Activator.CreateInstance(ft);
-                    foreach (var n in names) l.Add(PrefabAs(n, ft.GetGenericArguments()[0]));
+                    foreach (var n in names) l.Add(PrefabAs(n, ft.GetGenericArguments()[0], root));
                     f.SetValue(c, l);
                 }
-                else f.SetValue(c, PrefabAs(value, ft));
+                else f.SetValue(c, PrefabAs(value, ft, root));
                 return;
             }
-            Debug.LogError("Assets.txt: no field " + field + " on " + root.name);
+            if (field == "layer") root.layer = LayerMask.NameToLayer(value);
+            else if (field == "tag") root.tag = value;
+            else Debug.LogError("Assets.txt: no field " + field + " on " + root.name);
         }
+        static readonly System.Text.Json.JsonSerializerOptions Json = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
 
         static bool IsPlaceholderComponent(Type t) =>
             typeof(Component).IsAssignableFrom(t) && Cloner.IsEngine(t) && !t.IsAbstract && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour)

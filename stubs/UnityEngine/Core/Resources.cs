@@ -50,6 +50,7 @@ namespace UnityEngine
             if (cache.TryGetValue(key, out var hit) && Object.IsAlive(hit)) return hit;
             Object result = null;
             if (type.IsAssignableFrom(typeof(TextAsset)) && TextFile(path) is string file) result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            else if (type == typeof(RuntimeAnimatorController) && TextFile(path) is string ctl) result = RuntimeAnimatorController.Parse(File.ReadAllText(ctl), Path.GetFileName(path));
             else if ((type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type)) && AssetList.Prefab(path) is GameObject p)
                 result = type.IsAssignableFrom(typeof(GameObject)) ? p : p.GetComponent(type);
             else if (AssetList.FindAsset(path) is AssetList.Entry e && e.types.Count > 0 && (engineAsm.GetType(e.types[0]) ?? engineAsm.GetType("UnityEngine." + e.types[0])) is Type at && type.IsAssignableFrom(at))

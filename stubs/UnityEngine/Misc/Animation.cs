@@ -1,5 +1,9 @@
 // Stand-in for Unity's animation (engine host, not rebuilt): parameters are kept; the state last played reports itself finished.
+// An Animator with a controller (a text resource, see RuntimeAnimatorController) follows its transitions, one a frame, and
+// calls the controller's StateMachineBehaviours as states are entered, updated and left.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,8 +15,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string stateName;
+        internal float time;
         public int shortNameHash => Animator.StringToHash(stateName ?? "");
-        public float normalizedTime => 1f;
+        public float normalizedTime => time;
         public float length => 0f;
         public bool IsName(string name) => name == stateName || name == "Base Layer." + stateName;
     }
@@ -23,11 +28,84 @@ namespace UnityEngine
         public float weight;
     }
 
+    // A controller asset, loaded from a text resource of that name: "behaviours <Type> ..." names the StateMachineBehaviours
+    // put on every state; each other line is a transition "<From> > <To> [when [!]<Parameter>]" (a bool or trigger; without
+    // a condition it is taken once the state has played). The first state named is the default one.
+    public class RuntimeAnimatorController : Object
+    {
+        internal string[] behaviours = new string[0];
+        internal List<(string from, string to, string param, bool value)> transitions = new List<(string, string, string, bool)>();
+
+        internal static RuntimeAnimatorController Parse(string text, string name)
+        {
+            var c = new RuntimeAnimatorController { name = name };
+            foreach (var raw in text.Split('\n'))
+            {
+                var w = raw.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length == 0 || w[0].StartsWith("#")) continue;
+                if (w[0] == "behaviours") c.behaviours = w.Skip(1).ToArray();
+                else if (w.Length >= 3 && w[1] == ">")
+                {
+                    string p = w.Length >= 5 && w[3] == "when" ? w[4] : null;
+                    c.transitions.Add((w[0], w[2], p?.TrimStart('!'), p == null || !p.StartsWith("!")));
+                }
+            }
+            return c;
+        }
+    }
+
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, string> layerState = new Dictionary<int, string>();
         public float speed = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController;
+        List<StateMachineBehaviour> smbs;
+
+        List<StateMachineBehaviour> Behaviours()
+        {
+            if (smbs == null)
+            {
+                smbs = new List<StateMachineBehaviour>();
+                foreach (var n in runtimeAnimatorController.behaviours)
+                {
+                    var t = AssetList.ResolveType(n, typeof(StateMachineBehaviour));
+                    if (t != null) smbs.Add((StateMachineBehaviour)ScriptableObject.CreateInstance(t));
+                }
+            }
+            return smbs;
+        }
+
+        // Leaves the layer's state for another one, calling the behaviours as Unity does.
+        void Enter(int layer, string state)
+        {
+            if (runtimeAnimatorController == null) { layerState[layer] = state; return; }
+            if (layerState.TryGetValue(layer, out var old))
+                foreach (var b in Behaviours()) b.OnStateExit(this, new AnimatorStateInfo { stateName = old, time = 1f }, layer);
+            layerState[layer] = state;
+            foreach (var b in Behaviours()) b.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, layer);
+        }
+
+        void Update()
+        {
+            var c = runtimeAnimatorController;
+            if (c == null || c.transitions.Count == 0) return;
+            if (!layerState.TryGetValue(0, out var state)) { Enter(0, c.transitions[0].from); return; }
+            foreach (var b in Behaviours()) b.OnStateUpdate(this, new AnimatorStateInfo { stateName = state, time = 1f }, 0);
+            if (layerState[0] != state) return;
+            foreach (var t in c.transitions)
+            {
+                if (t.from != state) continue;
+                if (t.param != null)
+                {
+                    if (!parameters.TryGetValue(t.param, out var v) || !(v is bool b) || b != t.value) continue;
+                    if (triggers.Remove(t.param)) parameters[t.param] = false;
+                }
+                Enter(0, t.to);
+                return;
+            }
+        }
+        readonly HashSet<string> triggers = new HashSet<string>();
 
         public static int StringToHash(string name)
         {
@@ -36,16 +114,16 @@ namespace UnityEngine
             return (int)h;
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => layerState[layer < 0 ? 0 : layer] = stateName;
-        // A trigger is taken at once: its name becomes the state reported as played.
-        public void SetTrigger(string name) { parameters[name] = true; layerState[0] = name; }
-        public void ResetTrigger(string name) => parameters[name] = false;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(layer < 0 ? 0 : layer, stateName);
+        // Without a controller a trigger is taken at once: its name becomes the state reported as played.
+        public void SetTrigger(string name) { parameters[name] = true; if (runtimeAnimatorController == null) layerState[0] = name; else triggers.Add(name); }
+        public void ResetTrigger(string name) { parameters[name] = false; triggers.Remove(name); }
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = layerState.TryGetValue(layerIndex, out var s) ? s : "" };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = layerState.TryGetValue(layerIndex, out var s) ? s : "", time = 1f };
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
             => new[] { new AnimatorClipInfo { clip = new AnimationClip { name = GetCurrentAnimatorStateInfo(layerIndex).stateName }, weight = 1f } };
         public bool IsInTransition(int layerIndex) => false;

@@ -29,6 +29,7 @@ namespace UnityEngine.Networking
             allClients.Add(this);
             handlers[MsgType.ObjectSpawn] = ClientScene.OnObjectSpawn;
             handlers[MsgType.ObjectDestroy] = ClientScene.OnObjectDestroy;
+            handlers[MsgType.UpdateVars] = ClientScene.OnUpdateVars;
             handlers[MsgType.NotReady] = m => ClientScene.ready = false;
         }
 
@@ -239,7 +240,15 @@ namespace UnityEngine.Networking
             var ni = go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
             ni.netId = id;
             ni.isServer = false;
-            StartLocalPlayer(ni, s.playerControllerId, m.conn);
+            ni.ApplyState(s.state, false);
+            if (s.owner) StartLocalPlayer(ni, s.playerControllerId, m.conn);
+            else { ni.isClient = true; ni.playerControllerId = s.playerControllerId; objects[id] = ni; }
+        }
+
+        internal static void OnUpdateVars(NetworkMessage m)
+        {
+            var s = m.ReadMessage<StateMessage>();
+            if (objects.TryGetValue(new NetworkInstanceId(s.netId), out var ni) && ni != null && !ni.isServer) ni.ApplyState(s.state, true);
         }
 
         static GameObject Prefab(string key)

@@ -1,5 +1,9 @@
-// Stand-in for Unity's UNet NetworkIdentity and NetworkBehaviour (engine host, not rebuilt): ids and flags; no replication.
+// Stand-in for Unity's UNet NetworkIdentity and NetworkBehaviour (engine host, not rebuilt): ids and flags; player objects'
+// [SyncVar] fields copied to remote clients at spawn and after a forwarded command, no other replication.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Networking
 {
@@ -16,6 +20,66 @@ namespace UnityEngine.Networking
         public short playerControllerId { get; internal set; } = -1;
         internal HashSet<NetworkConnection> observers = new HashSet<NetworkConnection>();
         internal bool sceneObject;
+        internal string prefabKey;                                                  // how a remote client finds the prefab
+        internal HashSet<NetworkConnection> spawnedTo = new HashSet<NetworkConnection>(); // remote connections holding a copy
+
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        IEnumerable<(NetworkBehaviour nb, FieldInfo f)> SyncVars()
+        {
+            foreach (var nb in GetComponents<NetworkBehaviour>())
+            {
+                var chain = new List<Type>();
+                for (var t = nb.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType) chain.Insert(0, t);
+                foreach (var t in chain)
+                    foreach (var f in t.GetFields(All).Where(f => f.IsDefined(typeof(SyncVarAttribute))).OrderBy(f => f.MetadataToken)) yield return (nb, f);
+            }
+        }
+
+        internal byte[] State()
+        {
+            var w = new NetworkWriter();
+            foreach (var (nb, f) in SyncVars()) MessageBase.Put(w, f.FieldType, f.GetValue(nb));
+            return w.ToArray();
+        }
+
+        // On a client: the server's values; an update calls the field's hook first when the value changed.
+        internal void ApplyState(byte[] state, bool hooks)
+        {
+            var r = new NetworkReader(state);
+            foreach (var (nb, f) in SyncVars())
+            {
+                var v = MessageBase.Get(r, f.FieldType);
+                string hook = f.GetCustomAttribute<SyncVarAttribute>().hook;
+                if (hooks && !string.IsNullOrEmpty(hook) && !Equals(v, f.GetValue(nb)))
+                {
+                    try { f.DeclaringType.GetMethod(hook, All)?.Invoke(nb, new[] { v }); }
+                    catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+                }
+                f.SetValue(nb, v);
+            }
+        }
+
+        internal static MethodInfo Method(Type t, string name)
+        {
+            for (; t != null && t != typeof(NetworkBehaviour); t = t.BaseType) { var m = t.GetMethod(name, All); if (m != null) return m; }
+            return null;
+        }
+
+        // On the server: a command a remote owner sent for this object.
+        internal void RunCommand(string name, byte[] args)
+        {
+            foreach (var nb in GetComponents<NetworkBehaviour>())
+            {
+                var m = Method(nb.GetType(), name);
+                if (m == null) continue;
+                var r = new NetworkReader(args);
+                try { m.Invoke(nb, m.GetParameters().Select(p => MessageBase.Get(r, p.ParameterType)).ToArray()); }
+                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+                return;
+            }
+            Debug.LogError("Found no command " + name + " on " + gameObject.name);
+        }
 
         // Asks the behaviours for their observers; nothing is sent, there is no per-observer replication here.
         public void RebuildObservers(bool initialize)
@@ -48,6 +112,19 @@ namespace UnityEngine.Networking
         public NetworkConnection connectionToClient => Id?.connectionToClient;
         public NetworkConnection connectionToServer => Id?.connectionToServer;
         public short playerControllerId { get { var i = Id; return i != null ? i.playerControllerId : (short)-1; } }
+
+        // For the weaver's CallCmd_ members: on a remote client's own object the command goes to the server (true);
+        // false means the caller runs it here (host or server).
+        protected bool SendCommand(string cmdName, params object[] args)
+        {
+            var i = Id;
+            if (NetworkServer.active || i == null || !i.hasAuthority || i.connectionToServer == null) return false;
+            var m = NetworkIdentity.Method(GetType(), cmdName);
+            var w = new NetworkWriter();
+            var ps = m.GetParameters();
+            for (int k = 0; k < ps.Length; k++) MessageBase.Put(w, ps[k].ParameterType, args[k]);
+            return i.connectionToServer.Send(MsgType.Command, new CommandMessage { netId = i.netId.Value, cmd = cmdName, args = w.ToArray() });
+        }
 
         public virtual void OnStartLocalPlayer() { }
         public virtual bool OnCheckObserver(NetworkConnection conn) => true;

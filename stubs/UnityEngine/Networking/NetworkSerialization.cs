@@ -117,7 +117,7 @@ namespace UnityEngine.Networking
 
         static FieldInfo[] Fields(Type t) => t.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsInitOnly).OrderBy(f => f.MetadataToken).ToArray();
 
-        static void Put(NetworkWriter w, Type t, object v)
+        internal static void Put(NetworkWriter w, Type t, object v)
         {
             if (t.IsArray)
             {
@@ -153,7 +153,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        static object Get(NetworkReader r, Type t)
+        internal static object Get(NetworkReader r, Type t)
         {
             if (t.IsArray)
             {

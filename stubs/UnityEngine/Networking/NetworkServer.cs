@@ -11,7 +11,9 @@ namespace UnityEngine.Networking
 {
     internal class AddPlayerMessage : MessageBase { public short playerControllerId; public byte[] msgData; }
     internal class RemovePlayerMessage : MessageBase { public short playerControllerId; }
-    internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; }
+    internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; public bool owner; public byte[] state; }
+    internal class StateMessage : MessageBase { public uint netId; public byte[] state; }
+    internal class CommandMessage : MessageBase { public uint netId; public string cmd; public byte[] args; }
 
     public static class NetworkServer
     {
@@ -56,6 +58,7 @@ namespace UnityEngine.Networking
             }
             active = true;
             if (conns.Count == 0) conns.Add(null);
+            handlers[MsgType.Command] = OnCommand;
             return true;
         }
 
@@ -172,11 +175,32 @@ namespace UnityEngine.Networking
             Register(ni);
             ni.connectionToClient = conn;
             ni.playerControllerId = playerControllerId;
+            ni.prefabKey = PrefabKey(player, conn);
+            bool first = conn != localConnection && !conn.playerControllers.Exists(p => p.IsValid && p.gameObject != null);
             PlayerController.Put(conn.playerControllers, new PlayerController(player, playerControllerId));
             conn.isReady = true;
             if (conn == localConnection) ClientScene.StartLocalPlayer(ni, playerControllerId, ClientScene.localClientConnection);
-            else conn.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = playerControllerId, prefab = PrefabKey(player, conn), position = player.transform.position, rotation = player.transform.rotation });
+            // Player objects go to every remote connection that has a player: the owner's copy is its local player.
+            if (first) foreach (var o in objects.Values.ToArray()) if (o != null && o != ni && o.prefabKey != null && o.connectionToClient != conn) SpawnFor(o, conn);
+            foreach (var c in conns.ToArray()) if (c != null && c != localConnection && !c.closed && c.playerControllers.Count > 0) SpawnFor(ni, c);
             return true;
+        }
+
+        static void SpawnFor(NetworkIdentity ni, NetworkConnection c)
+        {
+            ni.spawnedTo.Add(c);
+            c.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = ni.playerControllerId, prefab = ni.prefabKey, position = ni.transform.position, rotation = ni.transform.rotation, owner = ni.connectionToClient == c, state = ni.State() });
+        }
+
+        // A remote owner's command runs on the server's copy; the fields it changed go to every remote copy.
+        static void OnCommand(NetworkMessage m)
+        {
+            var c = m.ReadMessage<CommandMessage>();
+            if (!objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) || ni == null || ni.connectionToClient != m.conn) return;
+            ni.RunCommand(c.cmd, c.args);
+            if (ni == null) return;
+            var s = new StateMessage { netId = c.netId, state = ni.State() };
+            foreach (var to in ni.spawnedTo.ToArray()) if (!to.closed) to.Send(MsgType.UpdateVars, s);
         }
 
         // How the client finds the prefab: "#player", "#spawn:i", else a Resources path (the AddPlayer message's leading string, or the name).
@@ -217,8 +241,7 @@ namespace UnityEngine.Networking
             if (ni != null)
             {
                 if (objects.TryGetValue(ni.netId, out var o) && ReferenceEquals(o, ni)) objects.Remove(ni.netId);
-                var owner = ni.connectionToClient;
-                if (owner != null && owner != localConnection && !owner.closed) owner.Send(MsgType.ObjectDestroy, new IntegerMessage((int)ni.netId.Value));
+                foreach (var c in ni.spawnedTo) if (!c.closed) c.Send(MsgType.ObjectDestroy, new IntegerMessage((int)ni.netId.Value));
             }
             Object.Destroy(obj);
         }

@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
 
     public static class MsgType
     {
-        public const short ObjectDestroy = 1, ObjectSpawn = 3, InternalHighest = 31;
+        public const short ObjectDestroy = 1, ObjectSpawn = 3, Command = 5, UpdateVars = 8, InternalHighest = 31;
         public const short Connect = 32, Disconnect = 33, Error = 34, Ready = 35, NotReady = 36, AddPlayer = 37, RemovePlayer = 38, Highest = 47;
     }
 

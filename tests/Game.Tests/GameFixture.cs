@@ -1,0 +1,48 @@
+// Shared test setup: boots the game through the start's own setup (UnityPlayer.Player.Boot) on a fresh engine and a
+// temporary data folder, captures the log, and steps frames. Tests share the engine's static state, so none run in parallel.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class GameFixture
+{
+    public static StringWriter Log;
+
+    public static string NewDataFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "icefishing-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    // Resets the engine and boots as `ICEFISHING_DATA=<dataFolder> dotnet run --project stubs/UnityPlayer -- args` would.
+    public static string Boot(string dataFolder = null, params string[] args)
+    {
+        Engine.Reset();
+        dataFolder ??= NewDataFolder();
+        Log = new StringWriter();
+        Console.SetError(Log); Console.SetError(new StreamWriter("/tmp/boottest.err", true) { AutoFlush = true }); // DEBUG
+        Environment.SetEnvironmentVariable("ICEFISHING_DATA", dataFolder);
+        try { UnityPlayer.Player.Boot(args); }
+        finally { Environment.SetEnvironmentVariable("ICEFISHING_DATA", null); }
+        return dataFolder;
+    }
+
+    public static void Frames(int count, float deltaTime = 0.1f)
+    {
+        for (int i = 0; i < count; i++) Engine.Step(deltaTime);
+    }
+
+    public static bool RunUntil(Func<bool> done, int maxFrames = 200, float deltaTime = 0.1f)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (done()) return true;
+            Engine.Step(deltaTime);
+        }
+        return done();
+    }
+}
