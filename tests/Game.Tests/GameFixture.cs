@@ -24,7 +24,7 @@ public static class GameFixture
         Engine.Reset();
         dataFolder ??= NewDataFolder();
         Log = new StringWriter();
-        Console.SetError(Log); Console.SetError(new StreamWriter("/tmp/boottest.err", true) { AutoFlush = true }); // DEBUG
+        Console.SetError(new DebugTee(Log)); // DEBUG
         Environment.SetEnvironmentVariable("ICEFISHING_DATA", dataFolder);
         try { UnityPlayer.Player.Boot(args); }
         finally { Environment.SetEnvironmentVariable("ICEFISHING_DATA", null); }
@@ -45,4 +45,11 @@ public static class GameFixture
         }
         return done();
     }
+}
+
+class DebugTee : TextWriter { // DEBUG
+    readonly TextWriter a; readonly StreamWriter b = new StreamWriter("/tmp/boottest.err", true) { AutoFlush = true };
+    public DebugTee(TextWriter a) { this.a = a; }
+    public override System.Text.Encoding Encoding => a.Encoding;
+    public override void Write(char c) { a.Write(c); b.Write(c); }
 }

@@ -43,7 +43,7 @@ public class OnlineTests
             Field<Toggle>(setup, "hasPassword").isOn = true;
             Field<InputField>(setup, "passwordInput").text = password;
         }
-        setup.OnStart();
+        try { setup.OnStart(); } catch (Exception ex) { throw new Exception(GameFixture.Log.ToString(), ex); }
         var manager = (MyNetworkManager)NetworkManager.singleton;
         Assert.True(Until(() => Top() is OnlineLobby l && l.active && manager.playerManager != null), GameFixture.Log.ToString());
         return manager;

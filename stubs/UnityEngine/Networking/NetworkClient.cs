@@ -173,7 +173,7 @@ namespace UnityEngine.Networking
             if (playerControllerId < 0 || playerControllerId >= 32) { Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " is out of range"); return false; }
             readyConn ??= readyConnection;
             if (readyConn == null) { Debug.LogError("Must call AddPlayer() with a connection the first time to become ready."); return false; }
-            if (localPlayers.Exists(p => p.IsValid && p.playerControllerId == playerControllerId && p.gameObject != null))
+            if (localPlayers.Exists(p => p.IsValid && p.playerControllerId == playerControllerId && p.gameObject != null && (p.unetView == null || p.unetView.connectionToServer == readyConn)))
             {
                 Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " already in use.");
                 return false;
