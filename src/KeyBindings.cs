@@ -237,7 +237,7 @@ public class KeyBindings : ScriptableObject {
             
             KeyCode currentKey = (KeyCode)PlayerPrefs.GetInt("KEY_" + keys[i].id, (int)keys[i].key);
             
-            for (int j = 0; j < i -1; j++)
+            for (int j = 0; j < i; j++)
             {
                 if(keys[j].key == currentKey)
                 {

@@ -1064,8 +1064,8 @@ public class LevelScene : GameScreen
             //Checks if each player is inside of the start position
             bool isWinner = endArea.EndAreaContains(player.transform.position) && !interrupted;
 
-            //Saves the result
-            CompetitionStats.Instance.AddPlayer(player.playerName, player.CaughtFishes, isWinner);
+            //Saves the result (mended: AddPlayer takes didNotFinish, the opposite of isWinner)
+            CompetitionStats.Instance.AddPlayer(player.playerName, player.CaughtFishes, !isWinner);
         }
 
         //Executes event method

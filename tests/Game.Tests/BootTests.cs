@@ -57,7 +57,15 @@ public class BootTests
             Assert.True(GameFixture.RunUntil(() => Top() is GameScreen s && s.GetType() == screen && s.active, 20), screen.Name + " did not open\n" + GameFixture.Log);
             GameFixture.Frames(3);
             ScreenManager.Instance.Back();
-            Assert.True(GameFixture.RunUntil(() => Top() == menu && menu.active, 20), "back from " + screen.Name + "\n" + GameFixture.Log);
+            if (screen == typeof(SettingsScene))
+            {
+                // This build's Configure.Language is always zh-cn, which the settings' language table lacks, so leaving
+                // the settings always asks whether to save them; cancelling leaves without saving.
+                GameFixture.Frames(1);
+                Assert.Equal("PopupOkCancel", Top()?.name);
+                ScreenManager.Instance.Back();
+            }
+            Assert.True(GameFixture.RunUntil(() => Top() == menu && menu.active, 20), "back from " + screen.Name + ", top: " + Top() + "\n" + GameFixture.Log);
         }
         GameFixture.Frames(3);
         Assert.False(Engine.HasQuit);

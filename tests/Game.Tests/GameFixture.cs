@@ -21,10 +21,13 @@ public static class GameFixture
     // Resets the engine and boots as `ICEFISHING_DATA=<dataFolder> dotnet run --project stubs/UnityPlayer -- args` would.
     public static string Boot(string dataFolder = null, params string[] args)
     {
+        // No test synchronization context: xunit would wait at the end of the test for the async work the game leaves
+        // running (the NAT router search that MyNetworkManager starts), as a player process would not.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(null);
         Engine.Reset();
         dataFolder ??= NewDataFolder();
         Log = new StringWriter();
-        Console.SetError(new DebugTee(Log)); // DEBUG
+        Console.SetError(Log);
         Environment.SetEnvironmentVariable("ICEFISHING_DATA", dataFolder);
         try { UnityPlayer.Player.Boot(args); }
         finally { Environment.SetEnvironmentVariable("ICEFISHING_DATA", null); }
@@ -45,11 +48,4 @@ public static class GameFixture
         }
         return done();
     }
-}
-
-class DebugTee : TextWriter { // DEBUG
-    readonly TextWriter a; readonly StreamWriter b = new StreamWriter("/tmp/boottest.err", true) { AutoFlush = true };
-    public DebugTee(TextWriter a) { this.a = a; }
-    public override System.Text.Encoding Encoding => a.Encoding;
-    public override void Write(char c) { a.Write(c); b.Write(c); }
 }

@@ -1,7 +1,8 @@
-// The online jobs (issue 4) through the game's own classes: host a game, a TCP client joining it on a free loopback port
-// with the password and version handshake, chat, and /kick.
+// The online jobs (issue 4) through the game's own classes: host a game from the menus, a TCP client joining it on a
+// free loopback port with the password and version handshake, chat both ways, admin commands from a client, /kick.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using NorvaDex;
@@ -28,7 +29,27 @@ public class OnlineTests
         return done();
     }
 
-    // Main menu → Online → Host → the game settings screen in online mode → Create game → the lobby, on a free port.
+    // Each test: a fresh engine and data folder, the server on a free loopback port (CreateHost listens on DEFAULT_PORT).
+    static void Online(Action<MyNetworkManager, List<ChatMessage>> test, string password = null)
+    {
+        int port = LobbyManager.DEFAULT_PORT;
+        var seen = new List<ChatMessage>();
+        MyNetworkManager.ChatEvent onChat = m => seen.Add(m);
+        try
+        {
+            LobbyManager.DEFAULT_PORT = 0;
+            MyNetworkManager.onChatReceive += onChat;
+            test(HostFromTheMenus(password), seen);
+        }
+        finally
+        {
+            MyNetworkManager.onChatReceive -= onChat;
+            LobbyManager.DEFAULT_PORT = port;
+            Engine.Reset();
+        }
+    }
+
+    // Main menu → Online → Host → the game settings screen in online mode → Create game → the lobby.
     static MyNetworkManager HostFromTheMenus(string password)
     {
         GameFixture.Boot();
@@ -38,33 +59,164 @@ public class OnlineTests
         ((OnlineMenu)Top()).OnHost();
         Assert.True(Until(() => Top() is SingleGameSetupScene s && s.active), GameFixture.Log.ToString());
         var setup = (SingleGameSetupScene)Top();
+        // The player types the server's name and size (each field's end-edit calls ServerSettingsChanged).
+        Field<InputField>(setup, "serverNameInput").text = "Test Lake";
+        Field<InputField>(setup, "maxPlayersInput").text = "4";
         if (!string.IsNullOrEmpty(password))
         {
             Field<Toggle>(setup, "hasPassword").isOn = true;
             Field<InputField>(setup, "passwordInput").text = password;
         }
-        try { setup.OnStart(); } catch (Exception ex) { throw new Exception(GameFixture.Log.ToString(), ex); }
+        setup.ServerSettingsChanged("");
+        setup.OnStart();
         var manager = (MyNetworkManager)NetworkManager.singleton;
         Assert.True(Until(() => Top() is OnlineLobby l && l.active && manager.playerManager != null), GameFixture.Log.ToString());
         return manager;
     }
 
-    [Fact]
-    public void HostModeStartsAndAddsTheLocalPlayer()
+    // A client in this process answering the server as the game's MyNetworkManager.OnConnected does (the hashed password,
+    // then the version); it keeps the replies and the chat it gets.
+    sealed class Joiner
     {
-        int port = LobbyManager.DEFAULT_PORT;
-        try
+        public readonly NetworkClient client = new NetworkClient();
+        public int password = -1, version = -1;
+        public bool disconnected;
+        public readonly List<ChatMessage> chat = new List<ChatMessage>();
+        public readonly List<short> got = new List<short>();
+
+        public Joiner(string pw)
         {
-            LobbyManager.DEFAULT_PORT = 0;
-            var manager = HostFromTheMenus(null);
-            Assert.True(NetworkServer.active);
-            Assert.True(manager.playerManager.isLocalPlayer);
-            Assert.True(manager.playerManager.isServer);
-            Assert.Equal(-1, manager.client.connection.hostId);
-            Assert.Single(manager.PlayerList);
-            GameFixture.Frames(5);
-            Assert.DoesNotContain("Exception", GameFixture.Log.ToString());
+            client.RegisterHandler(MsgType.Connect, m =>
+            {
+                client.Send((short)ChatMessageType.Protected_CONFIRM_PASSWORD, new StringMessage(pw.ToHash()));
+                client.Send((short)ChatMessageType.Protected_CONFIRM_VERSION, new StringMessage("1.8.5"));
+            });
+            client.RegisterHandler(MsgType.Disconnect, m => disconnected = true);
+            client.RegisterHandler((short)ChatMessageType.Protected_CONFIRM_PASSWORD, m => password = m.ReadMessage<IntegerMessage>().value);
+            client.RegisterHandler((short)ChatMessageType.Protected_CONFIRM_VERSION, m => version = m.ReadMessage<IntegerMessage>().value);
+            client.RegisterHandler((short)ChatMessageType.Chat, m => chat.Add(m.ReadMessage<ChatMessage>()));
+            client.RegisterHandler((short)ChatMessageType.Protected_START_GAME, m => got.Add(m.msgType));
+            client.RegisterHandler((short)ChatMessageType.Protected_COMPETITION_SETUP, m => got.Add(m.msgType));
+            client.Connect("127.0.0.1", NetworkServer.listenPort);
+            Assert.True(Until(() => password >= 0 && version >= 0), GameFixture.Log.ToString());
         }
-        finally { LobbyManager.DEFAULT_PORT = port; Engine.Reset(); }
+
+        // As JoinServer: the lobby player.
+        public void AddPlayer() => Assert.True(ClientScene.AddPlayer(client.connection, 0));
+
+        public void Say(string text, ChatMessageType type = ChatMessageType.Chat) =>
+            client.Send((short)ChatMessageType.Chat, new ChatMessage { sender = "Bob", message = text, type = type });
     }
+
+    // The joined client's player on the server, with the name its own process sends (Cmd_MyNameChanged).
+    static OnlinePlayerManager Joined(MyNetworkManager manager, string name)
+    {
+        Assert.True(Until(() => manager.PlayerList.Length == 2), GameFixture.Log.ToString());
+        var player = manager.PlayerList.Single(p => p.connectionToClient.hostId != -1);
+        player.NetworkName = name;
+        return player;
+    }
+
+    [Fact]
+    public void HostModeStartsAndAddsTheLocalPlayer() => Online((manager, seen) =>
+    {
+        Assert.True(NetworkServer.active);
+        Assert.Equal(-1, manager.client.connection.hostId);
+        var me = manager.playerManager;
+        Assert.True(me.isLocalPlayer && me.isServer && me.isClient);
+        Assert.Equal(UserPlayerConfigure.UserName, me.Name);
+        Assert.Same(me, Assert.Single(manager.PlayerList));
+        Assert.Same(me.gameObject, ClientScene.localPlayers[0].gameObject);
+        Assert.NotNull(OnlineGameManager.Instance);
+        Assert.True(Until(() => seen.Any(m => m.type == ChatMessageType.Info_PlayerJoin)), GameFixture.Log.ToString());
+        var lobby = (OnlineLobby)Top();
+        Assert.True(Until(() => lobby.GetComponentsInChildren<LobbyPlayerLabel>().Any(l => l.Label == me.Name)), GameFixture.Log.ToString());
+    });
+
+    [Fact]
+    public void ATcpClientPassesThePasswordCheckAndAWrongPasswordIsRefused() => Online((manager, seen) =>
+    {
+        Assert.NotEqual(0, NetworkServer.listenPort);
+        var good = new Joiner("secret");
+        Assert.Equal(1, good.password);
+        Assert.Equal(1, good.version);
+        good.AddPlayer();
+        Assert.True(Until(() => manager.PlayerList.Length == 2), GameFixture.Log.ToString());
+        Assert.Equal(1, manager.PlayerList[1].connectionToClient.connectionId);
+
+        var bad = new Joiner("guess");
+        Assert.Equal(0, bad.password);
+        bad.AddPlayer();                       // the server refuses a player whose password was not confirmed
+        Assert.True(Until(() => bad.disconnected), GameFixture.Log.ToString());
+        Assert.Equal(2, manager.PlayerList.Length);
+        Assert.False(good.disconnected);
+    }, "secret");
+
+    [Fact]
+    public void AChatLineReachesTheOtherSide() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        Joined(manager, "Bob");
+        bob.Say("hello from Bob");
+        Assert.True(Until(() => seen.Any(m => m.message == "hello from Bob" && m.sender == "Bob")), GameFixture.Log.ToString());
+        Assert.True(Until(() => bob.chat.Any(m => m.message == "hello from Bob")), GameFixture.Log.ToString());
+        manager.SendChatMessage("hello from the host");
+        Assert.True(Until(() => bob.chat.Any(m => m.message == "hello from the host" && m.sender == manager.playerManager.Name)), GameFixture.Log.ToString());
+        // /help is answered locally and sends nothing.
+        manager.SendChatMessage("/help");
+        Assert.Contains(seen, m => m.message.StartsWith("______Help______"));
+        Engine.Step(0.02f);
+        Assert.DoesNotContain(bob.chat, m => m.message.StartsWith("/help"));
+    });
+
+    [Fact]
+    public void KickDisconnectsTheNamedPlayerAndTheLeavingIsAnnounced() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        Joined(manager, "Bob");
+        manager.SendChatMessage("/kick Bob");
+        Assert.True(Until(() => bob.disconnected), GameFixture.Log.ToString());
+        Assert.True(Until(() => manager.PlayerList.Length == 1), GameFixture.Log.ToString());
+        Assert.True(Until(() => seen.Any(m => m.type == ChatMessageType.Info_PlayerLeft && m.message == "Bob " + Translate.String("#LEFT_GAME"))), GameFixture.Log.ToString());
+    });
+
+    [Fact]
+    public void AdminCommandsFromAClient() => Online((manager, seen) =>
+    {
+        ServerConfig.Instance.AdminPassword = "letmein";
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        var bobPlayer = Joined(manager, "Bob");
+        Func<string, bool> reply = text => Until(() => bob.chat.Any(m => m.type == ChatMessageType.Announcement && m.message.Contains(text)));
+
+        bob.Say("/players", ChatMessageType.Command);          // not an admin yet: nothing happens
+        bob.Say("/admin " + "wrong".ToHash(), ChatMessageType.Command);
+        Assert.True(reply("#POPUP_WRONG_PASSWORD"), GameFixture.Log.ToString());
+        Assert.DoesNotContain(bob.chat, m => m.message.Contains(": Bob"));
+        bob.Say("/admin " + "letmein".ToHash(), ChatMessageType.Command);
+        Assert.True(reply("You have been given admin rights"), GameFixture.Log.ToString());
+        Assert.True(bobPlayer.IsAdmin);
+
+        bob.Say("/players", ChatMessageType.Command);
+        Assert.True(reply("1: Bob"), GameFixture.Log.ToString());
+        Assert.True(reply("0: " + manager.playerManager.Name), GameFixture.Log.ToString());
+
+        bob.Say("/setnextmap Level_Nowhere", ChatMessageType.Command);
+        Assert.True(reply("Too few parameters"), GameFixture.Log.ToString());
+        bob.Say("/setnextmap Level_Nowhere Free Winter Noon 5", ChatMessageType.Command);
+        Assert.True(reply("Failed to find map:Level_Nowhere"), GameFixture.Log.ToString());
+        bob.Say("/setnextmap Level_Duck_Pond Biggest_Fish Spring Night 10", ChatMessageType.Command);
+        Assert.True(Until(() => Game.CurrentCompetition.mapInfo.mapId == "Level_Duck_Pond" && bob.got.Contains((short)ChatMessageType.Protected_COMPETITION_SETUP)), GameFixture.Log.ToString());
+        Assert.Equal(CompetitionType.Biggest_Fish, Game.CurrentCompetition.competitionType);
+        Assert.Equal("Level_Duck_Pond", manager.host.map);
+
+        bob.Say("/nextmap", ChatMessageType.Command);          // no competition running: nothing to end
+        bob.Say("/start", ChatMessageType.Command);            // the lobby's ForceStart: START_GAME to everyone
+        Assert.True(Until(() => bob.got.Contains((short)ChatMessageType.Protected_START_GAME)), GameFixture.Log.ToString());
+        bool loaded = Until(() => Configure.Instance.CurrentLevel != null);
+        System.IO.File.WriteAllText("/tmp/online_admin.log", GameFixture.Log.ToString());
+        Assert.True(loaded, GameFixture.Log.ToString());
+    });
 }

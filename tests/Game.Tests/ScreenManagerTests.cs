@@ -1,3 +1,4 @@
+using System.Threading;
 using NorvaDex;
 using UnityEngine;
 using Xunit;
@@ -7,6 +8,8 @@ public class ScreenManagerTests
     [Fact]
     public void PushesAScreenAndAPopupThatReportsItsCloseAndGoesBack()
     {
+        // The boot starts Mono.Nat's discovery, whose async void loops never end; xunit would wait for them.
+        SynchronizationContext.SetSynchronizationContext(null);
         GameFixture.Boot();
         ScreenManager manager = ScreenManager.Instance;
         Assert.True(GameFixture.RunUntil(() => manager.PeekScene()?.GetComponent<MainMenuScene>()?.active == true), GameFixture.Log.ToString());
@@ -33,6 +36,7 @@ public class ScreenManagerTests
 
         manager.Back();
         Assert.True(GameFixture.RunUntil(() => manager.PeekScene() == menu && menu.GetComponent<MainMenuScene>().active, 20), GameFixture.Log.ToString());
+        GameFixture.Frames(1);
         Assert.True(menu.activeSelf);
         Assert.True(tournaments == null);
     }

@@ -111,4 +111,195 @@ public class SingleGameTests
         Assert.Equal(1, sixty);
         Assert.Equal(1, fifteen);
     }
+
+    // Walks to a spot on the ice by a click on the ground (the pointer's ray through the level camera, as the movement code
+    // casts it) and drills there with the drill button's handler; the fishing scene plays the drilling, which lasts
+    // 1.5 s per step of ice (low counts as two) plus 2 s per step of drill width.
+    [Fact]
+    public void ThePlayerWalksToASpotAndDrillsAHole()
+    {
+        StartLevel(OpenSetup());
+        var me = (UserPlayer)Level.LocalPlayer;
+        Vector3 spot = new Vector3(8f, 0f, 9f);
+        Ray ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(spot));
+        Assert.True(Physics.Raycast(ray, out RaycastHit hit, 200f));
+        me.MoveToMouse(hit);
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Running, 5), Log);
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 100), Log);
+        Assert.True(Vector3.Distance(new Vector3(me.transform.position.x, 0f, me.transform.position.z), spot) < 1f, me.transform.position.ToString());
+
+        Level.OnDrill();
+        Assert.Equal(Player.PlayerState.Drilling, me.CurrentState);
+        DrillHole hole = me.MyHole;
+        Assert.NotNull(hole);
+        Assert.Equal(1, hole.Size);                                         // the default drill is the light one
+        FishingScene scene = null;
+        Assert.True(GameFixture.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<FishingScene>()) && scene.InDrillAnimation, 50), Log);
+        float started = Time.time;
+        Assert.True(GameFixture.RunUntil(() => !scene.InDrillAnimation, 200), Log);
+        float drillTime = 1.5f * (2 + (int)LevelScene.IceThickness.High) + 2 * 1;      // winter ice, light drill: 8 s
+        Assert.InRange(Time.time - started, drillTime, drillTime + 2f);
+        Assert.Equal(Player.PlayerState.Fishing, me.CurrentState);
+        Assert.Contains(Level.DrillHoles, p => Vector3.Distance(p, hole.transform.position) < 1f);
+        Assert.True(GameFixture.RunUntil(() => me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 50), Log);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
+    // Drills at the start, waits for the fishing scene, lowers the jig (the fishing button) and jigs it with the pointer
+    // held down until the server's fish timer makes a fish bite; then a quick drag up pulls the line.
+    static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) HookAFish(int seed)
+    {
+        StartLevel(OpenSetup());
+        UnityEngine.Random.InitState(seed);
+        Configure.Instance.Accelerometer = false;                           // the settings' tilt control off: the pointer moves the rod
+        var me = (UserPlayer)Level.LocalPlayer;
+        var logic = (UserPlayerFishingLogic)me.FishingLogic;
+        Level.OnDrill();
+        FishingScene scene = null;
+        Assert.True(GameFixture.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<FishingScene>()) && scene.audioSource
+            && !scene.InDrillAnimation && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+
+        scene.OnChangeState();
+        Assert.True(GameFixture.RunUntil(() => logic.MyRodState == PlayerFishingLogic.RodState.Down, 100), Log);
+        Assert.Equal(Level.GetWaterDepth(me.transform.position), logic.HookDepth, 2);   // the jig goes to the bottom
+        Vector3 pointer = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+        Input.SetMousePosition(pointer);
+        Input.SetMouseButton(0, true);
+        int frame = 0;
+        Assert.True(GameFixture.RunUntil(() =>
+        {
+            pointer.y = Screen.height / 2 + (frame++ % 2 == 0 ? 60 : -60);
+            Input.SetMousePosition(pointer);
+            return logic.FishTimer > PlayerFishingLogic.FISH_EAT_LIMIT;
+        }, 1500), Log);
+        pointer.y = Screen.height;                                          // a drag up over 40 % of the screen pulls
+        Input.SetMousePosition(pointer);
+        Input.SetMouseButton(0, false);
+        GameFixture.Frames(1);
+        Assert.True(logic.fishFighting, Log);
+        return (me, scene, logic);
+    }
+
+    // Reels while the line's tension allows it and lets the line go when it rises too high, until the fight ends.
+    static void Fight(FishingScene scene, UserPlayerFishingLogic logic)
+    {
+        bool reeling = true;
+        Assert.True(GameFixture.RunUntil(() =>
+        {
+            if (scene.Tension.Tension > 0.7f) reeling = false;
+            else if (scene.Tension.Tension < 0.2f) reeling = true;
+            Input.SetMouseButton(0, reeling);
+            return !logic.fishFighting;
+        }, 1500), Log);
+        Input.SetMouseButton(0, false);
+    }
+
+    [Fact]
+    public void AFishBitesIsFoughtAndLanded()
+    {
+        var (me, scene, logic) = HookAFish(5);
+        Fight(scene, logic);
+
+        Assert.Equal(1, me.CaughtFishAmount);
+        CaughtFish fish = me.LastCaughtFish;
+        Assert.True(fish.Size > 0f);
+        Assert.Contains(fish.Type, Level.FishArray.Select(f => f.FishType));
+        Assert.True(scene.HasFishHanging);
+        var indicator = UnityEngine.Object.FindObjectOfType<CatchAFishIndicator>();
+        Assert.True(GameFixture.RunUntil(() => indicator.fishLabel.text == FishStats.GetFish(fish.Type).Name, 100), Log);
+        Assert.True(GameFixture.RunUntil(() => !scene.HasFishHanging && logic.MyRodState == PlayerFishingLogic.RodState.Up, 200), Log);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
+    [Fact]
+    public void AFishIsLostWhenTheReeledLineBreaks()
+    {
+        var (me, scene, logic) = HookAFish(5);
+        int lost = (int)typeof(AchievementManager).GetField("fishLost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AchievementManager.Instance);
+        Input.SetMouseButton(0, true);                                      // reeling without a pause: the tension snaps the line
+        Assert.True(GameFixture.RunUntil(() => !logic.fishFighting, 500), Log);
+        Input.SetMouseButton(0, false);
+
+        Assert.Equal(0, me.CaughtFishAmount);
+        Assert.False(scene.HasFishHanging);
+        Assert.Equal(lost + 1, (int)typeof(AchievementManager).GetField("fishLost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AchievementManager.Instance));
+        Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<InfoPopupHandler>().text.text == "#LINE_BROKE", 200), Log);
+        Assert.True(GameFixture.RunUntil(() => scene.JigControls.jig.activeSelf && logic.MyRodState == PlayerFishingLogic.RodState.Up, 200), Log);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
+    // At time 0 the players inside the finish area are ranked, the ad popup is closed, the results screen pays the prize
+    // for the user's rank into the inventory and saves; the catch is a row of FishStatistics.db; Continue goes to the menu.
+    [Fact]
+    public void TheCompetitionEndsWithResultsAndThePrizeMoneyIsSaved()
+    {
+        var (me, scene, logic) = HookAFish(5);
+        Fight(scene, logic);
+        Assert.Equal(1, me.CaughtFishAmount);
+        CaughtFish fish = me.LastCaughtFish;
+        string folder = Engine.DataPath;
+        int money = UserPlayerConfigure.Instance.UserInventory.Money;
+        int completed = AchievementManager.Instance.CompetitionsCompleted;
+
+        PopupAd ad = null;
+        Assert.True(GameFixture.RunUntil(() => (ad = UnityEngine.Object.FindObjectOfType<PopupAd>()), 2500), Log);
+        Assert.Equal("00:00", Level.Timer.text);
+        Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.True(Level.GetComponent<StartEndArea>().EndAreaContains(p.transform.position),
+            p.playerName + " " + p.CurrentState + " " + p.transform.position));
+        GameFixture.Frames(60);                                             // the ad's skip wait, in real time
+        ad.OnContinue();
+        Assert.True(GameFixture.RunUntil(() => Top() is CompetitionResults r && r.active, 50), Log);
+
+        CompetitionStats.PlayerResults[] results = CompetitionStats.Instance.GetPlayerResults();
+        Assert.Equal(8, results.Length);
+        Assert.All(results, r => Assert.False(r.didNotFinish, r.name));
+        CompetitionStats.PlayerResults mine = results.Single(r => r.name == UserPlayerConfigure.UserName);
+        Assert.Equal(fish.Size, mine.GetWeight(CompetitionType.Total_Weight));
+        int position = 1 + results.Count(r => r.GetScore(CompetitionType.Total_Weight) > mine.GetScore(CompetitionType.Total_Weight));
+        int prize = CompetitionResults.SingleGameReward_SinglePlayer(5, position);
+        Assert.True(prize > 0);
+        Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
+        Assert.Equal(completed + 1, AchievementManager.Instance.CompetitionsCompleted);
+        Assert.Contains(DatabaseConnection.GetConnection("FishStatistics.db", true).LoadFromMap("Level_Forest_Lake"),
+            row => row.FishID == (int)fish.Type && row.Weight == fish.Size && row.Map == "Level_Forest_Lake");
+
+        ((CompetitionResults)Top()).OnContinue();
+        Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active, 50), Log);
+        Assert.DoesNotContain("Exception:", Log);
+
+        // The next start loads the money saved with the results.
+        ForgetStaticState();
+        GameFixture.Boot(folder);
+        Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
+        Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
+    }
+
+    // The server's weather (sky, temperature, wind) changes on its timers and each change reaches the level's indicators.
+    [Fact]
+    public void TheServersWeatherReachesItsIndicators()
+    {
+        var setup = OpenSetup();
+        setup.OnBoutTimeChange(4);                                          // 60 minutes, time enough for the sky to change
+        StartLevel(setup);
+        var weather = UnityEngine.Object.FindObjectOfType<WeatherIndicator>();
+        var wind = UnityEngine.Object.FindObjectOfType<WindIndicator>();
+        OnlineGameManager game = OnlineGameManager.Instance;
+        string Sky(WeatherType sky) => sky == WeatherType.Sunny ? "spriteSunny" : sky == WeatherType.HalfCloudy ? "spriteHalfCloudy"
+            : sky == WeatherType.Cloudy ? "spriteCloudy" : "spriteSnowing";
+        void Shown()
+        {
+            Assert.Equal(Formatter.Temperature(game.Temperature), weather.temperatureLabel.text);
+            Assert.Equal(Sky(game.Sky), weather.weatherIcon.sprite.name);
+            Assert.Equal(game.WindSpeed + " m/s", wind.windSpeed.text);
+        }
+        GameFixture.Frames(2);
+        Shown();
+        Assert.InRange(game.Temperature, -25, -15);                        // winter
+
+        WeatherType first = game.Sky;
+        Time.timeScale = 10f;
+        Assert.True(GameFixture.RunUntil(() => game.Sky != first, 2500), Log);
+        Shown();
+        Assert.DoesNotContain("Exception:", Log);
+    }
 }

@@ -55,7 +55,7 @@ namespace UnityEngine.Networking
                 if (x != connection) return;
                 isConnected = false;
                 if (x.silent) return;
-                ClientScene.Clear();
+                if (ClientScene.readyConnection == x || ClientScene.readyConnection == null) ClientScene.Clear();
                 x.InvokeHandler(MsgType.Disconnect, new NetworkReader());
             };
             connection = c;
