@@ -45,8 +45,19 @@ public class OnlineTests
         {
             MyNetworkManager.onChatReceive -= onChat;
             LobbyManager.DEFAULT_PORT = port;
+            System.IO.File.AppendAllText("/tmp/online_all.log", "=====TEST\n" + GameFixture.Log);
             Engine.Reset();
+            LeaveStatics();
         }
+    }
+
+    // The game's statics that outlive Engine.Reset (it runs no OnDestroy): back to a player who never went online.
+    static void LeaveStatics()
+    {
+        typeof(OnlineLobby).GetProperty("InLobby").SetValue(null, false);
+        LevelScene.HasStarted = false;
+        Configure.Instance.IsOnline = false;
+        Configure.Instance.ActiveLevel = "";
     }
 
     // Main menu → Online → Host → the game settings screen in online mode → Create game → the lobby.
@@ -131,7 +142,59 @@ public class OnlineTests
         Assert.True(Until(() => seen.Any(m => m.type == ChatMessageType.Info_PlayerJoin)), GameFixture.Log.ToString());
         var lobby = (OnlineLobby)Top();
         Assert.True(Until(() => lobby.GetComponentsInChildren<LobbyPlayerLabel>().Any(l => l.Label == me.Name)), GameFixture.Log.ToString());
+
+        // Leaving: the back button asks, OK stops the host and returns to the main menu.
+        lobby.OnBackButton();
+        Assert.True(Until(() => Top() is PopupScreen p && p.active), GameFixture.Log.ToString());
+        ((PopupScreen)Top()).ClosePopup(true);
+        Assert.True(Until(() => Top() is MainMenuScene m && m.active), GameFixture.Log.ToString());
+        Assert.False(NetworkServer.active);
+        Assert.False(OnlineLobby.InLobby);
     });
+
+    // A host on this machine is heard by UDP on loopback and listed; joining it from the list, or by the IP dialog, with
+    // nobody listening on its port ends in the connection error popup.
+    [Fact]
+    public void TheServerListShowsALanHostAndAFailedJoinIsReported()
+    {
+        try
+        {
+            GameFixture.Boot();
+            Assert.True(Until(() => Top() is MainMenuScene m && m.active), GameFixture.Log.ToString());
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int deadPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var other = new GameObject("OtherHost").AddComponent<NetworkDiscovery>();
+            other.broadcastInterval = 100;
+            Assert.True(other.StartAsServer(new HostData { ip = "192.0.2.1", name = "Other Lake", map = "Level_Forest_Lake", gameMode = 0, season = "1", dayTime = "2", maxPlayers = 4, time = "30", port = deadPort, version = Game.version_int }.ToString()));
+
+            ((MainMenuScene)Top()).OnOnline();
+            Assert.True(Until(() => Top() is OnlineMenu m && m.active), GameFixture.Log.ToString());
+            var menu = (OnlineMenu)Top();
+            if (menu.hostPrefab.GetComponent<HostListObject>() == null) menu.hostPrefab = (GameObject)Resources.Load("HostListObject"); // the scene's row prefab
+            menu.Refresh();
+            Assert.True(Until(() => menu.hostsList.GetComponentsInChildren<HostListObject>().Any(h => h.Name == "Other Lake")), GameFixture.Log.ToString());
+            var row = menu.hostsList.GetComponentsInChildren<HostListObject>().First(h => h.Name == "Other Lake");
+
+            row.button.onClick.Invoke();                          // select, then join
+            menu.OnJoin();
+            Assert.True(Until(() => Top() is PopupScreen p && p.content.text == Translate.String("#POPUP_CONNECTION_ERROR_TIMEOUT"), 600), GameFixture.Log.ToString());
+            ((PopupScreen)Top()).ClosePopup(true);
+            Assert.True(Until(() => Top() is MainMenuScene m && m.active), GameFixture.Log.ToString());
+
+            ((MainMenuScene)Top()).OnOnline();
+            Assert.True(Until(() => Top() is OnlineMenu m && m.active), GameFixture.Log.ToString());
+            ((OnlineMenu)Top()).OpenIPConnectDialog();
+            var dialog = Assert.IsType<PopupIPConnect>(Top());
+            dialog.ipText.text = "127.0.0.1";
+            dialog.portText.text = deadPort.ToString();
+            dialog.ClosePopup(true);
+            Assert.Equal("127.0.0.1", PlayerPrefs.GetString("PreviousHostIP"));
+            Assert.True(Until(() => Top() is PopupScreen p && p.content.text == Translate.String("#POPUP_CONNECTION_ERROR_TIMEOUT"), 600), GameFixture.Log.ToString());
+        }
+        finally { System.IO.File.AppendAllText("/tmp/online_all.log", "=====BROWSE\n" + GameFixture.Log); Engine.Reset(); LeaveStatics(); }
+    }
 
     [Fact]
     public void ATcpClientPassesThePasswordCheckAndAWrongPasswordIsRefused() => Online((manager, seen) =>

@@ -1,4 +1,3 @@
-using System.Threading;
 using NorvaDex;
 using UnityEngine;
 using Xunit;
@@ -8,8 +7,6 @@ public class ScreenManagerTests
     [Fact]
     public void PushesAScreenAndAPopupThatReportsItsCloseAndGoesBack()
     {
-        // The boot starts Mono.Nat's discovery, whose async void loops never end; xunit would wait for them.
-        SynchronizationContext.SetSynchronizationContext(null);
         GameFixture.Boot();
         ScreenManager manager = ScreenManager.Instance;
         Assert.True(GameFixture.RunUntil(() => manager.PeekScene()?.GetComponent<MainMenuScene>()?.active == true), GameFixture.Log.ToString());

@@ -12,7 +12,8 @@ public class ShopAndTournamentTests
     static string Log => GameFixture.Log.ToString();
     static PlayerInventory Inventory => UserPlayerConfigure.Instance.UserInventory;
 
-    // A new run starts without the game's lazy singletons and the running tournament (they outlive Engine.Reset).
+    // A new process starts without the game's static state, which outlives Engine.Reset: the lazy singletons, the running
+    // tournament, the equipment panels' shared flags and events, the level's static events and flags.
     static void ForgetStaticState()
     {
         const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
@@ -22,12 +23,15 @@ public class ShopAndTournamentTests
         typeof(EquipmentPanel).GetField("panelInTransition", S).SetValue(null, false);
         EquipmentPanel.PanelOpen = null;
         EquipmentButton.OnItemSelect = null;
+        foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            if (f.FieldType == typeof(CompetitionEvent)) f.SetValue(null, null);
+        LevelScene.HasStarted = false;
+        FishingScene.Initialized = false;
     }
 
     static MainMenuScene BootToMenu(string folder = null)
     {
         ForgetStaticState();
-        if (System.Environment.GetEnvironmentVariable("MENUA_RES") is string res) Engine.ResourcesPath = res;   // DEV ONLY
         GameFixture.Boot(folder);
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         return (MainMenuScene)Top();
@@ -43,16 +47,8 @@ public class ShopAndTournamentTests
     {
         menu.OnStore();
         var shop = WaitTop<ShopScene>();
-        Assert.True(GameFixture.RunUntil(() => ShopButton(shop, "#JIG_MOR_1") != null, 20), Log + Dbg(shop));
+        Assert.True(GameFixture.RunUntil(() => ShopButton(shop, "#JIG_MOR_1") != null, 20), Log);
         return shop;
-    }
-
-    static string Dbg(ShopScene shop)   // DEV
-    {
-        var bf = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-        var p = shop.openAtStart;
-        return " pit=" + typeof(EquipmentPanel).GetField("panelInTransition", bf).GetValue(null) + " hidden=" + typeof(EquipmentPanel).GetField("hidden", bf).GetValue(p)
-            + " inT=" + typeof(EquipmentPanel).GetField("inTransition", bf).GetValue(p) + " dirty=" + typeof(EquipmentPanel).GetField("isDirty", bf).GetValue(p) + " act=" + p.gameObject.activeInHierarchy;
     }
 
     static ShopItemButton ShopButton(GameScreen shop, string key) =>
@@ -76,6 +72,8 @@ public class ShopAndTournamentTests
         Assert.Equal(jigs, shop.GetComponentsInChildren<ShopItemButton>().Select(b => b.Key));
         var button = ShopButton(shop, "#JIG_MOR_2");
         Assert.Equal(200, button.Price);
+        Assert.False(ShopButton(shop, "#JIG_MOR_1").transform.Find("priceContainer").gameObject.activeSelf);   // owned: no price
+        Assert.True(button.transform.Find("priceContainer").gameObject.activeSelf);
 
         // Item info lists the fish the jig suits best (highest ItemData multiplier first).
         Fishes best = Enumerable.Range(0, FishStats.FISH_TYPE_COUNT).Select(i => (Fishes)(1 << i))
@@ -96,6 +94,7 @@ public class ShopAndTournamentTests
         buy.ClosePopup(true);
         Assert.True(Inventory.Contains("#JIG_MOR_2"));
         Assert.Equal(800, Inventory.Money);
+        Assert.False(button.transform.Find("priceContainer").gameObject.activeSelf);
 
         // Baits come in stacks of ten from the bait panel.
         panels[EquipmentPanel.EquipmentType.Bait].Display(0.2f);   // the bait tab
@@ -218,12 +217,15 @@ public class ShopAndTournamentTests
 
     // Plays the tournament's next competition from the current tournament screen: the level runs out its clock, PopupAd
     // (no ad ready) closes without a reward, and the tournament's competition results add the points.
-    static CompetitionResults PlayCompetition(float userCatch)
+    static CompetitionResults PlayCompetition()
     {
         WaitTop<CurrentTournamentScene>().OnStart();
         Assert.True(GameFixture.RunUntil(() => Game.CurrentCompetition.hasStarted, 300), Log);
         Assert.True(Game.CurrentCompetition.isTournament);
-        Configure.Instance.CurrentLevel.LocalPlayer.AddCaughtFish(new CaughtFish(Fishes.Perch, userCatch, 1f));   // as the landing of a fish does
+        LevelScene level = Configure.Instance.CurrentLevel;
+        Assert.Equal(Game.CurrentTournament.scores.Keys.OrderBy(n => n), level.Players.Select(p => p.playerName).OrderBy(n => n));
+        for (int i = 0; i < 10; i++)   // the user lands ten fish (as landing a hooked fish does; the fishing is SingleGameTests')
+            level.LocalPlayer.AddCaughtFish(new CaughtFish(Fishes.Perch, 2f, 1f));
         Time.timeScale = 10f;
         Assert.True(GameFixture.RunUntil(() => Top() is PopupAd, 1000), Log);
         int money = Inventory.Money;
@@ -243,9 +245,9 @@ public class ShopAndTournamentTests
         WaitTop<TournamentsScene>().tournamentsList.GetComponentsInChildren<TournamentButton>()[0].bigButton.onClick.Invoke();
         Tournament t = Game.CurrentTournament;
 
-        var results = PlayCompetition(3f);
+        var results = PlayCompetition();
         Assert.Equal(1, t.CurrentCompetitionIndex);
-        Assert.True(t.scores.Values.Sum() > 0, Log);
+        Assert.Equal(TournamentSetup.TOURNAMENT_POINTS_TABLE[0], t.scores[UserPlayerConfigure.UserName]);
         var scores = t.scores.ToDictionary(p => p.Key, p => p.Value);
         results.OnContinue();
         WaitTop<CurrentTournamentScene>();
@@ -258,22 +260,209 @@ public class ShopAndTournamentTests
         Assert.Equal(1, t.CurrentCompetitionIndex);
         Assert.Equal(scores, t.scores);
 
-        results = PlayCompetition(50f);
+        // After the last competition the final results pay the first prize and keep the best rank; back clears the run.
+        results = PlayCompetition();
         Assert.True(t.hasTournamentEnded);
-        var final = t.scores.OrderByDescending(p => p.Value).ToList();
-        int rank = 1 + final.Count(p => p.Value > t.scores[UserPlayerConfigure.UserName]);
+        Assert.Equal(t.MaxPoints, t.scores[UserPlayerConfigure.UserName]);
         int money = Inventory.Money;
         results.OnContinue();
         var end = WaitTop<TournamentResults>();
-        Assert.Equal(money + (rank <= t.Rewards.Length ? t.Rewards[rank - 1] : 0), Inventory.Money);
-        Assert.Equal(rank, t.record);
+        Assert.Equal(money + t.Rewards[0], Inventory.Money);
+        Assert.Equal(1, t.record);
         end.OnBackButton();
         WaitTop<MainMenuScene>();
         Assert.Null(Game.CurrentTournament);
         NoException();
 
         BootToMenu(folder);
-        Assert.Equal(rank, TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record);
+        Assert.Equal(1, TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record);
+        Assert.Equal(money + t.Rewards[0], Inventory.Money);
         Assert.Null(Game.CurrentTournament);
+        NoException();
+    }
+
+    // Stands in for an ad service that played the ad to its end: it calls the popup's result callback as Advertisement.Show would.
+    static void AdFinished(PopupAd ad) =>
+        typeof(PopupAd).GetMethod("AdCallbackhandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ad, new object[] { UnityEngine.Advertisements.ShowResult.Finished });
+
+    [Fact]
+    public void NoAdIsReadySoTheAdButtonStaysHiddenAndNoRewardIsGivenThoughTheRewardPathIsJoined()
+    {
+        string folder = GameFixture.NewDataFolder();
+        var shop = OpenShop(BootToMenu(folder));
+        AdBonusButton adButton = shop.showAdButton;
+        Assert.Equal(AdManager.RewardType.Item, adButton.rewardType);
+        Assert.Equal(ItemManager.BAIT, ItemManager.Instance.GetItemType(adButton.itemRewardID));
+        GameFixture.Frames(120);   // the button asks every 5 s
+        Assert.False(adButton.visible);
+        Assert.False(adButton.transform.Find("button").GetComponent<Button>().interactable);
+        Assert.False(AdManager.AdAvailable(true));
+
+        // Played anyway, the ad popup finds no ad and its close button gives nothing.
+        string bait = adButton.itemRewardID;
+        int money = Inventory.Money, baits = Inventory.GetConsumableAmount(bait);
+        adButton.PlayAd();
+        var ad = WaitTop<PopupAd>();
+        GameFixture.Frames(1);
+        Assert.Equal(0f, Time.timeScale);
+        GameFixture.Frames(55);
+        ad.OnContinue();
+        GameFixture.Frames(2);
+        Assert.Same(shop, Top());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(money, Inventory.Money);
+        Assert.Equal(baits, Inventory.GetConsumableAmount(bait));
+
+        // A finished ad reaches GiveReward: the item, the money or the luck timer, and the save. (The shop draws a new bait
+        // for the button each time it comes back on top.)
+        bait = adButton.itemRewardID;
+        baits = Inventory.GetConsumableAmount(bait);
+        adButton.PlayAd();
+        AdFinished(WaitTop<PopupAd>());
+        Assert.Equal(System.Math.Max(baits, 0) + adButton.consumablesCount, Inventory.GetConsumableAmount(bait));
+        adButton.rewardType = AdManager.RewardType.Money;
+        adButton.PlayAd();
+        AdFinished(WaitTop<PopupAd>());
+        Assert.Equal(money + adButton.moneyAmount, Inventory.Money);
+        adButton.rewardType = AdManager.RewardType.Luck;
+        adButton.PlayAd();
+        AdFinished(WaitTop<PopupAd>());
+        Assert.Equal(adButton.LuckTime, Configure.Instance.luckTimer);
+        Configure.Instance.luckTimer = 0f;   // runtime state only (a level counts it down); later tests in this process fish without it
+        GameFixture.Frames(2);
+        Assert.Same(shop, Top());
+        NoException();
+
+        BootToMenu(folder);
+        Assert.Equal(money + adButton.moneyAmount, Inventory.Money);
+    }
+
+    // Main menu → single game → the level, with the competition type picked on the setup screen.
+    static LevelScene StartSingleGame(MainMenuScene menu, CompetitionType type)
+    {
+        UnityEngine.Networking.NetworkServer.dontListen = true;
+        menu.OnSingleGame();
+        var setup = WaitTop<SingleGameSetupScene>();
+        setup.transform.Find("competitionTypesList").GetChild((int)type).GetComponent<Button>().onClick.Invoke();
+        setup.OnStart();
+        Assert.True(GameFixture.RunUntil(() => Configure.Instance.CurrentLevel && Configure.Instance.CurrentLevel.LocalPlayer
+            && (type == CompetitionType.Free || Game.CurrentCompetition.hasStarted), 300), Log);
+        return Configure.Instance.CurrentLevel;
+    }
+
+    // Opens the panel (its button in the level's UI), picks the item and closes the window with OK, which equips it.
+    static void Equip(EquipmentPanel panel, string key)
+    {
+        GameFixture.Frames(5);
+        panel.Display(0.2f);
+        EquipmentButton button = null;
+        Assert.True(GameFixture.RunUntil(() => (button = panel.GetComponentsInChildren<EquipmentButton>().FirstOrDefault(b => b.Key == key)) != null, 30), key + "\n" + Log);
+        button.GetComponent<Button>().onClick.Invoke();
+        Assert.False(Inventory.IsEquipped(key) || Inventory.EquippedBait == key);   // not before OK
+        panel.transform.Find("btn_equipOk").GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void EquipmentPanelsEquipGearInALevelAndTheFishingSceneFollows()
+    {
+        var menu = BootToMenu();
+        foreach (string gear in new[] { "#ROD_2", "#JIG_BAL_2", "#HOOK_2", "#DRILL_2" })   // bought in the shop
+            Inventory.AddGear(gear);
+        Inventory.AddConsumable("#BAIT_2", 10);
+        Inventory.AddConsumable("#LURE_1", 10);
+        Inventory.AddConsumable("#LURE_2", 10);
+        LevelScene level = StartSingleGame(menu, CompetitionType.Total_Weight);
+        var me = (UserPlayer)level.LocalPlayer;
+        // The drill before drilling, from the level's UI: the player's drill makes wider holes.
+        var drills = ((GameObject)Object.Instantiate(Resources.Load("DrillsPanel"), Object.FindObjectOfType<MapUIController>().transform)).GetComponent<EquipmentPanel>();
+        Equip(drills, "#DRILL_2");
+        Assert.Equal("#DRILL_2", Inventory.EquippedDrill);
+        Assert.Equal(2, me.drill.DrillWidth);
+        level.OnDrill();
+        var logic = me.FishingLogic;
+        FishingScene scene = null;
+        Assert.True(GameFixture.RunUntil(() => (scene = Object.FindObjectOfType<FishingScene>()) && !scene.InDrillAnimation
+            && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+        Assert.Equal(2, me.MyHole.Size);
+        var panels = ((GameObject)Object.Instantiate(Resources.Load("FishingEquipmentPanels"), scene.fishingUI.transform))
+            .GetComponentsInChildren<EquipmentPanel>(true).ToDictionary(p => p.myType);
+
+        // In the fishing scene: the rod is changed, the jig and hook are rigged, bait and lure go on.
+        Equip(panels[EquipmentPanel.EquipmentType.Rod], "#ROD_2");
+        Assert.Equal("#ROD_2", Inventory.EquippedRod);
+        Assert.True(GameFixture.RunUntil(() => Object.FindObjectsOfType<FishingRod>().Any(r => r.name.StartsWith("Rod2")), 100), Log);
+        Equip(panels[EquipmentPanel.EquipmentType.Jig], "#JIG_BAL_2");
+        Assert.Equal("#JIG_BAL_2", Inventory.EquippedJig);
+        Assert.True(GameFixture.RunUntil(() => JigController.Instance.jig && JigController.Instance.jig.name.StartsWith("BalancedBase"), 100), Log);
+        Equip(panels[EquipmentPanel.EquipmentType.Hook], "#HOOK_2");
+        Assert.Equal("#HOOK_2", Inventory.EquippedHook);
+        Equip(panels[EquipmentPanel.EquipmentType.Bait], "#BAIT_2");
+        Assert.Equal("#BAIT_2", Inventory.EquippedBait);
+        Equip(panels[EquipmentPanel.EquipmentType.Lure], "#LURE_1");
+        Assert.Equal("#LURE_1", Inventory.EquippedLure);
+        GameFixture.Frames(100);
+        NoException();
+    }
+
+    // A lake object placed as the level scene holds it, 10 m beside the player (network objects spawned as the host does).
+    static T Place<T>(string prefab, Player near, Vector3 offset) where T : Component
+    {
+        var go = (GameObject)Object.Instantiate(Resources.Load(prefab));
+        go.transform.position = new Vector3(near.transform.position.x, 0f, near.transform.position.z) + offset;
+        if (go.GetComponent<UnityEngine.Networking.NetworkIdentity>()) UnityEngine.Networking.NetworkServer.Spawn(go);
+        return go.GetComponent<T>();
+    }
+
+    // The pointer's hit on the object (CombinedMovement reads touches only, which the stand-in has none of, so the test clicks
+    // the Clickable as the pointer handling would).
+    static void Click(Clickable target) => target.Clicked(new RaycastHit());
+
+    [Fact]
+    public void TheFishMarketBuysTheCatchInFreeFishingAndSellsGearOtherwiseAndTheHutIsFishedIn()
+    {
+        // Free fishing: the player walks to the market, which buys the catch.
+        var menu = BootToMenu();
+        LevelScene level = StartSingleGame(menu, CompetitionType.Free);
+        var me = (UserPlayer)level.LocalPlayer;
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 100), Log);
+        GameFixture.Frames(10);
+        var market = Place<FishMarket>("FishMarket", me, new Vector3(10f, 0f, 0f));
+        GameFixture.Frames(1);
+        Assert.Equal(market.transform.position, level.MarketPosition);
+        me.AddCaughtFish(new CaughtFish(Fishes.Perch, 1500f, 1f));
+        me.AddCaughtFish(new CaughtFish(Fishes.Pike, 2500f, 1f));
+        int money = Inventory.Money, reward = (int)(2f * 4000f / 100f);
+        Click(market);
+        var sell = WaitTop<FishMarketPopup>(200);
+        Assert.True(Vector3.Distance(me.transform.position, market.transform.position + market.shopEntrance) < 1.5f);
+        Assert.Equal(Formatter.Money(reward), sell.rewardLabel.text);
+        sell.ClosePopup(true);   // Sell
+        Assert.Equal(money + reward, Inventory.Money);
+        Assert.Empty(me.CaughtFishes);
+
+        // The hut: the player walks to its door and in, and the hut is his.
+        var hut = Place<FishingHut>("FishingHut", me, new Vector3(0f, 0f, -10f));
+        GameFixture.Frames(2);
+        Click(hut);
+        Assert.True(GameFixture.RunUntil(() => me.IsInHut && me.CurrentState == Player.PlayerState.Idle
+            && Vector3.Distance(me.transform.position, hut.transform.position + hut.inside) < 1f, 300), Log);
+        Assert.True(hut.occupied);
+        NoException();
+
+        // In a competition the market is the shop.
+        menu = BootToMenu();
+        level = StartSingleGame(menu, CompetitionType.Total_Weight);
+        me = (UserPlayer)level.LocalPlayer;
+        market = Place<FishMarket>("FishMarket", me, new Vector3(10f, 0f, 0f));
+        GameFixture.Frames(1);
+        Click(market);
+        var shop = WaitTop<PopupMarketBuy>(200);
+        Assert.True(GameFixture.RunUntil(() => ShopButton(shop, "#JIG_MOR_2") != null, 30), Log);
+        money = Inventory.Money;
+        ShopButton(shop, "#JIG_MOR_2").GetComponent<Button>().onClick.Invoke();
+        WaitTop<ShopItemDetailWindow>().ClosePopup(true);
+        Assert.True(Inventory.Contains("#JIG_MOR_2"));
+        Assert.Equal(money - 200, Inventory.Money);
+        NoException();
     }
 }

@@ -15,8 +15,9 @@ public class SingleGameTests
     static LevelScene Level => Configure.Instance.CurrentLevel;
     static string Log => GameFixture.Log.ToString();
 
-    // A new process starts without the game's static state: the level's static events, the fishing scene flag and the
-    // user's configuration singleton outlive Engine.Reset, so they are dropped here.
+    // A new process starts without the game's static state: the level's static events, the fishing scene flag, the user's
+    // configuration and the key bindings (with the handlers of the last run's objects) outlive Engine.Reset, so they are
+    // dropped here.
     static void ForgetStaticState()
     {
         foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -24,6 +25,7 @@ public class SingleGameTests
         LevelScene.HasStarted = false;
         FishingScene.Initialized = false;
         typeof(UserPlayerConfigure).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(KeyBindings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     // Boot → main menu → Single game: the setup screen.
@@ -102,6 +104,9 @@ public class SingleGameTests
         GameFixture.Frames(20);
         Assert.Equal("04:58", Level.Timer.text);
         Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.True(p.initialized));
+        // The rivals have picked their gear and head for the lake's fishing areas.
+        Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.False(string.IsNullOrEmpty(p.Inventory.EquippedRod) || string.IsNullOrEmpty(p.Inventory.EquippedJig), p.playerName));
+        Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.Equal(Player.PlayerState.Running, p.CurrentState));
 
         // The clock runs down with its warnings: back to the start at 120 s, then 60 and 15 s left.
         Time.timeScale = 10f;
@@ -114,7 +119,7 @@ public class SingleGameTests
 
     // Walks to a spot on the ice by a click on the ground (the pointer's ray through the level camera, as the movement code
     // casts it) and drills there with the drill button's handler; the fishing scene plays the drilling, which lasts
-    // 1.5 s per step of ice (low counts as two) plus 2 s per step of drill width.
+    // 1.5 s per step of ice (low counts as two) plus 2 s per step of drill width. In the hole: fresh bait, a lure, leave.
     [Fact]
     public void ThePlayerWalksToASpotAndDrillsAHole()
     {
@@ -142,14 +147,33 @@ public class SingleGameTests
         Assert.Equal(Player.PlayerState.Fishing, me.CurrentState);
         Assert.Contains(Level.DrillHoles, p => Vector3.Distance(p, hole.transform.position) < 1f);
         Assert.True(GameFixture.RunUntil(() => me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 50), Log);
+
+        // Fresh bait and a lure each use one of the player's consumables; then the player leaves the hole for the ice.
+        PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
+        int baits = inventory.GetConsumableAmount(inventory.EquippedBait);
+        scene.RefreshBait();
+        Assert.Equal(baits - 1, inventory.GetConsumableAmount(inventory.EquippedBait));
+        Assert.Equal(1, me.FishingLogic.BaitState);
+        inventory.AddConsumable("#LURE_1", 2);                              // as the shop sells them
+        inventory.EquipItem("#LURE_1");
+        scene.OnUseLure();
+        Assert.Equal(1, inventory.GetConsumableAmount("#LURE_1"));
+        Assert.True(GameFixture.RunUntil(() => me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 100), Log);
+        scene.LeaveScene();
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 100), Log);
+        Assert.True(Level.levelCamera.activeSelf);
+        Assert.False(scene.fishingUI.activeSelf);
         Assert.DoesNotContain("Exception:", Log);
     }
 
-    // Drills at the start, waits for the fishing scene, lowers the jig (the fishing button) and jigs it with the pointer
-    // held down until the server's fish timer makes a fish bite; then a quick drag up pulls the line.
-    static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) HookAFish(int seed)
+    // Drills at the start, waits for the fishing scene, lowers the jig (the fishing button), raises it a little with the
+    // wheel and jigs it with the pointer held down until the server's fish timer makes a fish bite; then a quick drag up
+    // pulls the line.
+    static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) HookAFish(int seed, int boutTimeStep = 0)
     {
-        StartLevel(OpenSetup());
+        var setup = OpenSetup();
+        setup.OnBoutTimeChange(boutTimeStep);
+        StartLevel(setup);
         UnityEngine.Random.InitState(seed);
         Configure.Instance.Accelerometer = false;                           // the settings' tilt control off: the pointer moves the rod
         var me = (UserPlayer)Level.LocalPlayer;
@@ -161,7 +185,12 @@ public class SingleGameTests
 
         scene.OnChangeState();
         Assert.True(GameFixture.RunUntil(() => logic.MyRodState == PlayerFishingLogic.RodState.Down, 100), Log);
-        Assert.Equal(Level.GetWaterDepth(me.transform.position), logic.HookDepth, 2);   // the jig goes to the bottom
+        float bottom = Level.GetWaterDepth(me.transform.position);
+        Assert.Equal(bottom, logic.HookDepth, 2);                           // the jig goes to the bottom
+        Input.SetAxis("Mouse ScrollWheel", -1f);                            // and the wheel raises it
+        GameFixture.Frames(3);
+        Input.SetAxis("Mouse ScrollWheel", 0f);
+        Assert.InRange(logic.HookDepth, 1f, bottom - 0.5f);
         Vector3 pointer = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
         Input.SetMousePosition(pointer);
         Input.SetMouseButton(0, true);
@@ -233,7 +262,7 @@ public class SingleGameTests
     [Fact]
     public void TheCompetitionEndsWithResultsAndThePrizeMoneyIsSaved()
     {
-        var (me, scene, logic) = HookAFish(5);
+        var (me, scene, logic) = HookAFish(5, 1);                           // a 10 minutes' competition
         Fight(scene, logic);
         Assert.Equal(1, me.CaughtFishAmount);
         CaughtFish fish = me.LastCaughtFish;
@@ -242,7 +271,7 @@ public class SingleGameTests
         int completed = AchievementManager.Instance.CompetitionsCompleted;
 
         PopupAd ad = null;
-        Assert.True(GameFixture.RunUntil(() => (ad = UnityEngine.Object.FindObjectOfType<PopupAd>()), 2500), Log);
+        Assert.True(GameFixture.RunUntil(() => (ad = UnityEngine.Object.FindObjectOfType<PopupAd>()), 6000), Log);
         Assert.Equal("00:00", Level.Timer.text);
         Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.True(Level.GetComponent<StartEndArea>().EndAreaContains(p.transform.position),
             p.playerName + " " + p.CurrentState + " " + p.transform.position));
@@ -252,11 +281,12 @@ public class SingleGameTests
 
         CompetitionStats.PlayerResults[] results = CompetitionStats.Instance.GetPlayerResults();
         Assert.Equal(8, results.Length);
-        Assert.All(results, r => Assert.False(r.didNotFinish, r.name));
+        Assert.All(results, r => Assert.False(r.didNotFinish, r.name));          // the rivals came back in time
+        Assert.Contains(results, r => r.name != UserPlayerConfigure.UserName && r.fishes.Length > 0);   // and fished
         CompetitionStats.PlayerResults mine = results.Single(r => r.name == UserPlayerConfigure.UserName);
         Assert.Equal(fish.Size, mine.GetWeight(CompetitionType.Total_Weight));
         int position = 1 + results.Count(r => r.GetScore(CompetitionType.Total_Weight) > mine.GetScore(CompetitionType.Total_Weight));
-        int prize = CompetitionResults.SingleGameReward_SinglePlayer(5, position);
+        int prize = CompetitionResults.SingleGameReward_SinglePlayer(10, position);
         Assert.True(prize > 0);
         Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
         Assert.Equal(completed + 1, AchievementManager.Instance.CompetitionsCompleted);
@@ -274,12 +304,23 @@ public class SingleGameTests
         Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
     }
 
-    // The server's weather (sky, temperature, wind) changes on its timers and each change reaches the level's indicators.
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        GameFixture.Frames(1);
+        Input.SetKey(key, false);
+        GameFixture.Frames(10);
+    }
+
+    // The level's world: the server's weather (sky, temperature, wind) changes on its timers and each change reaches the
+    // level's indicators; the camera key switches the view and the wheel zooms; the map key shows the map, the depth-map key
+    // its depth colours.
     [Fact]
     public void TheServersWeatherReachesItsIndicators()
     {
         var setup = OpenSetup();
         setup.OnBoutTimeChange(4);                                          // 60 minutes, time enough for the sky to change
+        UnityEngine.Random.InitState(7);
         StartLevel(setup);
         var weather = UnityEngine.Object.FindObjectOfType<WeatherIndicator>();
         var wind = UnityEngine.Object.FindObjectOfType<WindIndicator>();
@@ -294,12 +335,82 @@ public class SingleGameTests
         }
         GameFixture.Frames(2);
         Shown();
-        Assert.InRange(game.Temperature, -25, -15);                        // winter
+        Assert.InRange(game.Temperature, -26, -14);                        // winter: -15 to -25 at the start, then a degree at a time
 
         WeatherType first = game.Sky;
         Time.timeScale = 10f;
-        Assert.True(GameFixture.RunUntil(() => game.Sky != first, 2500), Log);
+        Assert.True(GameFixture.RunUntil(() => game.Sky != first, 3000), Log);
         Shown();
+        Time.timeScale = 1f;
+
+        var camera = Camera.main.GetComponent<FollowCamera>();
+        bool rts = Configure.Instance.RTSCamera;
+        Press(KeyCode.C);
+        Assert.Equal(!rts, Configure.Instance.RTSCamera);
+        Press(KeyCode.C);
+        Assert.Equal(rts, Configure.Instance.RTSCamera);
+        float height = camera.height;
+        Input.SetAxis("Mouse ScrollWheel", 1f);
+        GameFixture.Frames(1);
+        Input.SetAxis("Mouse ScrollWheel", 0f);
+        Assert.True(camera.height < height);
+
+        var map = UnityEngine.Object.FindObjectOfType<MapPanelController>();
+        var mapCanvas = map.transform.Find("canvasGroup").GetComponent<CanvasGroup>();     // the panel's fading group
+        bool depth = DepthMapButton.ShowingDepthMap;
+        Press(KeyCode.M);
+        Assert.Equal(1f, mapCanvas.alpha);
+        Press(KeyCode.N);
+        Assert.Equal(!depth, DepthMapButton.ShowingDepthMap);
+        Press(KeyCode.M);
+        Assert.Equal(0f, mapCanvas.alpha);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
+    // The pause menu (the level's back button): it stops the clock; Continue goes on; Restart reloads the lake with a full
+    // clock; Forfeit, once confirmed, quits to the menu and saves what the player did (the hole drilled).
+    [Fact]
+    public void ThePauseMenuContinuesRestartsAndForfeits()
+    {
+        StartLevel(OpenSetup());
+        PauseScene Pause()
+        {
+            Level.OnBackButton();
+            Assert.True(GameFixture.RunUntil(() => Top() is PauseScene p && p.active, 5), Log);
+            GameFixture.Frames(1);
+            return (PauseScene)Top();
+        }
+        void Confirm()
+        {
+            Assert.True(GameFixture.RunUntil(() => Top() is PopupScreen p && p.name == "PopupOkCancel", 5), Log);
+            ((PopupScreen)Top()).ClosePopup(true);
+        }
+
+        Pause();
+        Assert.Equal(0f, Time.timeScale);
+        float left = Game.CurrentCompetition.timeLeft;
+        GameFixture.Frames(10);
+        Assert.Equal(left, Game.CurrentCompetition.timeLeft);
+        ((PauseScene)Top()).OnContinue();
+        GameFixture.Frames(10);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Game.CurrentCompetition.timeLeft < left);
+        Assert.IsType<LevelScene>(Top());
+
+        Pause().OnRestart();
+        Confirm();
+        Assert.True(GameFixture.RunUntil(() => Level && Level.Players.Length == 8 && !Game.CurrentCompetition.hasStarted, 50), Log);
+        Assert.Equal(300f, Game.CurrentCompetition.timeLeft);
+        Assert.True(GameFixture.RunUntil(() => Game.CurrentCompetition.hasStarted, 100), Log);
+
+        Level.OnDrill();
+        Assert.True(GameFixture.RunUntil(() => Level.LocalPlayer.CurrentState == Player.PlayerState.Fishing, 50), Log);
+        int holes = AchievementManager.Instance.HolesDrilled;
+        Pause().OnExit();
+        Confirm();
+        Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active, 50), Log);
+        Assert.Equal(holes + 1, AchievementManager.Instance.HolesDrilled);
+        Assert.False(NetworkServer.active);
         Assert.DoesNotContain("Exception:", Log);
     }
 }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +15,6 @@ public class StorageAndCompetitionTests
     [Fact]
     public void SavedSectionsComeBackThroughDataManagerLoad()
     {
-        // The boot starts Mono.Nat's discovery, whose async void loops never end; xunit would wait for them.
-        SynchronizationContext.SetSynchronizationContext(null);
         ForgetUserPlayerConfigure();
         string folder = GameFixture.Boot();
         GameFixture.Frames(2);

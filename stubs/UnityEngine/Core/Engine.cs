@@ -60,7 +60,7 @@ namespace UnityEngine
                 pendingStart.Clear();
                 foreach (var c in batch)
                 {
-                    if (c.started || c.destroyed || !c.enableCalled) continue;
+                    if (c.started || c.destroyed || !c.enableCalled || pendingDestroy.Contains(c) || pendingDestroy.Contains(c.gameObject)) continue;
                     c.started = true;
                     Lifecycle.Call(c, "Start");
                 }

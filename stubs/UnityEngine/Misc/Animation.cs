@@ -58,6 +58,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, string> layerState = new Dictionary<int, string>();
+        readonly HashSet<string> triggers = new HashSet<string>();
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
         List<StateMachineBehaviour> smbs;
@@ -105,7 +106,6 @@ namespace UnityEngine
                 return;
             }
         }
-        readonly HashSet<string> triggers = new HashSet<string>();
 
         public static int StringToHash(string name)
         {

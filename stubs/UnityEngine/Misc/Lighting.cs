@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public static class RenderSettings
     {
-        public static Material skybox;
+        public static Material skybox = new Material { name = "Default-Skybox" };   // a scene's lighting has its default skybox
         public static Color fogColor = Color.gray, ambientSkyColor = Color.gray, ambientEquatorColor = Color.gray, ambientGroundColor = Color.gray;
     }
 

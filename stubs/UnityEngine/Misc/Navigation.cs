@@ -52,14 +52,14 @@ namespace UnityEngine
             if (!pathSet || isStopped) { velocity = Vector3.zero; return; }
             Vector3 pos = transform.position, to = dest - pos;
             float dist = to.magnitude;
-            if (dist <= stoppingDistance || dist < 0.0001f) { ResetPath(); return; }
+            // Arrived: the agent stops but keeps its path (hasPath stays true, as in Unity) until ResetPath or a new destination.
+            if (dist <= stoppingDistance || dist < 0.0001f) { velocity = Vector3.zero; return; }
             float step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
             Vector3 dir = to / dist;
             velocity = dir * speed;
             transform.position = pos + dir * step;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);
             if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
-            if (dist - step <= Mathf.Max(stoppingDistance, 0.0001f)) pathSet = false;
         }
     }
 
