@@ -45,7 +45,6 @@ public class OnlineTests
         {
             MyNetworkManager.onChatReceive -= onChat;
             LobbyManager.DEFAULT_PORT = port;
-            System.IO.File.AppendAllText("/tmp/online_all.log", "=====TEST\n" + GameFixture.Log);
             Engine.Reset();
             LeaveStatics();
         }
@@ -172,8 +171,9 @@ public class OnlineTests
             ((MainMenuScene)Top()).OnOnline();
             Assert.True(Until(() => Top() is OnlineMenu m && m.active), GameFixture.Log.ToString());
             var menu = (OnlineMenu)Top();
-            if (menu.hostPrefab.GetComponent<HostListObject>() == null) menu.hostPrefab = (GameObject)Resources.Load("HostListObject"); // the scene's row prefab
-            menu.Refresh();
+            // The row prefab, while the asset list's OnlineMenu line does not name it (hostPrefab=HostListObject).
+            if (menu.hostPrefab.GetComponent<HostListObject>() == null) menu.hostPrefab = (GameObject)Resources.Load("HostListObject");
+            menu.Refresh();                                       // the Refresh button
             Assert.True(Until(() => menu.hostsList.GetComponentsInChildren<HostListObject>().Any(h => h.Name == "Other Lake")), GameFixture.Log.ToString());
             var row = menu.hostsList.GetComponentsInChildren<HostListObject>().First(h => h.Name == "Other Lake");
 
@@ -193,7 +193,7 @@ public class OnlineTests
             Assert.Equal("127.0.0.1", PlayerPrefs.GetString("PreviousHostIP"));
             Assert.True(Until(() => Top() is PopupScreen p && p.content.text == Translate.String("#POPUP_CONNECTION_ERROR_TIMEOUT"), 600), GameFixture.Log.ToString());
         }
-        finally { System.IO.File.AppendAllText("/tmp/online_all.log", "=====BROWSE\n" + GameFixture.Log); Engine.Reset(); LeaveStatics(); }
+        finally { Engine.Reset(); LeaveStatics(); }
     }
 
     [Fact]
@@ -278,8 +278,6 @@ public class OnlineTests
         bob.Say("/nextmap", ChatMessageType.Command);          // no competition running: nothing to end
         bob.Say("/start", ChatMessageType.Command);            // the lobby's ForceStart: START_GAME to everyone
         Assert.True(Until(() => bob.got.Contains((short)ChatMessageType.Protected_START_GAME)), GameFixture.Log.ToString());
-        bool loaded = Until(() => Configure.Instance.CurrentLevel != null);
-        System.IO.File.WriteAllText("/tmp/online_admin.log", GameFixture.Log.ToString());
-        Assert.True(loaded, GameFixture.Log.ToString());
+        Assert.True(Until(() => Configure.Instance.CurrentLevel != null), GameFixture.Log.ToString()); // the host's level loads
     });
 }

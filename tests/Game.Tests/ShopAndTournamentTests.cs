@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class ShopAndTournamentTests
+public class ShopAndTournamentTests : System.IDisposable
 {
     static GameScreen Top() => ScreenManager.Instance?.PeekScene()?.GetComponent<GameScreen>();
     static string Log => GameFixture.Log.ToString();
@@ -27,6 +27,16 @@ public class ShopAndTournamentTests
             if (f.FieldType == typeof(CompetitionEvent)) f.SetValue(null, null);
         LevelScene.HasStarted = false;
         FishingScene.Initialized = false;
+    }
+
+    // After each test: Engine.Reset drops this test's screens without OnDisable/OnDestroy, which would have taken their
+    // handlers off the key bindings and lowered the panels' shared flags; the next test starts as a new process would.
+    public void Dispose()
+    {
+        ForgetStaticState();
+        typeof(KeyBindings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(EquipmentPanel).GetProperty("PanelDisplaying").SetValue(null, false);
+        Configure.Instance.luckTimer = 0f;
     }
 
     static MainMenuScene BootToMenu(string folder = null)
@@ -328,7 +338,6 @@ public class ShopAndTournamentTests
         adButton.PlayAd();
         AdFinished(WaitTop<PopupAd>());
         Assert.Equal(adButton.LuckTime, Configure.Instance.luckTimer);
-        Configure.Instance.luckTimer = 0f;   // runtime state only (a level counts it down); later tests in this process fish without it
         GameFixture.Frames(2);
         Assert.Same(shop, Top());
         NoException();
@@ -357,6 +366,7 @@ public class ShopAndTournamentTests
         panel.Display(0.2f);
         EquipmentButton button = null;
         Assert.True(GameFixture.RunUntil(() => (button = panel.GetComponentsInChildren<EquipmentButton>().FirstOrDefault(b => b.Key == key)) != null, 30), key + "\n" + Log);
+        GameFixture.Frames(3);   // faded in
         button.GetComponent<Button>().onClick.Invoke();
         Assert.False(Inventory.IsEquipped(key) || Inventory.EquippedBait == key);   // not before OK
         panel.transform.Find("btn_equipOk").GetComponent<Button>().onClick.Invoke();

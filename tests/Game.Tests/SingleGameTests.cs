@@ -173,8 +173,8 @@ public class SingleGameTests
     {
         var setup = OpenSetup();
         setup.OnBoutTimeChange(boutTimeStep);
+        UnityEngine.Random.InitState(seed);                                 // the same rivals, weather and fish each run
         StartLevel(setup);
-        UnityEngine.Random.InitState(seed);
         Configure.Instance.Accelerometer = false;                           // the settings' tilt control off: the pointer moves the rod
         var me = (UserPlayer)Level.LocalPlayer;
         var logic = (UserPlayerFishingLogic)me.FishingLogic;
@@ -262,7 +262,7 @@ public class SingleGameTests
     [Fact]
     public void TheCompetitionEndsWithResultsAndThePrizeMoneyIsSaved()
     {
-        var (me, scene, logic) = HookAFish(5, 1);                           // a 10 minutes' competition
+        var (me, scene, logic) = HookAFish(5);
         Fight(scene, logic);
         Assert.Equal(1, me.CaughtFishAmount);
         CaughtFish fish = me.LastCaughtFish;
@@ -271,7 +271,7 @@ public class SingleGameTests
         int completed = AchievementManager.Instance.CompetitionsCompleted;
 
         PopupAd ad = null;
-        Assert.True(GameFixture.RunUntil(() => (ad = UnityEngine.Object.FindObjectOfType<PopupAd>()), 6000), Log);
+        Assert.True(GameFixture.RunUntil(() => (ad = UnityEngine.Object.FindObjectOfType<PopupAd>()), 3000), Log);
         Assert.Equal("00:00", Level.Timer.text);
         Assert.All(Level.Players.OfType<AIPlayer>(), p => Assert.True(Level.GetComponent<StartEndArea>().EndAreaContains(p.transform.position),
             p.playerName + " " + p.CurrentState + " " + p.transform.position));
@@ -286,7 +286,7 @@ public class SingleGameTests
         CompetitionStats.PlayerResults mine = results.Single(r => r.name == UserPlayerConfigure.UserName);
         Assert.Equal(fish.Size, mine.GetWeight(CompetitionType.Total_Weight));
         int position = 1 + results.Count(r => r.GetScore(CompetitionType.Total_Weight) > mine.GetScore(CompetitionType.Total_Weight));
-        int prize = CompetitionResults.SingleGameReward_SinglePlayer(10, position);
+        int prize = CompetitionResults.SingleGameReward_SinglePlayer(Game.CurrentCompetition.competitionTime, position);
         Assert.True(prize > 0);
         Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
         Assert.Equal(completed + 1, AchievementManager.Instance.CompetitionsCompleted);

@@ -54,7 +54,7 @@ namespace UnityEngine
             float dist = to.magnitude;
             // Arrived: the agent stops but keeps its path (hasPath stays true, as in Unity) until ResetPath or a new destination.
             if (dist <= stoppingDistance || dist < 0.0001f) { velocity = Vector3.zero; return; }
-            float step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
+            float step = Mathf.Min(speed * Time.deltaTime, dist);
             Vector3 dir = to / dist;
             velocity = dir * speed;
             transform.position = pos + dir * step;
