@@ -209,6 +209,7 @@ public class CombinedMovement : UserMovement
                     Clickable cl = hit.transform.GetComponent<Clickable>();
                     if(cl != null)
                     {
+                        cl.Clicked(hit);
                         return;
                     }
                 }

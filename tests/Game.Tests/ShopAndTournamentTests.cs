@@ -428,7 +428,7 @@ public class ShopAndTournamentTests : System.IDisposable
     static void Click(Clickable target) => target.Clicked(new RaycastHit());
 
     [Fact]
-    public void TheFishMarketBuysTheCatchInFreeFishingAndSellsGearOtherwiseAndTheHutIsFishedIn()
+    public void TheFishMarketBuysTheCatchInFreeFishingAndSellsGearOtherwiseAndTheHutTakesThePlayerIn()
     {
         // Free fishing: the player walks to the market, which buys the catch.
         var menu = BootToMenu();

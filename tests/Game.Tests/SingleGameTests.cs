@@ -243,7 +243,7 @@ public class SingleGameTests
     [Fact]
     public void AFishIsLostWhenTheReeledLineBreaks()
     {
-        var (me, scene, logic) = HookAFish(5);
+        var (me, scene, logic) = HookAFish(2);                               // a fish too heavy to be reeled in without a pause
         int lost = (int)typeof(AchievementManager).GetField("fishLost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AchievementManager.Instance);
         Input.SetMouseButton(0, true);                                      // reeling without a pause: the tension snaps the line
         Assert.True(GameFixture.RunUntil(() => !logic.fishFighting, 500), Log);
