@@ -171,8 +171,6 @@ public class OnlineTests
             ((MainMenuScene)Top()).OnOnline();
             Assert.True(Until(() => Top() is OnlineMenu m && m.active), GameFixture.Log.ToString());
             var menu = (OnlineMenu)Top();
-            // The row prefab, while the asset list's OnlineMenu line does not name it (hostPrefab=HostListObject).
-            if (menu.hostPrefab.GetComponent<HostListObject>() == null) menu.hostPrefab = (GameObject)Resources.Load("HostListObject");
             menu.Refresh();                                       // the Refresh button
             Assert.True(Until(() => menu.hostsList.GetComponentsInChildren<HostListObject>().Any(h => h.Name == "Other Lake")), GameFixture.Log.ToString());
             var row = menu.hostsList.GetComponentsInChildren<HostListObject>().First(h => h.Name == "Other Lake");
