@@ -25,6 +25,9 @@ public static class GameFixture
         // running (the NAT router search that MyNetworkManager starts), as a player process would not.
         System.Threading.SynchronizationContext.SetSynchronizationContext(null);
         Engine.Reset();
+        // The key bindings singleton outlives Engine.Reset with the hotkey handlers of earlier players; a new process
+        // starts without it.
+        typeof(KeyBindings).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         dataFolder ??= NewDataFolder();
         Log = new StringWriter();
         Console.SetError(Log);
