@@ -77,8 +77,6 @@ public class DedicatedServerTests
     public void AnOperatorLineReachesTheChatOfTheHostedServer()
     {
         TextReader stdin = Console.In;
-        Configure conf = Configure.Instance;
-        bool dedicated = conf.Dedicated, online = conf.IsOnline;
         var seen = new List<ChatMessage>();
         MyNetworkManager.ChatEvent onChat = m => seen.Add(m);
         var typed = new AnonymousPipeServerStream(PipeDirection.Out);
@@ -93,7 +91,7 @@ public class DedicatedServerTests
             MyNetworkManager.onChatReceive += onChat;
 
             // DedicatedServer.Start stops without -batchmode on the test host's command line: host as it and NextMap do.
-            conf.Dedicated = conf.IsOnline = true;
+            Configure.Instance.Dedicated = Configure.Instance.IsOnline = true;
             MyNetworkManager manager = (MyNetworkManager)NetworkManager.singleton;
             Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Evening, CompetitionType.Total_Weight, Season.Winter, 30, false);
             manager.CreateHost(new HostData { name = "Test Lake", maxPlayers = 4, map = "Level_Forest_Lake", season = "Winter", dayTime = "Evening", time = "30" });
@@ -117,9 +115,8 @@ public class DedicatedServerTests
             typed.Dispose();
             Console.SetIn(stdin);
             MyNetworkManager.onChatReceive -= onChat;
-            conf.Dedicated = dedicated;
-            conf.IsOnline = online;
             Engine.Reset();
+            GameFixture.ForgetStaticState();
         }
     }
 }

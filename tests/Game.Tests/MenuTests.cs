@@ -19,13 +19,8 @@ public class MenuTests
     static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
     static IEnumerable<Transform> Children(Transform t) => t.Cast<Transform>();
 
-    // A new process starts without the game's static state: the settings and user singletons and the open database
-    // connections outlive Engine.Reset, so they are dropped here.
     static MainMenuScene Boot(string folder = null)
     {
-        typeof(Configure).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(UserPlayerConfigure).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        ((IDictionary)typeof(DatabaseConnection).GetField("databases", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         GameFixture.Boot(folder);
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         return (MainMenuScene)Top();

@@ -46,17 +46,8 @@ public class OnlineTests
             MyNetworkManager.onChatReceive -= onChat;
             LobbyManager.DEFAULT_PORT = port;
             Engine.Reset();
-            LeaveStatics();
+            GameFixture.ForgetStaticState();
         }
-    }
-
-    // The game's statics that outlive Engine.Reset (it runs no OnDestroy): back to a player who never went online.
-    static void LeaveStatics()
-    {
-        typeof(OnlineLobby).GetProperty("InLobby").SetValue(null, false);
-        LevelScene.HasStarted = false;
-        Configure.Instance.IsOnline = false;
-        Configure.Instance.ActiveLevel = "";
     }
 
     // Main menu → Online → Host → the game settings screen in online mode → Create game → the lobby.
@@ -191,7 +182,7 @@ public class OnlineTests
             Assert.Equal("127.0.0.1", PlayerPrefs.GetString("PreviousHostIP"));
             Assert.True(Until(() => Top() is PopupScreen p && p.content.text == Translate.String("#POPUP_CONNECTION_ERROR_TIMEOUT"), 600), GameFixture.Log.ToString());
         }
-        finally { Engine.Reset(); LeaveStatics(); }
+        finally { Engine.Reset(); GameFixture.ForgetStaticState(); }
     }
 
     [Fact]

@@ -12,36 +12,15 @@ public class ShopAndTournamentTests : System.IDisposable
     static string Log => GameFixture.Log.ToString();
     static PlayerInventory Inventory => UserPlayerConfigure.Instance.UserInventory;
 
-    // A new process starts without the game's static state, which outlives Engine.Reset: the lazy singletons, the running
-    // tournament, the equipment panels' shared flags and events, the level's static events and flags.
-    static void ForgetStaticState()
-    {
-        const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
-        typeof(UserPlayerConfigure).GetField("initialized", S).SetValue(null, false);
-        typeof(TournamentSetup).GetField("instance", S).SetValue(null, null);
-        Game.CurrentTournament = null;
-        typeof(EquipmentPanel).GetField("panelInTransition", S).SetValue(null, false);
-        EquipmentPanel.PanelOpen = null;
-        EquipmentButton.OnItemSelect = null;
-        foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            if (f.FieldType == typeof(CompetitionEvent)) f.SetValue(null, null);
-        LevelScene.HasStarted = false;
-        FishingScene.Initialized = false;
-    }
-
     // After each test: Engine.Reset drops this test's screens without OnDisable/OnDestroy, which would have taken their
     // handlers off the key bindings and lowered the panels' shared flags; the next test starts as a new process would.
     public void Dispose()
     {
-        ForgetStaticState();
-        typeof(KeyBindings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(EquipmentPanel).GetProperty("PanelDisplaying").SetValue(null, false);
-        Configure.Instance.luckTimer = 0f;
+        GameFixture.ForgetStaticState();
     }
 
     static MainMenuScene BootToMenu(string folder = null)
     {
-        ForgetStaticState();
         GameFixture.Boot(folder);
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         return (MainMenuScene)Top();

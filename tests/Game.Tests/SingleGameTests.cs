@@ -15,23 +15,9 @@ public class SingleGameTests
     static LevelScene Level => Configure.Instance.CurrentLevel;
     static string Log => GameFixture.Log.ToString();
 
-    // A new process starts without the game's static state: the level's static events, the fishing scene flag, the user's
-    // configuration and the key bindings (with the handlers of the last run's objects) outlive Engine.Reset, so they are
-    // dropped here.
-    static void ForgetStaticState()
-    {
-        foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            if (f.FieldType == typeof(CompetitionEvent)) f.SetValue(null, null);
-        LevelScene.HasStarted = false;
-        FishingScene.Initialized = false;
-        typeof(UserPlayerConfigure).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        typeof(KeyBindings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
     // Boot → main menu → Single game: the setup screen.
     static SingleGameSetupScene OpenSetup()
     {
-        ForgetStaticState();
         GameFixture.Boot();
         NetworkServer.dontListen = true;
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
@@ -298,7 +284,6 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
 
         // The next start loads the money saved with the results.
-        ForgetStaticState();
         GameFixture.Boot(folder);
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);

@@ -6,16 +6,9 @@ using Xunit;
 
 public class StorageAndCompetitionTests
 {
-    // UserPlayerConfigure's lazy singleton outlives Engine.Reset and the game offers no way to drop it; a new run starts without it.
-    static void ForgetUserPlayerConfigure()
-    {
-        typeof(UserPlayerConfigure).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-    }
-
     [Fact]
     public void SavedSectionsComeBackThroughDataManagerLoad()
     {
-        ForgetUserPlayerConfigure();
         string folder = GameFixture.Boot();
         GameFixture.Frames(2);
         UserPlayerConfigure.UserName = "Tester";
@@ -32,7 +25,6 @@ public class StorageAndCompetitionTests
         Assert.True(File.Exists(Path.Combine(folder, "IceLakesData.bytes")));
 
         // A new run on the same data folder: its Game loads the save file.
-        ForgetUserPlayerConfigure();
         TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record = 0;
         GameFixture.Boot(folder);
 
