@@ -103,21 +103,26 @@ public class SingleGameTests
         Assert.Equal(1, fifteen);
     }
 
-    // Walks to a spot on the ice by a click on the ground (the pointer's ray through the level camera, as the movement code
-    // casts it) and drills there with the drill button's handler; the fishing scene plays the drilling, which lasts
+    // Walks to a spot on the ice by a touch that ends on the ground (CombinedMovement casts the pointer's ray through the
+    // level camera) and drills there with the drill button's handler; the fishing scene plays the drilling, which lasts
     // 1.5 s per step of ice (low counts as two) plus 2 s per step of drill width. In the hole: fresh bait, a lure, leave.
     [Fact]
-    public void ThePlayerWalksToASpotAndDrillsAHole()
+    public void ThePlayerWalksToATouchedSpotAndDrillsAHole()
     {
         StartLevel(OpenSetup());
         var me = (UserPlayer)Level.LocalPlayer;
-        Vector3 spot = new Vector3(8f, 0f, 9f);
-        Ray ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(spot));
-        Assert.True(Physics.Raycast(ray, out RaycastHit hit, 200f));
-        me.MoveToMouse(hit);
+        Vector3 spot = new Vector3(8f, 0f, 9f), start = me.transform.position;
+        var stats = me.GetComponent<PlayStatsCounter>();
+        float walked = stats.DistanceWalked;
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(spot));
+        Input.SetTouch(true);
+        GameFixture.Frames(2);
+        Assert.Equal(Player.PlayerState.Idle, me.CurrentState);             // the player walks when the touch ends
+        Input.SetTouch(false);
         Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Running, 5), Log);
         Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 100), Log);
         Assert.True(Vector3.Distance(new Vector3(me.transform.position.x, 0f, me.transform.position.z), spot) < 1f, me.transform.position.ToString());
+        Assert.InRange(stats.DistanceWalked - walked, Vector3.Distance(start, spot) * Player.WORLD_UNIT_SCALE * 0.9f, float.MaxValue);
 
         Level.OnDrill();
         Assert.Equal(Player.PlayerState.Drilling, me.CurrentState);

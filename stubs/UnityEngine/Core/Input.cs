@@ -1,4 +1,5 @@
-// Stand-in for Unity's Input (engine host, not rebuilt): no device; all up or zero unless a test or the start sets state.
+// Stand-in for Unity's Input (engine host, not rebuilt): no device; all up or zero unless a test or the start sets state
+// (keys, mouse buttons and pointer, axes, one touch at the pointer, acceleration).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,14 +18,19 @@ namespace UnityEngine
         // Held state as set by the hooks; the frame view (down/up) is taken at the start of each Engine.Step.
         static readonly HashSet<string> held = new HashSet<string>(), frameHeld = new HashSet<string>(), lastHeld = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static Vector3 mouse;
+        static Vector3 mouse, acceleration_, touchAt;
         static string pendingString = "", frameString = "";
+        // One finger, at the pointer's position: held as set by SetTouch, its phase taken at the start of each frame.
+        static bool touchHeld;
+        static Touch[] frameTouches = new Touch[0];
 
         public static void SetKey(KeyCode key, bool down) => Set("k:" + key, down);
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
         public static void SetButton(string buttonName, bool down) => Set("b:" + buttonName, down);
         public static void SetMousePosition(Vector3 position) => mouse = position;
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+        public static void SetTouch(bool down) => touchHeld = down;
+        public static void SetAcceleration(Vector3 value) => acceleration_ = value;
         public static void AddInputString(string text) => pendingString += text;
         static void Set(string id, bool down) { if (down) held.Add(id); else held.Remove(id); }
 
@@ -33,8 +39,16 @@ namespace UnityEngine
             lastHeld.Clear(); lastHeld.UnionWith(frameHeld);
             frameHeld.Clear(); frameHeld.UnionWith(held);
             frameString = pendingString; pendingString = "";
+            bool touching = frameTouches.Length == 1 && frameTouches[0].phase != TouchPhase.Ended;
+            TouchPhase phase = !touchHeld ? TouchPhase.Ended : !touching ? TouchPhase.Began : mouse != touchAt ? TouchPhase.Moved : TouchPhase.Stationary;
+            frameTouches = touchHeld || touching ? new[] { new Touch { phase = phase } } : new Touch[0];
+            touchAt = mouse;
         }
-        internal static void Reset() { held.Clear(); frameHeld.Clear(); lastHeld.Clear(); axes.Clear(); mouse = Vector3.zero; pendingString = frameString = ""; }
+        internal static void Reset()
+        {
+            held.Clear(); frameHeld.Clear(); lastHeld.Clear(); axes.Clear(); mouse = acceleration_ = touchAt = Vector3.zero; pendingString = frameString = "";
+            touchHeld = false; frameTouches = new Touch[0];
+        }
 
         static bool Now(string id) => frameHeld.Contains(id);
         static bool Down(string id) => frameHeld.Contains(id) && !lastHeld.Contains(id);
@@ -67,10 +81,10 @@ namespace UnityEngine
         public static string inputString => frameString;
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
-        public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
-        public static Touch GetTouch(int index) => touches[index];
-        public static Vector3 acceleration => Vector3.zero;
+        public static int touchCount => frameTouches.Length;
+        public static Touch[] touches => (Touch[])frameTouches.Clone();
+        public static Touch GetTouch(int index) => frameTouches[index];
+        public static Vector3 acceleration => acceleration_;
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool mousePresent => true;
     }
