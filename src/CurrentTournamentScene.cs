@@ -129,8 +129,9 @@ public class CurrentTournamentScene : GameScreen {
 
 	// Actually handle forfeiting
 	private void Forfeit() {
-		// Clears the tournament before leaving, so the main menu no longer finds one in progress.
+		// Clears and saves the tournament before leaving, so the main menu no longer finds one in progress.
 		TournamentSetup.ClearTournament();
+		DataManager.Instance.Save();
 
 		OnBackButton ();
 	}

@@ -285,8 +285,7 @@ public class EquipmentPanel : MonoBehaviour
 		{
 			return;
 		}
-		hidden = !hidden;
-		if (hidden)
+		if (!hidden)
 		{
 			Hide(time);
 		}

@@ -1085,7 +1085,10 @@ public class LevelScene : GameScreen
         yield return new WaitForSeconds(3.0f);
         Time.timeScale = 1.0f;
 
-        if (Game.CurrentCompetition.isTournament)
+        // A dedicated server has no screen to close the ad popup with: it goes straight to the results.
+        if (Configure.Instance.Dedicated)
+            ScreenManager.Instance.ReplaceScene("CompetitionResults");
+        else if (Game.CurrentCompetition.isTournament)
         {
 #if !UNITY_EDITOR
 

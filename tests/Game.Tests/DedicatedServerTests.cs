@@ -73,6 +73,49 @@ public class DedicatedServerTests
         Assert.Equal(new[] { 0, 1, 2, 0, 1 }, new[] { config.GetNextMap(), config.GetNextMap(), config.GetNextMap(), config.GetNextMap(), config.GetNextMap() });
     }
 
+    // Two maps of a minute each: the lobby's countdown (5 s once a player is in, here /start) starts round 1, its end goes
+    // straight to the results (no ad popup waits on a server), which load map 2 into the lobby; round 2 brings back map 1.
+    [Fact]
+    public void TheServerPlaysARoundAndRotatesThroughItsMaps()
+    {
+        try
+        {
+            GameFixture.Boot(null, "-batchmode");
+            NetworkServer.dontListen = true;
+            Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<ServerConsole>() != null, 10), GameFixture.Log.ToString());
+            // DedicatedServer.Start stops without -batchmode on the test host's command line: set up as it does.
+            Configure.Instance.Dedicated = Configure.Instance.IsOnline = true;
+            ServerConfig.Instance.Maps = new[]
+            {
+                new ServerConfig.ServerMapConfig { Level = "Level_Forest_Lake", GameMode = CompetitionType.Total_Weight, TimeLimit = 1, Season = Season.Winter, DayTime = TimeOfDay.Evening },
+                new ServerConfig.ServerMapConfig { Level = "Level_Duck_Pond", GameMode = CompetitionType.Biggest_Fish, TimeLimit = 1, Season = Season.Spring, DayTime = TimeOfDay.Morning },
+            };
+            typeof(DedicatedServer).GetField("networkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, NetworkManager.singleton);
+            DedicatedServer.NextMap();
+            void InLobbyWith(string map)
+            {
+                Assert.True(GameFixture.RunUntil(() => OnlineLobby.InLobby && OnlineLobby.Instance.isActiveAndEnabled, 100), GameFixture.Log.ToString());
+                Assert.Equal(map, Game.CurrentCompetition.mapInfo.mapId);
+                Assert.Equal(map, Configure.Instance.ActiveLevel);
+            }
+            foreach (string map in new[] { "Level_Forest_Lake", "Level_Duck_Pond" })
+            {
+                InLobbyWith(map);
+                OnlineLobby.Instance.ForceStart();
+                Assert.True(GameFixture.RunUntil(() => Configure.Instance.CurrentLevel && Game.CurrentCompetition.hasStarted, 300), GameFixture.Log.ToString());
+                Time.timeScale = 10f;
+                Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<CompetitionResults>() != null, 500), GameFixture.Log.ToString());
+            }
+            InLobbyWith("Level_Forest_Lake");
+            Assert.DoesNotContain("Exception:", GameFixture.Log.ToString());
+        }
+        finally
+        {
+            Engine.Reset();
+            GameFixture.ForgetStaticState();
+        }
+    }
+
     [Fact]
     public void AnOperatorLineReachesTheChatOfTheHostedServer()
     {

@@ -39,7 +39,7 @@ public static class GameFixture
 
     // A new process starts without the game's static state, which outlives Engine.Reset (it runs no OnDisable or
     // OnDestroy): the lazy singletons (settings, user configuration, key bindings with the hotkey handlers of earlier
-    // players, the running tournament), the open database connections, the level's static events and flags and the
+    // players, the running tournament, the server's settings), the open database connections, the level's static events and flags and the
     // equipment panels' shared flags and events.
     public static void ForgetStaticState()
     {
@@ -48,6 +48,7 @@ public static class GameFixture
         typeof(UserPlayerConfigure).GetField("initialized", S).SetValue(null, false);
         typeof(KeyBindings).GetField("instance", S).SetValue(null, null);
         typeof(TournamentSetup).GetField("instance", S).SetValue(null, null);
+        typeof(ServerConfig).GetField("instance", S).SetValue(null, null);
         Game.CurrentTournament = null;
         ((IDictionary)typeof(DatabaseConnection).GetField("databases", S).GetValue(null)).Clear();
         foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

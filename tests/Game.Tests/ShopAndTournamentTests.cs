@@ -119,6 +119,21 @@ public class ShopAndTournamentTests : System.IDisposable
         NoException();
     }
 
+    [Fact]
+    public void AnEquipmentPanelToggledTwiceOpensAndShuts()
+    {
+        var shop = OpenShop(BootToMenu());
+        var baits = shop.GetComponentsInChildren<ShopEquipmentPanel>(true).Single(p => p.myType == EquipmentPanel.EquipmentType.Bait);
+        Assert.Equal(0f, baits.canvasGroup.alpha);
+        baits.Toggle(0.2f);
+        GameFixture.Frames(5);
+        Assert.Equal(1f, baits.canvasGroup.alpha);
+        baits.Toggle(0.2f);
+        GameFixture.Frames(5);
+        Assert.Equal(0f, baits.canvasGroup.alpha);
+        NoException();
+    }
+
     static string RowName(Component row) => row.transform.Find("playerName").GetComponent<Text>().text;
 
     [Fact]
@@ -266,6 +281,23 @@ public class ShopAndTournamentTests : System.IDisposable
         BootToMenu(folder);
         Assert.Equal(1, TournamentSetup.Instance.GetTournament("#TOURNAMENT_1").record);
         Assert.Equal(money + t.Rewards[0], Inventory.Money);
+        Assert.Null(Game.CurrentTournament);
+        NoException();
+    }
+
+    // A forfeited tournament stays forfeited in the next run, though one of its competitions was saved.
+    [Fact]
+    public void AForfeitedTournamentIsGoneAfterARestart()
+    {
+        string folder = GameFixture.NewDataFolder();
+        BootToMenu(folder).OnTournaments();
+        WaitTop<TournamentsScene>().tournamentsList.GetComponentsInChildren<TournamentButton>()[0].bigButton.onClick.Invoke();
+        PlayCompetition().OnContinue();
+        WaitTop<CurrentTournamentScene>().OnForfeit();
+        WaitTop<PopupScreen>().ClosePopup(true);
+        WaitTop<MainMenuScene>();
+
+        BootToMenu(folder);
         Assert.Null(Game.CurrentTournament);
         NoException();
     }
