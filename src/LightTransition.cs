@@ -91,6 +91,9 @@ public class LightTransition : MonoBehaviour {
 
 		if (skyMaterial == null)
 			skyMaterial = RenderSettings.skybox;
+		// A level whose sky is drawn by its SkyboxController layers has no skybox (their Awake clears it): nothing to blend.
+		if (skyMaterial == null)
+			yield break;
 
 		while (normalizedTime < 1) {
 			normalizedTime += Time.deltaTime / time;

@@ -334,7 +334,8 @@ public class ShopAndTournamentTests : System.IDisposable
         setup.transform.Find("competitionTypesList").GetChild((int)type).GetComponent<Button>().onClick.Invoke();
         setup.OnStart();
         Assert.True(GameFixture.RunUntil(() => Configure.Instance.CurrentLevel && Configure.Instance.CurrentLevel.LocalPlayer
-            && (type == CompetitionType.Free || Game.CurrentCompetition.hasStarted), 300), Log);
+            && Game.CurrentCompetition.hasStarted, 300), Log);
+        GameFixture.Frames(2);   // free fishing lets the player go 0.1 s after the start
         return Configure.Instance.CurrentLevel;
     }
 
@@ -393,65 +394,77 @@ public class ShopAndTournamentTests : System.IDisposable
         NoException();
     }
 
-    // A lake object placed as the level scene holds it, 10 m beside the player (network objects spawned as the host does).
-    static T Place<T>(string prefab, Player near, Vector3 offset) where T : Component
+    // A click on the ice there (the pointer's ray through the level camera, as the movement code casts it), then the walk.
+    static void WalkTo(UserPlayer me, Vector3 spot)
     {
-        var go = (GameObject)Object.Instantiate(Resources.Load(prefab));
-        go.transform.position = new Vector3(near.transform.position.x, 0f, near.transform.position.z) + offset;
-        if (go.GetComponent<UnityEngine.Networking.NetworkIdentity>()) UnityEngine.Networking.NetworkServer.Spawn(go);
-        return go.GetComponent<T>();
+        Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(spot)), out RaycastHit hit, 200f));
+        me.MoveToMouse(hit);
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Running, 5), Log);
+        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 300), Log);
     }
 
-    // The pointer's hit on the object (CombinedMovement reads touches only, which the stand-in has none of, so the test clicks
-    // the Clickable as the pointer handling would).
+    // The pointer's hit on the object, handed to its Clickable as the touch handling (CombinedMovement) does.
     static void Click(Clickable target) => target.Clicked(new RaycastHit());
 
+    // The lake's own market: in free fishing the player walks up to it, it buys the catch and leads on to its shop; in a
+    // competition it is the shop.
     [Fact]
-    public void TheFishMarketBuysTheCatchInFreeFishingAndSellsGearOtherwiseAndTheHutTakesThePlayerIn()
+    public void TheFishMarketBuysTheCatchInFreeFishingAndSellsGearOtherwise()
     {
-        // Free fishing: the player walks to the market, which buys the catch.
         var menu = BootToMenu();
         LevelScene level = StartSingleGame(menu, CompetitionType.Free);
         var me = (UserPlayer)level.LocalPlayer;
-        Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 100), Log);
-        GameFixture.Frames(10);
-        var market = Place<FishMarket>("FishMarket", me, new Vector3(10f, 0f, 0f));
-        GameFixture.Frames(1);
-        Assert.Equal(market.transform.position, level.MarketPosition);
+        var market = Object.FindObjectOfType<FishMarket>();
+        Assert.Equal(market.transform.position, level.MarketPosition);   // the maps' marker
+        WalkTo(me, market.transform.position + market.shopEntrance);
         me.AddCaughtFish(new CaughtFish(Fishes.Perch, 1500f, 1f));
         me.AddCaughtFish(new CaughtFish(Fishes.Pike, 2500f, 1f));
         int money = Inventory.Money, reward = (int)(2f * 4000f / 100f);
         Click(market);
-        var sell = WaitTop<FishMarketPopup>(200);
-        Assert.True(Vector3.Distance(me.transform.position, market.transform.position + market.shopEntrance) < 1.5f);
+        var sell = WaitTop<FishMarketPopup>(5);
         Assert.Equal(Formatter.Money(reward), sell.rewardLabel.text);
         sell.ClosePopup(true);   // Sell
         Assert.Equal(money + reward, Inventory.Money);
         Assert.Empty(me.CaughtFishes);
 
-        // The hut: the player walks to its door and in, and the hut is his.
-        var hut = Place<FishingHut>("FishingHut", me, new Vector3(0f, 0f, -10f));
-        GameFixture.Frames(2);
-        Click(hut);
-        Assert.True(GameFixture.RunUntil(() => me.IsInHut && me.CurrentState == Player.PlayerState.Idle
-            && Vector3.Distance(me.transform.position, hut.transform.position + hut.inside) < 1f, 300), Log);
-        Assert.True(hut.occupied);
-        NoException();
-
-        // In a competition the market is the shop.
-        menu = BootToMenu();
-        level = StartSingleGame(menu, CompetitionType.Total_Weight);
-        me = (UserPlayer)level.LocalPlayer;
-        market = Place<FishMarket>("FishMarket", me, new Vector3(10f, 0f, 0f));
-        GameFixture.Frames(1);
         Click(market);
-        var shop = WaitTop<PopupMarketBuy>(200);
+        WaitTop<FishMarketPopup>(5).BuyGear();
+        var shop = WaitTop<PopupMarketBuy>();
         Assert.True(GameFixture.RunUntil(() => ShopButton(shop, "#JIG_MOR_2") != null, 30), Log);
         money = Inventory.Money;
         ShopButton(shop, "#JIG_MOR_2").GetComponent<Button>().onClick.Invoke();
         WaitTop<ShopItemDetailWindow>().ClosePopup(true);
         Assert.True(Inventory.Contains("#JIG_MOR_2"));
         Assert.Equal(money - 200, Inventory.Money);
+        NoException();
+
+        menu = BootToMenu();
+        level = StartSingleGame(menu, CompetitionType.Total_Weight);
+        Click(Object.FindObjectOfType<FishMarket>());   // from the start: the player walks there first
+        WaitTop<PopupMarketBuy>(300);
+        NoException();
+    }
+
+    // The lake's own hut: the player walks to its door and in, drills the hut's hole and fishes there, and leaving the hole
+    // takes him out of the door and frees the hut.
+    [Fact]
+    public void TheFishingHutTakesThePlayerInToDrillAndOutAgain()
+    {
+        LevelScene level = StartSingleGame(BootToMenu(), CompetitionType.Free);
+        var me = (UserPlayer)level.LocalPlayer;
+        var hut = Object.FindObjectOfType<FishingHut>();
+        Click(hut);
+        FishingScene scene = null;
+        Assert.True(GameFixture.RunUntil(() => (scene = Object.FindObjectOfType<FishingScene>()) && scene.audioSource && !scene.InDrillAnimation
+            && me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+        Assert.True(me.IsInHut && hut.occupied);
+        Assert.Equal(Player.PlayerState.Fishing, me.CurrentState);
+        Assert.True(Vector3.Distance(me.MyHole.transform.position, hut.transform.position + hut.inside) < 1f);
+
+        scene.LeaveScene();
+        Assert.True(GameFixture.RunUntil(() => !me.IsInHut && me.CurrentState == Player.PlayerState.Idle, 100), Log);
+        Assert.False(hut.occupied);
+        Assert.True(Vector3.Distance(me.transform.position, hut.transform.position + hut.entrance) < 1f);
         NoException();
     }
 }

@@ -152,6 +152,34 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
     }
 
+    // The lake's animals wander off the start; a player walking up to one (into its trigger) makes it flee at full speed, and
+    // its run leaves footprints.
+    [Fact]
+    public void AnAnimalFleesFromThePlayerAndLeavesFootprints()
+    {
+        var setup = OpenSetup();
+        UnityEngine.Random.InitState(3);
+        StartLevel(setup);
+        var me = (UserPlayer)Level.LocalPlayer;
+        var animals = UnityEngine.Object.FindObjectsOfType<ScaredAnimal>();
+        Assert.Equal(new[] { "Bear", "Stag", "Wolf" }, animals.Select(a => a.GetType().Name).OrderBy(n => n));
+        ScaredAnimal bear = animals.OfType<Bear>().Single();
+        var agent = bear.GetComponent<NavMeshAgent>();
+        int Prints() => UnityEngine.Object.FindObjectsOfType<AnimalFootprints>().Sum(f => f.GetComponent<MeshFilter>().mesh.vertices
+            .Count(v => Vector3.Distance(v, bear.transform.position) < 10f));
+        Assert.Equal(0, Prints());
+        Assert.True(GameFixture.RunUntil(() =>
+        {
+            if (me.CurrentState == Player.PlayerState.Idle && Physics.Raycast(Camera.main.ScreenPointToRay(
+                Camera.main.WorldToScreenPoint(bear.transform.position)), out RaycastHit hit, 200f)) me.MoveToMouse(hit);
+            return agent.speed == bear.fullSpeed;
+        }, 1500), Log);
+        GameFixture.Frames(20);
+        Assert.True(Vector3.Distance(bear.transform.position, me.transform.position) > 15f);
+        Assert.True(Prints() > 0);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
     // Drills at the start, waits for the fishing scene, lowers the jig (the fishing button), raises it a little with the
     // wheel and jigs it with the pointer held down until the server's fish timer makes a fish bite; then a quick drag up
     // pulls the line.
@@ -298,7 +326,7 @@ public class SingleGameTests
     }
 
     // The level's world: the server's weather (sky, temperature, wind) changes on its timers and each change reaches the
-    // level's indicators; the camera key switches the view and the wheel zooms; the map key shows the map, the depth-map key
+    // level's indicators and sky; the camera key switches the view (third person stands behind the player) and the wheel zooms; the map key shows the map, the depth-map key
     // its depth colours.
     [Fact]
     public void TheServersWeatherReachesItsIndicators()
@@ -328,10 +356,15 @@ public class SingleGameTests
         Shown();
         Time.timeScale = 1f;
 
+        GameFixture.Frames(30);                                             // the level's sky layer has faded to the sky
+        Assert.Equal(game.Sky > 0 ? 1f : 0f, UnityEngine.Object.FindObjectOfType<SkyboxController>().GetComponent<Renderer>().material.color.a);
+
         var camera = Camera.main.GetComponent<FollowCamera>();
         bool rts = Configure.Instance.RTSCamera;
         Press(KeyCode.C);
         Assert.Equal(!rts, Configure.Instance.RTSCamera);
+        Vector3 seen = Level.LocalPlayer.transform.InverseTransformPoint(camera.transform.position);
+        Assert.True(seen.z < -2f && seen.y > 1f, seen.ToString());          // third person: behind and above the player
         Press(KeyCode.C);
         Assert.Equal(rts, Configure.Instance.RTSCamera);
         float height = camera.height;

@@ -11,16 +11,18 @@ namespace UnityEngine
     // Format, one entry a line ('#' starts a comment line):
     //   scene <Name>: <Type> [<Type> ...] [<field>=<Prefab>[,<Prefab>...] ...]
     //   prefab <Name>: <Type> [<Type> ...] [<field>=<Prefab>[,<Prefab>...] ...]
-    //   asset <Name>: <EngineAssetType>          (a blank art asset Resources.Load finds under that name, even when
-    //                                             loaded without a type; a Name ending in * matches every path it starts)
+    //   asset <Name>: <EngineAssetType> [<field>=<JSON> ...]   (a blank art asset Resources.Load finds under that name, even
+    //                                             when loaded without a type; a Name ending in * matches every path it
+    //                                             starts; field=JSON sets a plain field of it, e.g. an AnimationClip's events)
     // Types are component class names (simple or full), added in order to a root GameObject named after the last
     // segment of <Name>. field=Prefab sets that serialized field of the first root component having it to the named
     // prefab (its GameObject, or its component of the field's type; comma-separated for arrays and lists); for an art
     // field (AudioClip, Texture2D...) a blank asset of that name. field=+Prefab puts an instance of the prefab in as a child
     // of the root (an object of the scene or prefab itself, as Unity scenes hold more objects than one root) and sets the field
-    // to it; a lone +Prefab token adds such a child without a field. A field of a plain type (number, bool, string, struct,
-    // serializable class, or arrays of them) takes a JSON value without spaces, e.g. positions=[{"radius":40}]. layer=<Name>
-    // and tag=<Tag> set the root object's own layer and tag when no root component has a field of that name.
+    // to it; a lone +Prefab token adds such a child without a field, and +Prefab@{"x":10,"y":0,"z":20} puts that child at
+    // the local position given. A field of a plain type (number, bool, string, struct, serializable class, or arrays of them)
+    // takes a JSON value without spaces, e.g. positions=[{"radius":40}]. layer=<Name> and tag=<Tag> set the root object's
+    // own layer and tag when no root component has a field of that name.
     internal static class AssetList
     {
         internal sealed class Entry { public string kind, name; public List<string> types = new List<string>(); public List<(string field, string value)> fields = new List<(string, string)>(); }
@@ -117,7 +119,13 @@ namespace UnityEngine
                 var root = new GameObject(e.name.Substring(e.name.LastIndexOf('/') + 1), true);
                 foreach (var tn in e.types)
                 {
-                    if (tn.StartsWith("+")) { PrefabAs(tn, typeof(GameObject), root); continue; }
+                    if (tn.StartsWith("+"))
+                    {
+                        int at = tn.IndexOf('@');
+                        var child = (GameObject)PrefabAs(at < 0 ? tn : tn.Substring(0, at), typeof(GameObject), root);
+                        if (at > 0 && child != null) child.tf.localPosition = System.Text.Json.JsonSerializer.Deserialize<Vector3>(tn.Substring(at + 1), Json);
+                        continue;
+                    }
                     var t = ResolveType(tn);
                     if (t != null) root.AddComponent(t);
                 }
@@ -182,6 +190,17 @@ namespace UnityEngine
             if (field == "layer") root.layer = LayerMask.NameToLayer(value);
             else if (field == "tag") root.tag = value;
             else Debug.LogError("Assets.txt: no field " + field + " on " + root.name);
+        }
+        // A blank asset of an asset line, with the plain fields the line gives it.
+        internal static Object Fill(Object asset, Entry e)
+        {
+            foreach (var (field, value) in e.fields)
+            {
+                var f = FieldOf(asset.GetType(), field);
+                if (f != null) f.SetValue(asset, System.Text.Json.JsonSerializer.Deserialize(value, f.FieldType, Json));
+                else Debug.LogError("Assets.txt: no field " + field + " on " + e.name);
+            }
+            return asset;
         }
         static readonly System.Text.Json.JsonSerializerOptions Json = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
 

@@ -110,6 +110,7 @@ namespace UnityEngine
                     RunCoroutines(Coroutine.Phase.Fixed);
                     Time.EndFixed();
                 }
+                Physics.Triggers();
                 RunTimers();
                 Each("Update");
                 RunCoroutines(Coroutine.Phase.Update);

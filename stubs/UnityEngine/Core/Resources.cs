@@ -54,7 +54,7 @@ namespace UnityEngine
             else if ((type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type)) && AssetList.Prefab(path) is GameObject p)
                 result = type.IsAssignableFrom(typeof(GameObject)) ? p : p.GetComponent(type);
             else if (AssetList.FindAsset(path) is AssetList.Entry e && e.types.Count > 0 && (engineAsm.GetType(e.types[0]) ?? engineAsm.GetType("UnityEngine." + e.types[0])) is Type at && type.IsAssignableFrom(at))
-                result = Blank(at, Path.GetFileName(path));
+                result = AssetList.Fill(Blank(at, Path.GetFileName(path)), e);
             else if (IsBlankAssetType(type)) result = Blank(type, Path.GetFileName(path));
             if (result != null && !(result is Component)) cache[key] = result;
             return result;

@@ -10,6 +10,13 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length;
+        public AnimationEvent[] events = new AnimationEvent[0];
+    }
+
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
     }
 
     public struct AnimatorStateInfo
@@ -144,12 +151,25 @@ namespace UnityEngine
         public float length => clip != null ? clip.length : 0f;
     }
 
-    // Legacy clips finish at once: nothing is ever reported as playing.
+    // Legacy clips finish at once: nothing is ever reported as playing. The clip last played, when it has events, runs on in
+    // a loop at its state's speed and sends each event's message to the object as its time passes. A state takes its clip
+    // from the ones the component holds (Unity's animations list; clips= in the asset list), else a blank one.
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        AnimationClip[] clips = new AnimationClip[0];
+        AnimationState current;
         public AnimationClip clip;
         public bool isPlaying => false;
+
+        void Update()
+        {
+            var c = current?.clip;
+            if (c == null || c.length <= 0f) return;
+            float from = current.time, to = current.time += Time.deltaTime * current.speed;
+            foreach (var e in c.events)
+                if (Mathf.Floor((to - e.time) / c.length) > Mathf.Floor((from - e.time) / c.length)) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+        }
 
         public AnimationState this[string name] => State(name);
         AnimationState State(string name)
@@ -157,13 +177,13 @@ namespace UnityEngine
             if (name == null) return null;
             if (!states.TryGetValue(name, out var s))
             {
-                var c = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
+                var c = clips.FirstOrDefault(x => x != null && x.name == name) ?? (clip != null && clip.name == name ? clip : new AnimationClip { name = name });
                 states[name] = s = new AnimationState { name = name, clip = c };
             }
             return s;
         }
         public bool Play() => Play(clip != null ? clip.name : null);
-        public bool Play(string animation) { State(animation); return animation != null; }
+        public bool Play(string animation) { current = State(animation); return animation != null; }
         public void CrossFade(string animation, float fadeLength) => Play(animation);
         public bool IsPlaying(string name) => false;
         public void Stop() { }

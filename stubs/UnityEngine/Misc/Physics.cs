@@ -1,4 +1,8 @@
-// Stand-in for Unity's physics (engine host, not rebuilt): colliders and bodies keep values; rays hit the flat terrain.
+// Stand-in for Unity's physics (engine host, not rebuilt): colliders and bodies keep values; rays hit the flat terrain;
+// sphere triggers report what enters them.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -38,6 +42,22 @@ namespace UnityEngine
             hitInfo.distance = dist;
             if (t != null) { hitInfo.collider = t.GetComponent<Collider>(); hitInfo.hitTransform = t.transform; }
             return true;
+        }
+
+        // Triggers, checked once a frame after the physics steps: another collider whose object's position comes inside an
+        // enabled sphere trigger (both on active objects) enters it, and the trigger's object gets OnTriggerEnter(collider).
+        static HashSet<(Collider, Collider)> inside = new HashSet<(Collider, Collider)>();
+        internal static void Triggers()
+        {
+            var all = Object.FindObjectsOfType<Collider>();
+            var now = new HashSet<(Collider, Collider)>();
+            foreach (var t in all.OfType<SphereCollider>().Where(c => c.isTrigger && c.enabled))
+                foreach (var o in all)
+                    if (o.enabled && o.gameObject != t.gameObject
+                        && Vector3.Distance(t.transform.TransformPoint(t.center), o.transform.position) <= t.radius * t.transform.lossyScale.x
+                        && now.Add((t, o)) && !inside.Contains((t, o)))
+                        t.gameObject.SendMessage("OnTriggerEnter", o, SendMessageOptions.DontRequireReceiver);
+            inside = now;
         }
     }
 

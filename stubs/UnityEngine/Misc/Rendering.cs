@@ -20,7 +20,8 @@ namespace UnityEngine
         internal override Object CloneAsset() => new Material(this);
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        // Without one set, the main texture is blank art (a grey texture), as the material's missing art.
+        public Texture mainTexture { get => GetTexture("_MainTex") ?? (mainTexture = new Texture2D { name = "_MainTex" }); set => SetTexture("_MainTex", value); }
 
         T Get<T>(string n, T def) => props.TryGetValue(n, out var v) && v is T t ? t : def;
         public void SetColor(string name, Color value) => props[name] = value;
