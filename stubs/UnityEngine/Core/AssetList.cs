@@ -19,8 +19,11 @@ namespace UnityEngine
     // field (AudioClip, Texture2D...) a blank asset of that name. field=+Prefab puts an instance of the prefab in as a child
     // of the root (an object of the scene or prefab itself, as Unity scenes hold more objects than one root) and sets the field
     // to it; a lone +Prefab token adds such a child without a field. A field of a plain type (number, bool, string, struct,
-    // serializable class, or arrays of them) takes a JSON value without spaces, e.g. positions=[{"radius":40}]. layer=<Name>
-    // and tag=<Tag> set the root object's own layer and tag when no root component has a field of that name.
+    // serializable class, or arrays of them) takes a JSON value without spaces, e.g. positions=[{"radius":40}].
+    // <Type>.<field>=... sets the field of the first component of that type on the root or the children made so far (depth
+    // first), and a value naming the entry itself is its own root: RodTutorial.scene=FishingScene in the FishingScene line
+    // gives its tutorial's component the scene. layer=<Name> and tag=<Tag> set the root object's own layer and tag when no
+    // root component has a field of that name.
     internal static class AssetList
     {
         internal sealed class Entry { public string kind, name; public List<string> types = new List<string>(); public List<(string field, string value)> fields = new List<(string, string)>(); }
@@ -117,11 +120,11 @@ namespace UnityEngine
                 var root = new GameObject(e.name.Substring(e.name.LastIndexOf('/') + 1), true);
                 foreach (var tn in e.types)
                 {
-                    if (tn.StartsWith("+")) { PrefabAs(tn, typeof(GameObject), root); continue; }
+                    if (tn.StartsWith("+")) { PrefabAs(tn, typeof(GameObject), root, e.name); continue; }
                     var t = ResolveType(tn);
                     if (t != null) root.AddComponent(t);
                 }
-                foreach (var (field, value) in e.fields) SetField(root, field, value);
+                foreach (var (field, value) in e.fields) SetField(root, field, value, e.name);
                 FillPlaceholders(root);
                 return root;
             }
@@ -138,20 +141,23 @@ namespace UnityEngine
             return null;
         }
 
-        static object PrefabAs(string name, Type t, GameObject root)
+        static object PrefabAs(string name, Type t, GameObject root, string self)
         {
             bool child = name.StartsWith("+");
             if (child) name = name.Substring(1);
-            var p = Prefab(name);
+            var p = name == self ? root : Prefab(name);
             if (child && p != null) { p = Cloner.Copy(p); p.tf.SetParent(root.tf, false); }
             if (p == null && Resources.IsBlankAssetType(t)) return Resources.Load(name, t);
             if (p == null) { Debug.LogError("Assets.txt: unknown prefab " + name); return null; }
             return t == typeof(GameObject) || t == typeof(Object) ? p : (object)p.GetComponent(t);
         }
 
-        static void SetField(GameObject root, string field, string value)
+        static void SetField(GameObject root, string field, string value, string self)
         {
-            foreach (var c in root.components)
+            int dot = field.IndexOf('.');
+            string type = dot > 0 ? field.Substring(0, dot) : null;
+            field = field.Substring(dot + 1);
+            foreach (var c in type == null ? root.components : root.SelfAndDescendants(true).SelectMany(g => g.components).Where(c => c.GetType().Name == type).ToList())
             {
                 var f = FieldOf(c.GetType(), field);
                 if (f == null) continue;
@@ -167,16 +173,16 @@ namespace UnityEngine
                 if (ft.IsArray)
                 {
                     var a = Array.CreateInstance(ft.GetElementType(), names.Length);
-                    for (int i = 0; i < names.Length; i++) a.SetValue(PrefabAs(names[i], ft.GetElementType(), root), i);
+                    for (int i = 0; i < names.Length; i++) a.SetValue(PrefabAs(names[i], ft.GetElementType(), root, self), i);
                     f.SetValue(c, a);
                 }
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     var l = (IList)Activator.CreateInstance(ft);
-                    foreach (var n in names) l.Add(PrefabAs(n, ft.GetGenericArguments()[0], root));
+                    foreach (var n in names) l.Add(PrefabAs(n, ft.GetGenericArguments()[0], root, self));
                     f.SetValue(c, l);
                 }
-                else f.SetValue(c, PrefabAs(value, ft, root));
+                else f.SetValue(c, PrefabAs(value, ft, root, self));
                 return;
             }
             if (field == "layer") root.layer = LayerMask.NameToLayer(value);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's animation (engine host, not rebuilt): parameters are kept; the state last played reports itself finished.
 // An Animator with a controller (a text resource, see RuntimeAnimatorController) follows its transitions, one a frame, and
-// calls the controller's StateMachineBehaviours as states are entered, updated and left.
+// calls the controller's StateMachineBehaviours and animation events as states are entered, updated and left.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,11 +30,13 @@ namespace UnityEngine
 
     // A controller asset, loaded from a text resource of that name: "behaviours <Type> ..." names the StateMachineBehaviours
     // put on every state; each other line is a transition "<From> > <To> [when [!]<Parameter>]" (a bool or trigger; without
-    // a condition it is taken once the state has played). The first state named is the default one.
+    // a condition it is taken once the state has played). The first state named is the default one. "event <State> <Method> ..."
+    // names the animation events of the state's clip: entering the state sends each method to the Animator's object.
     public class RuntimeAnimatorController : Object
     {
         internal string[] behaviours = new string[0];
         internal List<(string from, string to, string param, bool value)> transitions = new List<(string, string, string, bool)>();
+        internal List<(string state, string method)> events = new List<(string, string)>();
 
         internal static RuntimeAnimatorController Parse(string text, string name)
         {
@@ -44,6 +46,7 @@ namespace UnityEngine
                 var w = raw.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 if (w.Length == 0 || w[0].StartsWith("#")) continue;
                 if (w[0] == "behaviours") c.behaviours = w.Skip(1).ToArray();
+                else if (w[0] == "event" && w.Length >= 3) c.events.AddRange(w.Skip(2).Select(m => (w[1], m)));
                 else if (w.Length >= 3 && w[1] == ">")
                 {
                     string p = w.Length >= 5 && w[3] == "when" ? w[4] : null;
@@ -85,6 +88,7 @@ namespace UnityEngine
                 foreach (var b in Behaviours()) b.OnStateExit(this, new AnimatorStateInfo { stateName = old, time = 1f }, layer);
             layerState[layer] = state;
             foreach (var b in Behaviours()) b.OnStateEnter(this, new AnimatorStateInfo { stateName = state }, layer);
+            foreach (var ev in runtimeAnimatorController.events) if (ev.state == state) gameObject.SendMessage(ev.method);
         }
 
         void Update()
