@@ -387,4 +387,17 @@ public class MenuTests
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active, 20), Log);
         NoException();
     }
+
+    // The demo menu's competition button starts its competition: a short bout on the forest lake.
+    [Fact]
+    public void TheDemoMenusCompetitionButtonStartsItsLevel()
+    {
+        var demo = Open<DemoMenu>(Boot().OpenDemoScene);
+        UnityEngine.Networking.NetworkServer.dontListen = true;
+        Click(demo.GetComponentInChildren<DemoCompetitionButton>());
+        Competition c = Game.CurrentCompetition;
+        Assert.Equal(("Level_Forest_Lake", CompetitionType.Total_Weight, Season.Winter, TimeOfDay.Noon, 5), (c.mapInfo.mapId, c.competitionType, c.season, c.timeOfDay, c.competitionTime));
+        Assert.True(GameFixture.RunUntil(() => Top() is LevelScene l && l.active && c.hasStarted, 200), Log);
+        NoException();
+    }
 }

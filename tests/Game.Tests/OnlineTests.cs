@@ -222,6 +222,26 @@ public class OnlineTests
         Assert.DoesNotContain(bob.chat, m => m.message.StartsWith("/help"));
     });
 
+    // The lobby's chat field: Enter opens it, the typed line goes out on the next Enter, and the others' lines appear in it.
+    [Fact]
+    public void ALineTypedIntoTheLobbyChatReachesTheOthersAndTheirsAppearInIt() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        Joined(manager, "Bob");
+        var chat = ((OnlineLobby)Top()).GetComponentInChildren<ChatField>();
+        void Tap(KeyCode key) { Input.SetKey(key, true); Engine.Step(0.02f); Input.SetKey(key, false); Engine.Step(0.02f); }
+        Tap(KeyCode.Return);
+        Input.AddInputString("hello from the field");
+        Engine.Step(0.02f);
+        Tap(KeyCode.Return);
+        Assert.True(Until(() => bob.chat.Any(m => m.message == "hello from the field" && m.sender == manager.playerManager.Name)), GameFixture.Log.ToString());
+        Assert.Equal("", chat.chatInput.text);
+        bob.Say("hello from Bob");
+        Assert.True(Until(() => chat.content.GetComponentsInChildren<Text>().Any(t => t.text.Contains("hello from Bob"))), GameFixture.Log.ToString());
+        Assert.DoesNotContain("Exception:", GameFixture.Log.ToString());
+    });
+
     [Fact]
     public void KickDisconnectsTheNamedPlayerAndTheLeavingIsAnnounced() => Online((manager, seen) =>
     {

@@ -152,9 +152,20 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
     }
 
-    // Drills at the start, waits for the fishing scene, lowers the jig (the fishing button), raises it a little with the
-    // wheel and jigs it with the pointer held down until the server's fish timer makes a fish bite; then a quick drag up
-    // pulls the line.
+    // Drills where the player stands and waits in the fishing scene until the jig is up.
+    static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) AtTheHole()
+    {
+        var me = (UserPlayer)Level.LocalPlayer;
+        var logic = (UserPlayerFishingLogic)me.FishingLogic;
+        Level.OnDrill();
+        FishingScene scene = null;
+        Assert.True(GameFixture.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<FishingScene>()) && scene.audioSource
+            && !scene.InDrillAnimation && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+        return (me, scene, logic);
+    }
+
+    // Drills at the start, lowers the jig (the fishing button), raises it a little with the wheel and jigs it with the
+    // pointer held down until the server's fish timer makes a fish bite; then a quick drag up pulls the line.
     static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) HookAFish(int seed, int boutTimeStep = 0)
     {
         var setup = OpenSetup();
@@ -162,12 +173,7 @@ public class SingleGameTests
         UnityEngine.Random.InitState(seed);                                 // the same rivals, weather and fish each run
         StartLevel(setup);
         Configure.Instance.Accelerometer = false;                           // the settings' tilt control off: the pointer moves the rod
-        var me = (UserPlayer)Level.LocalPlayer;
-        var logic = (UserPlayerFishingLogic)me.FishingLogic;
-        Level.OnDrill();
-        FishingScene scene = null;
-        Assert.True(GameFixture.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<FishingScene>()) && scene.audioSource
-            && !scene.InDrillAnimation && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+        var (me, scene, logic) = AtTheHole();
 
         scene.OnChangeState();
         Assert.True(GameFixture.RunUntil(() => logic.MyRodState == PlayerFishingLogic.RodState.Down, 100), Log);
@@ -207,6 +213,66 @@ public class SingleGameTests
             return !logic.fishFighting;
         }, 1500), Log);
         Input.SetMouseButton(0, false);
+    }
+
+    // The level UI's drill panel equips another owned drill (the hole is as wide); at the hole the lure button is off with no
+    // lure owned, and each fishing panel equips another owned rod, jig, hook, bait and lure, the gear changing in the scene.
+    [Fact]
+    public void ThePanelsEquipOtherOwnedGearInTheLevelAndAtTheHole()
+    {
+        var setup = OpenSetup();
+        PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
+        foreach (string key in new[] { "#DRILL_2", "#ROD_2", "#JIG_MOR_2", "#HOOK_2" }) inventory.AddGear(key);     // as the shop sells them
+        inventory.AddConsumable("#BAIT_2", 5);
+        StartLevel(setup);
+        void Equip(EquipmentPanel panel, string key)
+        {
+            panel.Display(panel.fadeTime);                                  // its button
+            GameFixture.Frames(5);
+            panel.GetComponentsInChildren<EquipmentButton>().Single(b => b.Key == key).GetComponent<Button>().onClick.Invoke();
+            panel.CloseWindow();                                            // its OK button
+        }
+        Equip(Level.LevelUI.GetComponentInChildren<EquipmentPanel>(true), "#DRILL_2");
+
+        var (me, scene, logic) = AtTheHole();
+        Assert.Equal(2, me.MyHole.Size);
+        Assert.False(scene.fishingUI.GetComponentInChildren<LureButtonController>().uiElement.interactable);
+        inventory.AddConsumable("#LURE_1", 1);
+        inventory.AddConsumable("#LURE_2", 1);
+        float[] Multipliers(string name) => (float[])((float[])typeof(PlayerFishingLogic).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(logic)).Clone();
+        float[] jig = Multipliers("jigMultipliers"), hook = Multipliers("hookMultipliers");
+        var panels = scene.fishingUI.GetComponentsInChildren<EquipmentPanel>(true);
+        foreach (var (type, key) in new[] { (EquipmentPanel.EquipmentType.Rod, "#ROD_2"), (EquipmentPanel.EquipmentType.Jig, "#JIG_MOR_2"),
+            (EquipmentPanel.EquipmentType.Hook, "#HOOK_2"), (EquipmentPanel.EquipmentType.Bait, "#BAIT_2"), (EquipmentPanel.EquipmentType.Lure, "#LURE_1") })
+        {
+            Equip(panels.Single(p => p.myType == type), key);
+            Assert.True(GameFixture.RunUntil(() => !scene.IsBusy && logic.MyRodState == PlayerFishingLogic.RodState.Up, 100), Log);   // the change's time
+        }
+        Assert.Equal(("#DRILL_2", "#ROD_2", "#JIG_MOR_2", "#HOOK_2", "#BAIT_2", "#LURE_1"), (inventory.EquippedDrill, inventory.EquippedRod,
+            inventory.EquippedJig, inventory.EquippedHook, inventory.EquippedBait, inventory.EquippedLure));
+        Assert.StartsWith("Rod2", scene.rodObject.name);
+        Assert.Equal((ItemManager.JIG_MORMUSHKA, 2), (logic.equippedJigType, logic.equippedJigIndex));
+        Assert.NotEqual(jig, Multipliers("jigMultipliers"));
+        Assert.NotEqual(hook, Multipliers("hookMultipliers"));
+        Assert.Equal(4, inventory.GetConsumableAmount("#BAIT_2"));          // the new bait is on the hook
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
+    // Slush builds up in the hole in the cold, and the scoop key takes it out; with the jig down and the rod still, the rod
+    // tutorial shows.
+    [Fact]
+    public void TheScoopKeyClearsTheSlushAndTheRodTutorialShows()
+    {
+        StartLevel(OpenSetup());
+        var (me, scene, logic) = AtTheHole();
+        Assert.True(GameFixture.RunUntil(() => scene.SceneSlush.SlushPercent > 0.1f, 500), Log);
+        Press(KeyCode.R);
+        Assert.InRange(scene.SceneSlush.SlushPercent, 0f, 0.05f);
+
+        var tutorial = scene.fishingUI.GetComponentInChildren<RodTutorial>().GetComponent<Animator>();
+        scene.OnChangeState();
+        Assert.True(GameFixture.RunUntil(() => tutorial.GetCurrentAnimatorStateInfo(0).IsName("Show"), 100), Log);
+        Assert.DoesNotContain("Exception:", Log);
     }
 
     [Fact]
@@ -371,7 +437,10 @@ public class SingleGameTests
             ((PopupScreen)Top()).ClosePopup(true);
         }
 
-        Pause();
+        Pause().ShowMapDetails();                                           // the map info popup, and back
+        Assert.True(GameFixture.RunUntil(() => Top() is PopupMapInfo p && p.active, 5), Log);
+        ScreenManager.Instance.Back();
+        Assert.True(GameFixture.RunUntil(() => Top() is PauseScene p && p.active, 5), Log);
         Assert.Equal(0f, Time.timeScale);
         float left = Game.CurrentCompetition.timeLeft;
         GameFixture.Frames(10);
