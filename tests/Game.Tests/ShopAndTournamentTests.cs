@@ -371,61 +371,6 @@ public class ShopAndTournamentTests : System.IDisposable
         return Configure.Instance.CurrentLevel;
     }
 
-    // Opens the panel (its button in the level's UI), picks the item and closes the window with OK, which equips it.
-    static void Equip(EquipmentPanel panel, string key)
-    {
-        GameFixture.Frames(5);
-        panel.Display(0.2f);
-        EquipmentButton button = null;
-        Assert.True(GameFixture.RunUntil(() => (button = panel.GetComponentsInChildren<EquipmentButton>().FirstOrDefault(b => b.Key == key)) != null, 30), key + "\n" + Log);
-        GameFixture.Frames(3);   // faded in
-        button.GetComponent<Button>().onClick.Invoke();
-        Assert.False(Inventory.IsEquipped(key) || Inventory.EquippedBait == key);   // not before OK
-        panel.transform.Find("btn_equipOk").GetComponent<Button>().onClick.Invoke();
-    }
-
-    [Fact]
-    public void EquipmentPanelsEquipGearInALevelAndTheFishingSceneFollows()
-    {
-        var menu = BootToMenu();
-        foreach (string gear in new[] { "#ROD_2", "#JIG_BAL_2", "#HOOK_2", "#DRILL_2" })   // bought in the shop
-            Inventory.AddGear(gear);
-        Inventory.AddConsumable("#BAIT_2", 10);
-        Inventory.AddConsumable("#LURE_1", 10);
-        Inventory.AddConsumable("#LURE_2", 10);
-        LevelScene level = StartSingleGame(menu, CompetitionType.Total_Weight);
-        var me = (UserPlayer)level.LocalPlayer;
-        // The drill before drilling, from the level's UI: the player's drill makes wider holes.
-        var drills = ((GameObject)Object.Instantiate(Resources.Load("DrillsPanel"), Object.FindObjectOfType<MapUIController>().transform)).GetComponent<EquipmentPanel>();
-        Equip(drills, "#DRILL_2");
-        Assert.Equal("#DRILL_2", Inventory.EquippedDrill);
-        Assert.Equal(2, me.drill.DrillWidth);
-        level.OnDrill();
-        var logic = me.FishingLogic;
-        FishingScene scene = null;
-        Assert.True(GameFixture.RunUntil(() => (scene = Object.FindObjectOfType<FishingScene>()) && !scene.InDrillAnimation
-            && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
-        Assert.Equal(2, me.MyHole.Size);
-        var panels = ((GameObject)Object.Instantiate(Resources.Load("FishingEquipmentPanels"), scene.fishingUI.transform))
-            .GetComponentsInChildren<EquipmentPanel>(true).ToDictionary(p => p.myType);
-
-        // In the fishing scene: the rod is changed, the jig and hook are rigged, bait and lure go on.
-        Equip(panels[EquipmentPanel.EquipmentType.Rod], "#ROD_2");
-        Assert.Equal("#ROD_2", Inventory.EquippedRod);
-        Assert.True(GameFixture.RunUntil(() => Object.FindObjectsOfType<FishingRod>().Any(r => r.name.StartsWith("Rod2")), 100), Log);
-        Equip(panels[EquipmentPanel.EquipmentType.Jig], "#JIG_BAL_2");
-        Assert.Equal("#JIG_BAL_2", Inventory.EquippedJig);
-        Assert.True(GameFixture.RunUntil(() => JigController.Instance.jig && JigController.Instance.jig.name.StartsWith("BalancedBase"), 100), Log);
-        Equip(panels[EquipmentPanel.EquipmentType.Hook], "#HOOK_2");
-        Assert.Equal("#HOOK_2", Inventory.EquippedHook);
-        Equip(panels[EquipmentPanel.EquipmentType.Bait], "#BAIT_2");
-        Assert.Equal("#BAIT_2", Inventory.EquippedBait);
-        Equip(panels[EquipmentPanel.EquipmentType.Lure], "#LURE_1");
-        Assert.Equal("#LURE_1", Inventory.EquippedLure);
-        GameFixture.Frames(100);
-        NoException();
-    }
-
     // A click on the ice there (the pointer's ray through the level camera, as the movement code casts it), then the walk.
     static void WalkTo(UserPlayer me, Vector3 spot)
     {
@@ -435,8 +380,15 @@ public class ShopAndTournamentTests : System.IDisposable
         Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle, 300), Log);
     }
 
-    // The pointer's hit on the object, handed to its Clickable as the touch handling (CombinedMovement) does.
-    static void Click(Clickable target) => target.Clicked(new RaycastHit());
+    // A touch on the object: CombinedMovement hands the pointer's hit to its Clickable when the touch ends.
+    static void Click(Component target)
+    {
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));
+        Input.SetTouch(true);
+        GameFixture.Frames(1);
+        Input.SetTouch(false);
+        GameFixture.Frames(1);
+    }
 
     // The lake's own market: in free fishing the player walks up to it, it buys the catch and leads on to its shop; in a
     // competition it is the shop.

@@ -1,4 +1,5 @@
-// Stand-in for Unity's physics (engine host, not rebuilt): colliders and bodies keep values; rays hit the flat terrain;
+// Stand-in for Unity's physics (engine host, not rebuilt): colliders and bodies keep values; rays hit the flat terrain and
+// box colliders;
 // sphere triggers report what enters them.
 using System.Collections.Generic;
 using System.Linq;
@@ -26,22 +27,42 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
-        // The world is the flat ground of the active terrain (at its transform height, y = 0 without one); only downward rays reach it.
+        // The world is the flat ground of the active terrain (at its transform height, y = 0 without one), which only downward
+        // rays reach, and the enabled box colliders (not triggers) on active objects; the nearest hit in the layer mask wins.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             direction = direction.normalized;
-            if (direction.y >= 0f) return false;
             Terrain t = Terrain.activeTerrain;
-            if (t != null && (layerMask & (1 << t.gameObject.layer)) == 0) return false;
             float ground = t != null ? t.transform.position.y : 0f;
-            float dist = (ground - origin.y) / direction.y;
-            if (dist < 0f || dist > maxDistance) return false;
-            hitInfo.point = origin + direction * dist;
-            hitInfo.normal = Vector3.up;
-            hitInfo.distance = dist;
-            if (t != null) { hitInfo.collider = t.GetComponent<Collider>(); hitInfo.hitTransform = t.transform; }
-            return true;
+            float dist = direction.y < 0f ? (ground - origin.y) / direction.y : -1f;
+            if (dist >= 0f && dist <= maxDistance && (t == null || (layerMask & (1 << t.gameObject.layer)) != 0))
+            {
+                hitInfo.point = origin + direction * dist;
+                hitInfo.normal = Vector3.up;
+                hitInfo.distance = dist;
+                if (t != null) { hitInfo.collider = t.GetComponent<Collider>(); hitInfo.hitTransform = t.transform; }
+            }
+            else dist = float.PositiveInfinity;
+            foreach (var box in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!box.enabled || box.isTrigger || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+                // The ray in the box's own space, where a world unit along it is still one step of d.
+                Vector3 o = box.transform.InverseTransformPoint(origin), d = box.transform.InverseTransformPoint(origin + direction) - o;
+                Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+                float near = 0f, far = maxDistance;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    if (Mathf.Abs(d[i]) < 1e-6f) { if (o[i] < min[i] || o[i] > max[i]) near = far + 1f; continue; }
+                    float a = (min[i] - o[i]) / d[i], b = (max[i] - o[i]) / d[i];
+                    near = Mathf.Max(near, Mathf.Min(a, b));
+                    far = Mathf.Min(far, Mathf.Max(a, b));
+                }
+                if (near > far || near >= dist) continue;
+                dist = near;
+                hitInfo = new RaycastHit { point = origin + direction * near, normal = -direction, distance = near, collider = box };
+            }
+            return !float.IsPositiveInfinity(dist);
         }
 
         // Triggers, checked once a frame after the physics steps: another collider whose object's position comes inside an
