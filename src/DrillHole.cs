@@ -17,10 +17,12 @@ public class DrillHole : NetworkBehaviour
 		{
 			if (base.isServer)
 			{
-				this.Cmd_SetOccupied(value);
+				this.CallCmd_SetOccupied(value);
 			}
 		}
 	}
+
+	public void CallCmd_SetOccupied(bool value) { if (!SendCommand("Cmd_SetOccupied", value)) Cmd_SetOccupied(value); }
 
 	[Command]
 	private void Cmd_SetOccupied(bool value)

@@ -262,7 +262,9 @@ public class MyNetworkManager : NetworkManager
 			if (onPlayerLeft != null) {
 				onPlayerLeft (player);
 			}
-			SendChatMessage(player.Name, ChatMessageType.Info_PlayerLeft);
+			if (NetworkServer.active) { // the server announces it
+				SendChatMessage(player.Name, ChatMessageType.Info_PlayerLeft);
+			}
 			RefreshBroadcast ();
 			LobbyManager.Instance.currentHost.players = playerList.Count;
 		}

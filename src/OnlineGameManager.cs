@@ -124,18 +124,23 @@ public class OnlineGameManager : NetworkBehaviour
     [Command]
     public void Cmd_GetServerWeather()
     {
-        Rpc_RefreshWeather(Instance.sky, Instance.temperature, Instance.windSpeed, Instance.windRotation);
+        CallRpc_RefreshWeather(Instance.sky, Instance.temperature, Instance.windSpeed, Instance.windRotation);
     }
 
     public void CallCmd_RefreshWeather(WeatherType sky, short temperature, short windStr, short windRotation)
     {
-        Cmd_RefreshWeather(sky, temperature, windStr, windRotation);
+        if (!SendCommand("Cmd_RefreshWeather", sky, temperature, windStr, windRotation)) Cmd_RefreshWeather(sky, temperature, windStr, windRotation);
     }
 
     [Command]
     public void Cmd_RefreshWeather(WeatherType sky, short temperature, short windStr, short windRotation)
     {
-        Rpc_RefreshWeather(sky, temperature, windStr, windRotation);
+        CallRpc_RefreshWeather(sky, temperature, windStr, windRotation);
+    }
+
+    public void CallRpc_RefreshWeather(WeatherType sky, short temperature, short windStr, short windRotation)
+    {
+        if (SendRpc("Rpc_RefreshWeather", sky, temperature, windStr, windRotation)) Rpc_RefreshWeather(sky, temperature, windStr, windRotation);
     }
 
     [ClientRpc]

@@ -71,9 +71,9 @@ public class OnlinePlayerManager : NetworkBehaviour
 
     void OnDestroy()
     {
+        networkManager.RemoveFromPlayerList(this); // on a client too, where the server destroyed the copy of a player who left
         if (NetworkServer.active)
         {
-            networkManager.RemoveFromPlayerList(this);
             Debug.LogWarning("OnlinePlayerManager " + Name + " destroyed!");
         }
     }

@@ -74,14 +74,18 @@ public abstract class Player : NetworkBehaviour
         {
             id = hole.GetComponent<NetworkIdentity>().netId;
         }
-        Cmd_SetHole(id);
+        CallCmd_SetHole(id);
     }
+
+    public void CallCmd_SetHole(NetworkInstanceId netID) { if (!SendCommand("Cmd_SetHole", netID)) Cmd_SetHole(netID); }
 
     [Command]
     void Cmd_SetHole(NetworkInstanceId netID)
     {
-        Rpc_SetHole(netID);
+        CallRpc_SetHole(netID);
     }
+
+    public void CallRpc_SetHole(NetworkInstanceId netID) { if (SendRpc("Rpc_SetHole", netID)) Rpc_SetHole(netID); }
 
     [ClientRpc]
     protected virtual void Rpc_SetHole(NetworkInstanceId netID)
@@ -257,8 +261,10 @@ public abstract class Player : NetworkBehaviour
 
     public void SpawnHole(Vector3 pos, int drillSize)
     {
-        Cmd_SpawnHole(pos, drillSize, IsInHut);
+        CallCmd_SpawnHole(pos, drillSize, IsInHut);
     }
+
+    public void CallCmd_SpawnHole(Vector3 pos, int drillSize, bool inHut) { if (!SendCommand("Cmd_SpawnHole", pos, drillSize, inHut)) Cmd_SpawnHole(pos, drillSize, inHut); }
 
     [Command]
     void Cmd_SpawnHole(Vector3 pos, int drillSize, bool inHut)
@@ -271,8 +277,10 @@ public abstract class Player : NetworkBehaviour
 
         NetworkServer.Spawn(holeObject);
         //Send to client stuff
-        Rpc_ImDrilling(holeObject.GetComponent<NetworkIdentity>().netId);
+        CallRpc_ImDrilling(holeObject.GetComponent<NetworkIdentity>().netId);
     }
+
+    public void CallRpc_ImDrilling(NetworkInstanceId netID) { if (SendRpc("Rpc_ImDrilling", netID)) Rpc_ImDrilling(netID); }
 
     //Called when done drilling
     [ClientRpc]
@@ -315,7 +323,7 @@ public abstract class Player : NetworkBehaviour
     {        
         navigationMask = mask;
         navigation.areaMask = navigationMask;
-        Cmd_SetNavMask(mask);
+        CallCmd_SetNavMask(mask);
     }
 
     /// <summary>
@@ -330,6 +338,8 @@ public abstract class Player : NetworkBehaviour
             navigation.areaMask = navigationMask; 
         }
     }
+
+    public void CallCmd_SetNavMask(int mask) { if (!SendCommand("Cmd_SetNavMask", mask)) Cmd_SetNavMask(mask); }
 
     [Command]
     void Cmd_SetNavMask(int mask)
@@ -349,8 +359,10 @@ public abstract class Player : NetworkBehaviour
         }
 
         IsInHut = enter;
-        Cmd_EnterHut(hutNetId, enter);        
+        CallCmd_EnterHut(hutNetId, enter);        
     }
+
+    public void CallCmd_EnterHut(NetworkInstanceId hutNetId, bool enterHut) { if (!SendCommand("Cmd_EnterHut", hutNetId, enterHut)) Cmd_EnterHut(hutNetId, enterHut); }
 
     [Command]
     void Cmd_EnterHut(NetworkInstanceId hutNetId, bool enterHut)
@@ -376,8 +388,10 @@ public abstract class Player : NetworkBehaviour
     /// </summary>
     public void OperateHutDoor(NetworkInstanceId hutNetId, bool enterHut)
     {
-        Cmd_OperateHutDoor(hutNetId, enterHut);
+        CallCmd_OperateHutDoor(hutNetId, enterHut);
     }
+
+    public void CallCmd_OperateHutDoor(NetworkInstanceId hutNetId, bool enterHut) { if (!SendCommand("Cmd_OperateHutDoor", hutNetId, enterHut)) Cmd_OperateHutDoor(hutNetId, enterHut); }
 
     /// <summary>
     /// Server function. The hut doors are operated from the server in this function
@@ -400,8 +414,10 @@ public abstract class Player : NetworkBehaviour
             return;
         }
 
-        Rpc_OperateHutDoor(hutNetId, enterHut);
+        CallRpc_OperateHutDoor(hutNetId, enterHut);
     }
+
+    public void CallRpc_OperateHutDoor(NetworkInstanceId hutNetId, bool enterHut) { if (SendRpc("Rpc_OperateHutDoor", hutNetId, enterHut)) Rpc_OperateHutDoor(hutNetId, enterHut); }
 
     [ClientRpc]
     void Rpc_OperateHutDoor(NetworkInstanceId hutNetId, bool enterHut)
@@ -448,7 +464,7 @@ public abstract class Player : NetworkBehaviour
             fishingLogic.drillingOldHole = false;
             if (!Configure.Instance.IsOnline || isLocalPlayer)
             {
-                Cmd_SpawnHole(transform.position + transform.forward * MIN_WATER_DEPTH - transform.up * 0.6f, drill.DrillWidth, IsInHut);
+                CallCmd_SpawnHole(transform.position + transform.forward * MIN_WATER_DEPTH - transform.up * 0.6f, drill.DrillWidth, IsInHut);
             }
         }
         else
@@ -521,7 +537,7 @@ public abstract class Player : NetworkBehaviour
     {
         if (!Configure.Instance.IsOnline || isLocalPlayer)
         {
-            Cmd_SetRodObject(Inventory.EquippedRod, true);
+            CallCmd_SetRodObject(Inventory.EquippedRod, true);
         }
 
         myState = PlayerState.Fishing;
@@ -565,11 +581,15 @@ public abstract class Player : NetworkBehaviour
             onExitFishing.Invoke(this, myState);
     }
 
+    public void CallCmd_SetRodObject(string rodPrefab, bool active) { if (!SendCommand("Cmd_SetRodObject", rodPrefab, active)) Cmd_SetRodObject(rodPrefab, active); }
+
     [Command]
     void Cmd_SetRodObject(string rodPrefab, bool active)
     {
-        Rpc_SetRodObject(rodPrefab, active);
+        CallRpc_SetRodObject(rodPrefab, active);
     }
+
+    public void CallRpc_SetRodObject(string rodPrefab, bool active) { if (SendRpc("Rpc_SetRodObject", rodPrefab, active)) Rpc_SetRodObject(rodPrefab, active); }
 
     [ClientRpc]
     void Rpc_SetRodObject(string rodPrefab, bool active)
@@ -738,8 +758,10 @@ public abstract class Player : NetworkBehaviour
     public virtual void AddCaughtFish(CaughtFish fish)
     {
         caughtFishes.Add(fish);
-        Rpc_AddCaughtFish(fish);        
+        CallRpc_AddCaughtFish(fish);        
     }
+
+    public void CallRpc_AddCaughtFish(CaughtFish fish) { if (SendRpc("Rpc_AddCaughtFish", fish)) Rpc_AddCaughtFish(fish); }
 
     [ClientRpc]
     protected virtual void Rpc_AddCaughtFish(CaughtFish fish)

@@ -52,11 +52,12 @@ public class PlayerFishingLogic : NetworkBehaviour
             if (MyRodState == value) return;
             if (!Configure.Instance.IsOnline || (isLocalPlayer && NetworkManager.singleton.client.isConnected))
             {
-                Cmd_SetRodState(value);
+                CallCmd_SetRodState(value);
             }
         }
     }
 
+    public void CallCmd_SetRodState(RodState state) { if (!SendCommand("Cmd_SetRodState", state)) Cmd_SetRodState(state); }
     [Command] private void Cmd_SetRodState(RodState state)
     {
         rodState = state;
@@ -112,8 +113,10 @@ public class PlayerFishingLogic : NetworkBehaviour
     public bool IsFishing
     {
         get { return isFishing; }
-        protected set { if (isFishing == value) return; isFishing = value; Cmd_SetIsFishing(value); }
+        protected set { if (isFishing == value) return; isFishing = value; CallCmd_SetIsFishing(value); }
     }
+
+    public void CallCmd_SetIsFishing(bool value) { if (!SendCommand("Cmd_SetIsFishing", value)) Cmd_SetIsFishing(value); }
 
     [Command]
     protected void Cmd_SetIsFishing(bool value)
@@ -128,7 +131,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         {
             if (baitState == value) return;
             baitState = value;
-            Cmd_SetBaitState(value);
+            CallCmd_SetBaitState(value);
         }
     }
 
@@ -139,7 +142,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         {
             if (equippedBait == value) return;
             equippedBait = value;
-            Cmd_SetEquippedBait(value);
+            CallCmd_SetEquippedBait(value);
         }
     }
 
@@ -148,7 +151,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         get { return hookDepth; }
         set
         {
-            Cmd_SetHookDepth(value);
+            CallCmd_SetHookDepth(value);
             hookDepth = value;
             clientHookDepth = value;
         }
@@ -156,11 +159,13 @@ public class PlayerFishingLogic : NetworkBehaviour
 
     public int HoleSize { get; set; }
 
+    public void CallCmd_SetEquippedBait(int baitIndex) { if (!SendCommand("Cmd_SetEquippedBait", baitIndex)) Cmd_SetEquippedBait(baitIndex); }
     [Command] protected void Cmd_SetEquippedBait(int baitIndex)
     {
         equippedBait = baitIndex;
-        Cmd_SetBaitState(1);
+        CallCmd_SetBaitState(1);
     }
+    public void CallCmd_SetBaitState(int state) { if (!SendCommand("Cmd_SetBaitState", state)) Cmd_SetBaitState(state); }
     [Command] protected void Cmd_SetBaitState(int state)
     {
         baitState = state;
@@ -176,6 +181,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         }
     }
 
+    public void CallCmd_StartFishTimer() { if (!SendCommand("Cmd_StartFishTimer")) Cmd_StartFishTimer(); }
     [Command] private void Cmd_StartFishTimer()
     {
         fishTimer = 0;
@@ -331,7 +337,7 @@ public class PlayerFishingLogic : NetworkBehaviour
     public virtual void StartFishing(int holeSize)
     {
         HoleSize = holeSize;
-        Cmd_StartFishTimer();
+        CallCmd_StartFishTimer();
     }
 
     protected virtual IEnumerator FishTimerUpdate()
@@ -417,10 +423,11 @@ public class PlayerFishingLogic : NetworkBehaviour
         else
         {
             fishTimer -= 0.1f;
-            Rpc_LineUp();
+            CallRpc_LineUp();
         }
     }
 
+    public void CallRpc_LineUp() { if (SendRpc("Rpc_LineUp")) Rpc_LineUp(); }
     [ClientRpc] private void Rpc_LineUp()
     {
         if (scene != null)
@@ -550,6 +557,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         StartCoroutine(FishFight(nibblingFish));
     }
 
+    public void CallRpc_StartFight(float fishSize, Fishes type) { if (SendRpc("Rpc_StartFight", fishSize, type)) Rpc_StartFight(fishSize, type); }
     [ClientRpc] protected void Rpc_StartFight(float fishSize, Fishes type)
     {
         if (!isLocalPlayer)
@@ -654,6 +662,7 @@ public class PlayerFishingLogic : NetworkBehaviour
         nibblingFish.Size = -1f;
     }
 
+    public void CallCmd_SetHookDepth(float depth) { if (!SendCommand("Cmd_SetHookDepth", depth)) Cmd_SetHookDepth(depth); }
     [Command] public virtual void Cmd_SetHookDepth (float depth)
     {
         if (hookDepth == depth)

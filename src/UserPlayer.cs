@@ -384,7 +384,7 @@ public partial class UserPlayer : Player {
         LevelScene.OnCompetitionQuit -= OnCompetitionQuit;
 
         if (Configure.Instance.IsOnline) {
-            Inventory.onDrillEquipped -= SyncDrill;
+            Inventory?.onDrillEquipped -= SyncDrill; // none where Start stopped early (the dedicated server's player)
 
             if (Configure.Instance.CurrentLevel != null) {
                 Configure.Instance.CurrentLevel.RemovePlayer(this);

@@ -102,8 +102,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         //this was sent from the base class because the equipped base needed to be initialized first
         if (!string.IsNullOrEmpty(player.Inventory.EquippedBait))
         {
-            Cmd_SetEquippedBait(ItemManager.Instance.GetItem(player.Inventory.EquippedBait).index);
-            Cmd_SetBaitState(999);
+            CallCmd_SetEquippedBait(ItemManager.Instance.GetItem(player.Inventory.EquippedBait).index);
+            CallCmd_SetBaitState(999);
         }
     }
 
@@ -123,8 +123,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         }
         if (!string.IsNullOrEmpty(player.Inventory.EquippedBait))
         {
-            Cmd_SetEquippedBait(ItemManager.Instance.GetItem(player.Inventory.EquippedBait).index);
-            Cmd_SetBaitState(1);
+            CallCmd_SetEquippedBait(ItemManager.Instance.GetItem(player.Inventory.EquippedBait).index);
+            CallCmd_SetBaitState(1);
         }
     }
 
@@ -140,16 +140,18 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
                 return;
             }
         }
-        Cmd_EquipItem(item.type, item.index);
+        CallCmd_EquipItem(item.type, item.index);
     }
     public override void OnHookEquipped(ItemManager.Item item)
     {
-        Cmd_EquipItem(item.type, item.index);
+        CallCmd_EquipItem(item.type, item.index);
         if (item.type == 7)
         {
             equippedHookIndex = item.index;
         }
     }
+
+    public void CallCmd_EquipItem(int type, int index) { if (!SendCommand("Cmd_EquipItem", type, index)) Cmd_EquipItem(type, index); }
 
     [Command]
     protected void Cmd_EquipItem(int type, int index)
@@ -202,8 +204,10 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
     {
         if (fishFighting) { return; }
         prevHookDepth = HookDepth;
-        Cmd_PullUp();
+        CallCmd_PullUp();
     }
+
+    public void CallCmd_PullUp() { if (!SendCommand("Cmd_PullUp")) Cmd_PullUp(); }
 
     [Command]
     protected void Cmd_PullUp()
@@ -215,6 +219,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
     #endregion PULL UP
 
     #region GOT FISH
+
+    public void CallRpc_GotFish(int result, int type, float size, float scale) { if (SendRpc("Rpc_GotFish", result, type, size, scale)) Rpc_GotFish(result, type, size, scale); }
 
     [ClientRpc]
     protected void Rpc_GotFish(int result, int type, float size, float scale)
@@ -276,7 +282,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         reelSpeed = reelMetersPerSecond;
         scene.rodMovement.audioSource.pitch = 1f;
 
-        Cmd_DisableFishtimer(HookDepth / reelMetersPerSecond);
+        CallCmd_DisableFishtimer(HookDepth / reelMetersPerSecond);
 
         if (Configure.Instance.VR)
         {
@@ -289,6 +295,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
             }
         }                                         
     }
+
+    public void CallCmd_DisableFishtimer(float time) { if (!SendCommand("Cmd_DisableFishtimer", time)) Cmd_DisableFishtimer(time); }
 
     [Command]
     void Cmd_DisableFishtimer(float time)
@@ -309,8 +317,10 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
 
     public void SetFishGotAwayTime(float time)
     {
-        Cmd_SetFishGotAwayTime(time);
+        CallCmd_SetFishGotAwayTime(time);
     }
+
+    public void CallCmd_SetFishGotAwayTime(float time) { if (!SendCommand("Cmd_SetFishGotAwayTime", time)) Cmd_SetFishGotAwayTime(time); }
 
     [Command]
     void Cmd_SetFishGotAwayTime(float time)
@@ -342,6 +352,8 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
             localMovementAccumulation += (moveDelta.magnitude) * (1f - scene.SceneSlush.SlushPercent);
         }
     }
+
+    public void CallCmd_MoveRod(float moveAmount) { if (!SendCommand("Cmd_MoveRod", moveAmount)) Cmd_MoveRod(moveAmount); }
 
     [Command]
     protected void Cmd_MoveRod(float moveAmount)
@@ -410,7 +422,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
             if (sendRodTimer >= SEND_ROD_MOVEMENT_INTERVAL)
             {
                 if(localMovementAccumulation > 0f) {
-                    Cmd_MoveRod(localMovementAccumulation);
+                    CallCmd_MoveRod(localMovementAccumulation);
                     localMovementAccumulation = 0f;
                 }
                 sendRodTimer -= SEND_ROD_MOVEMENT_INTERVAL;
@@ -512,7 +524,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         if (fishFights)
         {
             fishFighting = true;
-            Rpc_StartFight(nibblingFish.Size, nibblingFish.Type);
+            CallRpc_StartFight(nibblingFish.Size, nibblingFish.Type);
         }
         else
         {
@@ -866,8 +878,10 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         }
         scene.depthMeter.overrideHookDepth = false;
         scene.Tension.Hide(0f);
-        Cmd_EndFishFight(result);
+        CallCmd_EndFishFight(result);
     }
+
+    public void CallCmd_EndFishFight(int result) { if (!SendCommand("Cmd_EndFishFight", result)) Cmd_EndFishFight(result); }
 
     [Command]
     protected void Cmd_EndFishFight(int result)
@@ -879,13 +893,13 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         {
             case (int)FishingResult.GotFish:
                 GotFish(nibblingFish);
-                Rpc_GotFish(result, (int)player.LastCaughtFish.Type, player.LastCaughtFish.Size, player.LastCaughtFish.Scale);
+                CallRpc_GotFish(result, (int)player.LastCaughtFish.Type, player.LastCaughtFish.Size, player.LastCaughtFish.Scale);
                 break;
             case (int)FishingResult.PulledUp:
             case (int)FishingResult.FishGotAway:
             case (int)FishingResult.Struggle:
             case (int)FishingResult.LineBroke:
-                Rpc_GotFish(result, (int)nibblingFish.Type, nibblingFish.Size, nibblingFish.Scale);
+                CallRpc_GotFish(result, (int)nibblingFish.Type, nibblingFish.Size, nibblingFish.Scale);
                 break;
         }
 
@@ -903,7 +917,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         else
         {
             int fishingResult = base.GotFish(nibblingFish);
-            Rpc_GotFish(fishingResult, (int)fish.Type, fish.Size, fish.Scale);
+            CallRpc_GotFish(fishingResult, (int)fish.Type, fish.Size, fish.Scale);
             return fishingResult;
         }
     }
@@ -915,9 +929,11 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
     public void OnUseLure()
     {
         ItemManager.Item lure = ItemManager.Instance.GetItem(UserPlayerConfigure.Instance.UserInventory.EquippedLure);
-        Cmd_UseLure(lure.index);
+        CallCmd_UseLure(lure.index);
         player.Inventory.UseConsumable(lure.id);
     }
+
+    public void CallCmd_UseLure(int lureIndex) { if (!SendCommand("Cmd_UseLure", lureIndex)) Cmd_UseLure(lureIndex); }
 
     [Command]
     protected void Cmd_UseLure(int lureIndex)

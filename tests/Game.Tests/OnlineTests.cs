@@ -84,6 +84,7 @@ public class OnlineTests
         public bool disconnected;
         public readonly List<ChatMessage> chat = new List<ChatMessage>();
         public readonly List<short> got = new List<short>();
+        public readonly List<(short type, uint netId, string rpc)> seen = new List<(short, uint, string)>(); // spawns, destroys, SyncVar updates, RPCs
 
         public Joiner(string pw)
         {
@@ -99,7 +100,17 @@ public class OnlineTests
             client.RegisterHandler((short)ChatMessageType.Protected_START_GAME, m => got.Add(m.msgType));
             client.RegisterHandler((short)ChatMessageType.Protected_COMPETITION_SETUP, m => got.Add(m.msgType));
             client.Connect("127.0.0.1", NetworkServer.listenPort);
+            foreach (short t in new[] { MsgType.ObjectDestroy, MsgType.Rpc, MsgType.ObjectSpawn, MsgType.UpdateVars })
+                client.connection.RegisterHandler(t, m => seen.Add((m.msgType, m.reader.ReadPackedUInt32(), m.msgType == MsgType.Rpc ? m.reader.ReadString() : "")));
             Assert.True(Until(() => password >= 0 && version >= 0), GameFixture.Log.ToString());
+        }
+
+        // A command of one of its objects, as the weaver's CallCmd_ members send it: the object, the name, the arguments.
+        public void Command(NetworkBehaviour on, string cmd, Action<NetworkWriter> args)
+        {
+            var w = new NetworkWriter();
+            args(w);
+            client.Send(MsgType.Command, new CommandMsg { netId = on.netId.Value, cmd = cmd, args = w.ToArray() });
         }
 
         // As JoinServer: the lobby player.
@@ -108,6 +119,8 @@ public class OnlineTests
         public void Say(string text, ChatMessageType type = ChatMessageType.Chat) =>
             client.Send((short)ChatMessageType.Chat, new ChatMessage { sender = "Bob", message = text, type = type });
     }
+
+    sealed class CommandMsg : MessageBase { public uint netId; public string cmd; public byte[] args; }
 
     // The joined client's player on the server, with the name its own process sends (Cmd_MyNameChanged).
     static OnlinePlayerManager Joined(MyNetworkManager manager, string name)
@@ -268,5 +281,55 @@ public class OnlineTests
         bob.Say("/start", ChatMessageType.Command);            // the lobby's ForceStart: START_GAME to everyone
         Assert.True(Until(() => bob.got.Contains((short)ChatMessageType.Protected_START_GAME)), GameFixture.Log.ToString());
         Assert.True(Until(() => Configure.Instance.CurrentLevel != null), GameFixture.Log.ToString()); // the host's level loads
+    });
+
+    // Bob's command runs on the server's copy of his lobby player and the SyncVar it sets reaches Carl's copy; when Bob
+    // leaves, his connection leaves the server's list and his player's object is destroyed on Carl's side.
+    [Fact]
+    public void ACommandReachesTheServerItsSyncVarTheOtherClientAndALeaverGoesThere() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        var bobPlayer = Joined(manager, "Bob");
+        var carl = new Joiner("");
+        carl.AddPlayer();
+        uint bobId = bobPlayer.netId.Value;
+        Assert.True(Until(() => carl.seen.Contains((MsgType.ObjectSpawn, bobId, ""))), GameFixture.Log.ToString());
+        carl.seen.Clear();
+
+        bob.Command(bobPlayer, "Cmd_SetLobbyReady", w => w.Write(true));
+        Assert.True(Until(() => bobPlayer.LobbyReady), GameFixture.Log.ToString());
+        Assert.True(Until(() => carl.seen.Contains((MsgType.UpdateVars, bobId, ""))), GameFixture.Log.ToString());
+
+        bob.client.Disconnect();
+        Assert.True(Until(() => carl.seen.Contains((MsgType.ObjectDestroy, bobId, ""))), GameFixture.Log.ToString());
+        Assert.Equal(2, NetworkServer.connections.Count);
+        OnlineLobby.Instance.ForceStart();
+        Assert.True(Until(() => carl.got.Contains((short)ChatMessageType.Protected_START_GAME)), GameFixture.Log.ToString());
+        Assert.DoesNotContain("Failed to send", GameFixture.Log.ToString());
+    });
+
+    // In the round, Bob's player drills (Cmd_SpawnHole): the server spawns the hole on Bob's side, then runs the client RPC
+    // there (Rpc_ImDrilling) and on its own copy.
+    [Fact]
+    public void AHoleDrilledForARemotePlayerAppearsOnItsClientWithTheRpc() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        Joined(manager, "Bob");
+        manager.SendChatMessage("/start");
+        Assert.True(Until(() => bob.got.Contains((short)ChatMessageType.Protected_START_GAME) && Configure.Instance.CurrentLevel != null), GameFixture.Log.ToString());
+        // Bob's process has loaded the level too and adds his player there, as OnlinePlayerManager.SpawnPlayer does.
+        Assert.True(ClientScene.AddPlayer(bob.client.connection, 1, new PlayerPrefabMessage { playerPrefab = "Prefabs/Characters/OnlinePlayer1", startPos = new Vector3(8f, 0f, 9f), name = "Bob", colorHex = "#cc1919ff" }));
+        UserPlayer bobs = null;
+        Assert.True(Until(() => (bobs = Configure.Instance.CurrentLevel.Players.OfType<UserPlayer>().FirstOrDefault(p => p.connectionToClient?.hostId == 0)) != null), GameFixture.Log.ToString());
+
+        bob.Command(bobs, "Cmd_SpawnHole", w => { w.Write(bobs.transform.position); w.Write(1); w.Write(false); });
+        Assert.True(Until(() => bobs.MyHole != null), GameFixture.Log.ToString());
+        uint hole = bobs.MyHole.netId.Value;
+        Assert.True(Until(() => bob.seen.Contains((MsgType.ObjectSpawn, hole, ""))), GameFixture.Log.ToString());
+        Assert.True(Until(() => bob.seen.Contains((MsgType.Rpc, bobs.netId.Value, "Rpc_ImDrilling"))), GameFixture.Log.ToString());
+        Assert.True(bob.seen.IndexOf((MsgType.ObjectSpawn, hole, "")) < bob.seen.IndexOf((MsgType.Rpc, bobs.netId.Value, "Rpc_ImDrilling")));
+        Assert.DoesNotContain("Exception:", GameFixture.Log.ToString());
     });
 }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UNet NetworkClient and ClientScene (engine host, not rebuilt): local host client, loopback TCP client, owner spawns.
+// Stand-in for Unity's UNet NetworkClient and ClientScene (engine host, not rebuilt): local host client, loopback TCP client,
+// spawned and destroyed objects, SyncVar updates and client RPCs from the server.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +31,7 @@ namespace UnityEngine.Networking
             handlers[MsgType.ObjectSpawn] = ClientScene.OnObjectSpawn;
             handlers[MsgType.ObjectDestroy] = ClientScene.OnObjectDestroy;
             handlers[MsgType.UpdateVars] = ClientScene.OnUpdateVars;
+            handlers[MsgType.Rpc] = ClientScene.OnRpc;
             handlers[MsgType.NotReady] = m => ClientScene.ready = false;
         }
 
@@ -249,6 +251,13 @@ namespace UnityEngine.Networking
         {
             var s = m.ReadMessage<StateMessage>();
             if (objects.TryGetValue(new NetworkInstanceId(s.netId), out var ni) && ni != null && !ni.isServer) ni.ApplyState(s.state, true);
+        }
+
+        // The server's copy ran the RPC already where this process is the host.
+        internal static void OnRpc(NetworkMessage m)
+        {
+            var c = m.ReadMessage<CommandMessage>();
+            if (objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) && ni != null && !ni.isServer) ni.Run(c.cmd, c.args);
         }
 
         static GameObject Prefab(string key)

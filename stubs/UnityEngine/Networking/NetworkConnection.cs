@@ -154,9 +154,11 @@ namespace UnityEngine.Networking
         internal static void Touch() { }
         internal static void Post(Action a) => inbox.Enqueue(a);
 
-        // Only what was queued before this pump runs now; what the handlers queue waits for the next frame.
+        // The server's SyncVar changes of the last frame go out first. Only what was queued before this pump runs now; what
+        // the handlers queue waits for the next frame.
         internal static void Pump()
         {
+            if (NetworkServer.active) NetworkServer.SendChangedState();
             for (int n = inbox.Count; n > 0 && inbox.TryDequeue(out var a); n--)
             {
                 try { a(); } catch (Exception ex) { Debug.LogException(ex); }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UNet NetworkIdentity and NetworkBehaviour (engine host, not rebuilt): ids and flags; player objects'
-// [SyncVar] fields copied to remote clients at spawn and after a forwarded command, no other replication.
+// Stand-in for Unity's UNet NetworkIdentity and NetworkBehaviour (engine host, not rebuilt): ids and flags; [SyncVar] fields
+// copied to remote clients at spawn and whenever the server's values change; commands and client RPCs sent by name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,17 +22,22 @@ namespace UnityEngine.Networking
         internal bool sceneObject;
         internal string prefabKey;                                                  // how a remote client finds the prefab
         internal HashSet<NetworkConnection> spawnedTo = new HashSet<NetworkConnection>(); // remote connections holding a copy
+        internal byte[] sentState;                                                  // the SyncVar values the copies have
 
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly Dictionary<Type, FieldInfo[]> syncVars = new Dictionary<Type, FieldInfo[]>();
 
         IEnumerable<(NetworkBehaviour nb, FieldInfo f)> SyncVars()
         {
             foreach (var nb in GetComponents<NetworkBehaviour>())
             {
-                var chain = new List<Type>();
-                for (var t = nb.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType) chain.Insert(0, t);
-                foreach (var t in chain)
-                    foreach (var f in t.GetFields(All).Where(f => f.IsDefined(typeof(SyncVarAttribute))).OrderBy(f => f.MetadataToken)) yield return (nb, f);
+                if (!syncVars.TryGetValue(nb.GetType(), out var fields))
+                {
+                    var chain = new List<Type>();
+                    for (var t = nb.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType) chain.Insert(0, t);
+                    syncVars[nb.GetType()] = fields = chain.SelectMany(t => t.GetFields(All).Where(f => f.IsDefined(typeof(SyncVarAttribute))).OrderBy(f => f.MetadataToken)).ToArray();
+                }
+                foreach (var f in fields) yield return (nb, f);
             }
         }
 
@@ -66,8 +71,8 @@ namespace UnityEngine.Networking
             return null;
         }
 
-        // On the server: a command a remote owner sent for this object.
-        internal void RunCommand(string name, byte[] args)
+        // A command a remote owner sent (on the server) or a client RPC the server sent (on a client) for this object.
+        internal void Run(string name, byte[] args)
         {
             foreach (var nb in GetComponents<NetworkBehaviour>())
             {
@@ -78,7 +83,7 @@ namespace UnityEngine.Networking
                 catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
                 return;
             }
-            Debug.LogError("Found no command " + name + " on " + gameObject.name);
+            Debug.LogError("Found no " + name + " on " + gameObject.name);
         }
 
         // Asks the behaviours for their observers; nothing is sent, there is no per-observer replication here.
@@ -92,9 +97,10 @@ namespace UnityEngine.Networking
             observers = set;
         }
 
+        // Destroyed on the server: gone on the clients too.
         void OnDestroy()
         {
-            if (NetworkServer.objects.TryGetValue(netId, out var a) && ReferenceEquals(a, this)) NetworkServer.objects.Remove(netId);
+            NetworkServer.Unspawn(this);
             if (ClientScene.objects.TryGetValue(netId, out var b) && ReferenceEquals(b, this)) ClientScene.objects.Remove(netId);
         }
     }
@@ -113,17 +119,36 @@ namespace UnityEngine.Networking
         public NetworkConnection connectionToServer => Id?.connectionToServer;
         public short playerControllerId { get { var i = Id; return i != null ? i.playerControllerId : (short)-1; } }
 
-        // For the weaver's CallCmd_ members: on a remote client's own object the command goes to the server (true);
-        // false means the caller runs it here (host or server).
+        // For the weaver's CallCmd_ members: on a remote client's own object the command goes to the server's copy (true);
+        // false means the caller runs it here (host or server, or no network). A client's copy of another's object sends
+        // nothing (true), as in UNet.
         protected bool SendCommand(string cmdName, params object[] args)
         {
             var i = Id;
-            if (NetworkServer.active || i == null || !i.hasAuthority || i.connectionToServer == null) return false;
-            var m = NetworkIdentity.Method(GetType(), cmdName);
+            if (NetworkServer.active || i == null || !i.isClient) return false;
+            if (!i.hasAuthority || i.connectionToServer == null) { Debug.LogWarning("Trying to send command for object without authority: " + cmdName); return true; }
+            i.connectionToServer.Send(MsgType.Command, new CommandMessage { netId = i.netId.Value, cmd = cmdName, args = Pack(cmdName, args) });
+            return true;
+        }
+
+        // For the weaver's CallRpc_ members: on the server the call goes to every remote client's copy, and the caller runs
+        // it here for the host's own (true); on a client it does not run (false), as in UNet.
+        protected bool SendRpc(string rpcName, params object[] args)
+        {
+            var i = Id;
+            if (i == null || !i.isClient && !NetworkServer.active) return true;
+            if (!NetworkServer.active) { Debug.LogError("RPC Function " + rpcName + " called on client."); return false; }
+            var msg = new CommandMessage { netId = i.netId.Value, cmd = rpcName, args = Pack(rpcName, args) };
+            foreach (var c in i.spawnedTo.ToArray()) if (!c.closed) c.Send(MsgType.Rpc, msg);
+            return true;
+        }
+
+        byte[] Pack(string method, object[] args)
+        {
             var w = new NetworkWriter();
-            var ps = m.GetParameters();
+            var ps = NetworkIdentity.Method(GetType(), method).GetParameters();
             for (int k = 0; k < ps.Length; k++) MessageBase.Put(w, ps[k].ParameterType, args[k]);
-            return i.connectionToServer.Send(MsgType.Command, new CommandMessage { netId = i.netId.Value, cmd = cmdName, args = w.ToArray() });
+            return w.ToArray();
         }
 
         public virtual void OnStartLocalPlayer() { }

@@ -149,6 +149,7 @@ namespace UnityEngine.Networking
                 case Quaternion q: w.Write(q); break;
                 case Color col: w.Write(col); break;
                 case NetworkInstanceId id: w.Write(id); break;
+                case ValueType: foreach (var f in Fields(t)) Put(w, f.FieldType, f.GetValue(v)); break; // a struct: its public fields
                 default: throw new NotSupportedException("MessageBase: cannot serialize a field of type " + t);
             }
         }
@@ -181,6 +182,12 @@ namespace UnityEngine.Networking
             if (t == typeof(Quaternion)) return r.ReadQuaternion();
             if (t == typeof(Color)) return r.ReadColor();
             if (t == typeof(NetworkInstanceId)) return r.ReadNetworkId();
+            if (t.IsValueType)
+            {
+                object o = Activator.CreateInstance(t);
+                foreach (var f in Fields(t)) f.SetValue(o, Get(r, f.FieldType));
+                return o;
+            }
             throw new NotSupportedException("MessageBase: cannot deserialize a field of type " + t);
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UNet NetworkServer (engine host, not rebuilt): handlers, connections by id, spawning, loopback TCP listener.
+// Stand-in for Unity's UNet NetworkServer (engine host, not rebuilt): handlers, connections by id, spawning on the ready
+// clients, SyncVar changes sent each frame, loopback TCP listener.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace UnityEngine.Networking
     internal class RemovePlayerMessage : MessageBase { public short playerControllerId; }
     internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; public bool owner; public byte[] state; }
     internal class StateMessage : MessageBase { public uint netId; public byte[] state; }
-    internal class CommandMessage : MessageBase { public uint netId; public string cmd; public byte[] args; }
+    internal class CommandMessage : MessageBase { public uint netId; public string cmd; public byte[] args; } // a command, or a client RPC
 
     public static class NetworkServer
     {
@@ -21,6 +22,7 @@ namespace UnityEngine.Networking
         internal static readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
         static TcpListener listener;
         static uint nextNetId = 1;
+        static int nextConnectionId = 1;
         internal static NetworkConnection localConnection;
 
         public static List<NetworkConnection> connections => conns;
@@ -57,7 +59,6 @@ namespace UnityEngine.Networking
                 }
             }
             active = true;
-            if (conns.Count == 0) conns.Add(null);
             handlers[MsgType.Command] = OnCommand;
             return true;
         }
@@ -71,17 +72,16 @@ namespace UnityEngine.Networking
         static void Accept(TcpListener l, TcpClient c)
         {
             if (l != listener) { c.Close(); return; }
-            var conn = new NetworkConnection(0, Math.Max(1, conns.Count), ((IPEndPoint)c.Client.RemoteEndPoint).Address.ToString()) { handlers = handlers, onClosed = RemoteClosed };
-            while (conns.Count <= conn.connectionId) conns.Add(null);
-            conns[conn.connectionId] = conn;
+            var conn = new NetworkConnection(0, nextConnectionId++, ((IPEndPoint)c.Client.RemoteEndPoint).Address.ToString()) { handlers = handlers, onClosed = RemoteClosed };
+            conns.Add(conn);
             conn.AttachSocket(c);
             conn.InvokeHandler(MsgType.Connect, new NetworkReader());
         }
 
+        // A closed connection leaves the list: nothing is sent to it again.
         static void RemoteClosed(NetworkConnection conn)
         {
-            if (conn.connectionId >= conns.Count || conns[conn.connectionId] != conn) return;
-            conns[conn.connectionId] = null;
+            if (!conns.Remove(conn)) return;
             conn.InvokeHandler(MsgType.Disconnect, new NetworkReader());
         }
 
@@ -93,8 +93,7 @@ namespace UnityEngine.Networking
             server.transmit = frame => NetHub.Post(() => clientSide.DeliverFrame(frame));
             clientSide.transmit = frame => server.DeliverFrame(frame);
             server.onClosed = c => RemoveLocalClient();
-            if (conns.Count == 0) conns.Add(null);
-            conns[0] = server;
+            conns.Insert(0, server);
             localConnection = server;
             localClientActive = true;
             foreach (var kv in objects) if (kv.Value != null) { kv.Value.isClient = true; ClientScene.objects[kv.Key] = kv.Value; }
@@ -105,7 +104,7 @@ namespace UnityEngine.Networking
         {
             if (localConnection == null) return;
             localConnection.closed = true;
-            if (conns.Count > 0 && conns[0] == localConnection) conns[0] = null;
+            conns.Remove(localConnection);
             localConnection = null;
             localClientActive = false;
         }
@@ -120,13 +119,14 @@ namespace UnityEngine.Networking
         public static bool SendToAll(short msgType, MessageBase msg)
         {
             bool ok = true;
-            foreach (var c in conns.ToArray()) if (c != null) ok &= c.Send(msgType, msg);
+            foreach (var c in conns.ToArray()) if (!c.closed) ok &= c.Send(msgType, msg);
             return ok;
         }
 
         public static void SendToClient(int connectionId, short msgType, MessageBase msg)
         {
-            if (connectionId >= 0 && connectionId < conns.Count && conns[connectionId] != null) { conns[connectionId].Send(msgType, msg); return; }
+            var c = conns.Find(x => x.connectionId == connectionId);
+            if (c != null) { c.Send(msgType, msg); return; }
             Debug.LogError("Failed to send message to connection ID '" + connectionId + ", not found in connection list");
         }
 
@@ -145,8 +145,14 @@ namespace UnityEngine.Networking
         {
             if (!active) { Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server."); return; }
             if (obj == null) { Debug.LogError("SpawnObject: object is null"); return; }
-            Register(IdentityOf(obj));
+            var ni = IdentityOf(obj);
+            Register(ni);
+            ni.prefabKey ??= PrefabKey(obj, null);
+            foreach (var c in conns.ToArray()) if (Observes(c)) SpawnFor(ni, c);
         }
+
+        // The remote clients that get the spawned objects: those ready (a player added since the last level change).
+        static bool Observes(NetworkConnection c) => c != localConnection && !c.closed && c.isReady;
 
         // Scene objects carrying a NetworkIdentity start inactive in a built player; spawning them turns them on.
         public static bool SpawnObjects()
@@ -176,31 +182,43 @@ namespace UnityEngine.Networking
             ni.connectionToClient = conn;
             ni.playerControllerId = playerControllerId;
             ni.prefabKey = PrefabKey(player, conn);
-            bool first = conn != localConnection && !conn.playerControllers.Exists(p => p.IsValid && p.gameObject != null);
             PlayerController.Put(conn.playerControllers, new PlayerController(player, playerControllerId));
             conn.isReady = true;
             if (conn == localConnection) ClientScene.StartLocalPlayer(ni, playerControllerId, ClientScene.localClientConnection);
-            // Player objects go to every remote connection that has a player: the owner's copy is its local player.
-            if (first) foreach (var o in objects.Values.ToArray()) if (o != null && o != ni && o.prefabKey != null && o.connectionToClient != conn) SpawnFor(o, conn);
-            foreach (var c in conns.ToArray()) if (c != null && c != localConnection && !c.closed && c.playerControllers.Count > 0) SpawnFor(ni, c);
+            // A ready connection gets the objects it has no copy of yet; the player goes to every ready connection, and the
+            // owner's copy is its local player.
+            if (Observes(conn)) foreach (var o in objects.Values.ToArray()) if (o != null && o != ni && o.prefabKey != null && !o.spawnedTo.Contains(conn)) SpawnFor(o, conn);
+            foreach (var c in conns.ToArray()) if (Observes(c)) SpawnFor(ni, c);
             return true;
         }
 
         static void SpawnFor(NetworkIdentity ni, NetworkConnection c)
         {
             ni.spawnedTo.Add(c);
-            c.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = ni.playerControllerId, prefab = ni.prefabKey, position = ni.transform.position, rotation = ni.transform.rotation, owner = ni.connectionToClient == c, state = ni.State() });
+            var state = ni.State();
+            ni.sentState ??= state;
+            c.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = ni.playerControllerId, prefab = ni.prefabKey, position = ni.transform.position, rotation = ni.transform.rotation, owner = ni.connectionToClient == c, state = state });
         }
 
-        // A remote owner's command runs on the server's copy; the fields it changed go to every remote copy.
+        // A remote owner's command runs on the server's copy.
         static void OnCommand(NetworkMessage m)
         {
             var c = m.ReadMessage<CommandMessage>();
-            if (!objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) || ni == null || ni.connectionToClient != m.conn) return;
-            ni.RunCommand(c.cmd, c.args);
-            if (ni == null) return;
-            var s = new StateMessage { netId = c.netId, state = ni.State() };
-            foreach (var to in ni.spawnedTo.ToArray()) if (!to.closed) to.Send(MsgType.UpdateVars, s);
+            if (objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) && ni != null && ni.connectionToClient == m.conn) ni.Run(c.cmd, c.args);
+        }
+
+        // Once a frame, before the inbox: the SyncVar values that changed on the server go to every remote copy.
+        internal static void SendChangedState()
+        {
+            foreach (var ni in objects.Values.ToArray())
+            {
+                if (ni == null || ni.spawnedTo.Count == 0) continue;
+                var state = ni.State();
+                if (ni.sentState != null && state.AsSpan().SequenceEqual(ni.sentState)) continue;
+                ni.sentState = state;
+                var msg = new StateMessage { netId = ni.netId.Value, state = state };
+                foreach (var to in ni.spawnedTo.ToArray()) if (!to.closed) to.Send(MsgType.UpdateVars, msg);
+            }
         }
 
         // How the client finds the prefab: "#player", "#spawn:i", else a Resources path (the AddPlayer message's leading string, or the name).
@@ -213,7 +231,7 @@ namespace UnityEngine.Networking
                 if (nm.playerPrefab != null && nm.playerPrefab.name == n) return "#player";
                 for (int i = 0; i < nm.spawnPrefabs.Count; i++) if (nm.spawnPrefabs[i] != null && nm.spawnPrefabs[i].name == n) return "#spawn:" + i;
             }
-            if (conn.addPlayerExtra != null && conn.addPlayerExtra.Length > 2)
+            if (conn?.addPlayerExtra != null && conn.addPlayerExtra.Length > 2)
             {
                 try { var path = new NetworkReader(conn.addPlayerExtra).ReadString(); if (Resources.Load(path) is GameObject) return path; }
                 catch (Exception) { }
@@ -238,12 +256,16 @@ namespace UnityEngine.Networking
         {
             if (obj == null) return;
             var ni = obj.GetComponent<NetworkIdentity>();
-            if (ni != null)
-            {
-                if (objects.TryGetValue(ni.netId, out var o) && ReferenceEquals(o, ni)) objects.Remove(ni.netId);
-                foreach (var c in ni.spawnedTo) if (!c.closed) c.Send(MsgType.ObjectDestroy, new IntegerMessage((int)ni.netId.Value));
-            }
+            if (ni != null) Unspawn(ni);
             Object.Destroy(obj);
+        }
+
+        internal static void Unspawn(NetworkIdentity ni)
+        {
+            if (!objects.TryGetValue(ni.netId, out var o) || !ReferenceEquals(o, ni)) return;
+            objects.Remove(ni.netId);
+            foreach (var c in ni.spawnedTo) if (!c.closed) c.Send(MsgType.ObjectDestroy, new IntegerMessage((int)ni.netId.Value));
+            ni.spawnedTo.Clear();
         }
 
         public static GameObject FindLocalObject(NetworkInstanceId netId) => objects.TryGetValue(netId, out var ni) && ni != null ? ni.gameObject : null;
@@ -257,7 +279,6 @@ namespace UnityEngine.Networking
             if (listener != null) { try { listener.Stop(); } catch (Exception) { } listener = null; }
             foreach (var c in conns.ToArray())
             {
-                if (c == null) continue;
                 c.onClosed = null;
                 if (c == localConnection) c.closed = true; else c.Disconnect();
             }
@@ -266,6 +287,7 @@ namespace UnityEngine.Networking
             foreach (var ni in objects.Values) if (ni != null) ni.isServer = false;
             objects.Clear();
             localConnection = null;
+            nextConnectionId = 1;
             active = localClientActive = false;
         }
     }

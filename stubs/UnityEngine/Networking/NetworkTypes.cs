@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
 
     public static class MsgType
     {
-        public const short ObjectDestroy = 1, ObjectSpawn = 3, Command = 5, UpdateVars = 8, InternalHighest = 31;
+        public const short ObjectDestroy = 1, Rpc = 2, ObjectSpawn = 3, Command = 5, UpdateVars = 8, InternalHighest = 31;
         public const short Connect = 32, Disconnect = 33, Error = 34, Ready = 35, NotReady = 36, AddPlayer = 37, RemovePlayer = 38, Highest = 47;
     }
 
@@ -83,7 +83,7 @@ namespace UnityEngine.Networking
             foreach (var c in NetworkClient.allClients)
                 if (c.connection != null && c.connection.hostId == hostId && c.connection.connectionId == connectionId) { c.connection.Disconnect(); return true; }
             foreach (var c in NetworkServer.connections)
-                if (c != null && c.hostId == hostId && c.connectionId == connectionId) { c.Disconnect(); return true; }
+                if (c.hostId == hostId && c.connectionId == connectionId) { c.Disconnect(); return true; }
             error = (byte)NetworkError.WrongConnection;
             return false;
         }
