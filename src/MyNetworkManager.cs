@@ -154,6 +154,7 @@ public class MyNetworkManager : NetworkManager
             if (myConnection == null || correctPassword == false)
             {
                 passwordConfirmed = false;
+                StopClient (); // the refused connection closes; a retried join makes a new one
                 ScreenManager.Instance.PushPopup ("PopupOk", string.Empty, "#CONNECTION_ERROR_WRONG_PASSWORD", string.Empty);
                 return;
             }
