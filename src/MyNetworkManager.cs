@@ -154,6 +154,7 @@ public class MyNetworkManager : NetworkManager
             if (myConnection == null || correctPassword == false)
             {
                 passwordConfirmed = false;
+                StopClient (); // the refused connection closes; a retried join makes a new one
                 ScreenManager.Instance.PushPopup ("PopupOk", string.Empty, "#CONNECTION_ERROR_WRONG_PASSWORD", string.Empty);
                 return;
             }
@@ -262,7 +263,9 @@ public class MyNetworkManager : NetworkManager
 			if (onPlayerLeft != null) {
 				onPlayerLeft (player);
 			}
-			SendChatMessage(player.Name, ChatMessageType.Info_PlayerLeft);
+			if (NetworkServer.active) { // the server announces it
+				SendChatMessage(player.Name, ChatMessageType.Info_PlayerLeft);
+			}
 			RefreshBroadcast ();
 			LobbyManager.Instance.currentHost.players = playerList.Count;
 		}
