@@ -430,25 +430,27 @@ public class ShopAndTournamentTests : System.IDisposable
     }
 
     // The lake's own hut: the player walks to its door and in, drills the hut's hole and fishes there, and leaving the hole
-    // takes him out of the door and frees the hut.
+    // takes him out of the door and frees the hut; a second visit in the same round goes the same way.
     [Fact]
     public void TheFishingHutTakesThePlayerInToDrillAndOutAgain()
     {
         LevelScene level = StartSingleGame(BootToMenu(), CompetitionType.Free);
         var me = (UserPlayer)level.LocalPlayer;
         var hut = Object.FindObjectOfType<FishingHut>();
-        Click(hut);
-        FishingScene scene = null;
-        Assert.True(GameFixture.RunUntil(() => (scene = Object.FindObjectOfType<FishingScene>()) && scene.audioSource && !scene.InDrillAnimation
-            && me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
-        Assert.True(me.IsInHut && hut.occupied);
-        Assert.Equal(Player.PlayerState.Fishing, me.CurrentState);
-        Assert.True(Vector3.Distance(me.MyHole.transform.position, hut.transform.position + hut.inside) < 1f);
+        for (int visit = 0; visit < 2; visit++)
+        {
+            Click(hut);
+            FishingScene scene = null;
+            Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Fishing && (scene = Object.FindObjectOfType<FishingScene>())
+                && scene.audioSource && !scene.InDrillAnimation && me.FishingLogic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+            Assert.True(me.IsInHut && hut.occupied);
+            Assert.True(Vector3.Distance(me.MyHole.transform.position, hut.transform.position + hut.inside) < 1f);
 
-        scene.LeaveScene();
-        Assert.True(GameFixture.RunUntil(() => !me.IsInHut && me.CurrentState == Player.PlayerState.Idle, 100), Log);
-        Assert.False(hut.occupied);
-        Assert.True(Vector3.Distance(me.transform.position, hut.transform.position + hut.entrance) < 1f);
+            scene.LeaveScene();
+            Assert.True(GameFixture.RunUntil(() => !me.IsInHut && me.CurrentState == Player.PlayerState.Idle && me.MovementEnabled, 100), Log);
+            Assert.False(hut.occupied);
+            Assert.True(Vector3.Distance(me.transform.position, hut.transform.position + hut.entrance) < 1f);
+        }
         NoException();
     }
 }

@@ -124,10 +124,10 @@ public class SingleGameTests
         Assert.True(Vector3.Distance(new Vector3(me.transform.position.x, 0f, me.transform.position.z), spot) < 1f, me.transform.position.ToString());
         Assert.InRange(stats.DistanceWalked - walked, Vector3.Distance(start, spot) * Player.WORLD_UNIT_SCALE * 0.9f, float.MaxValue);
 
-        Level.OnDrill();
+        Level.OnDrill();                                                    // the host's own RPCs run at the network updates
+        Assert.True(GameFixture.RunUntil(() => me.MyHole != null, 3), Log);
         Assert.Equal(Player.PlayerState.Drilling, me.CurrentState);
         DrillHole hole = me.MyHole;
-        Assert.NotNull(hole);
         Assert.Equal(1, hole.Size);                                         // the default drill is the light one
         FishingScene scene = null;
         Assert.True(GameFixture.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<FishingScene>()) && scene.InDrillAnimation, 50), Log);

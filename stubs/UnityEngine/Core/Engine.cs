@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public static event Action BeforeUpdate;
+        public static event Action NetworkUpdate;
         public static event Action Resetting;
         static string dataPath;
         public static string DataPath
@@ -88,9 +88,9 @@ namespace UnityEngine
         }
 
         // One frame, in Unity's order: Start for new behaviours, FixedUpdate steps (fixed 0.02 s accumulated) with their
-        // WaitForFixedUpdate coroutines, Invoke timers, Update, coroutines, LateUpdate, WaitForEndOfFrame coroutines,
-        // end-of-frame destroys, then pending scene loads (so a loaded scene's objects get Awake/OnEnable now and Start
-        // at the start of the next frame, after the old scene is gone).
+        // WaitForFixedUpdate coroutines, Invoke timers, Update, coroutines, the network update, Start for behaviours made
+        // since, LateUpdate, WaitForEndOfFrame coroutines, end-of-frame destroys, then pending scene loads (so a loaded
+        // scene's objects get Awake/OnEnable now and Start at the start of the next frame, after the old scene is gone).
         public static void Step(float deltaTime)
         {
             inFrame = true;
@@ -98,7 +98,6 @@ namespace UnityEngine
             {
                 Time.Advance(Math.Max(0f, deltaTime));
                 Input.NewFrame();
-                try { BeforeUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
                 RunStarts();
                 fixedAccum += Time.deltaTime;
                 for (int n = 0; fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; n++)
@@ -114,6 +113,8 @@ namespace UnityEngine
                 RunTimers();
                 Each("Update");
                 RunCoroutines(Coroutine.Phase.Update);
+                try { NetworkUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
+                RunStarts();
                 Each("LateUpdate");
                 RunCoroutines(Coroutine.Phase.EndOfFrame);
                 FlushDestroys();

@@ -253,11 +253,10 @@ namespace UnityEngine.Networking
             if (objects.TryGetValue(new NetworkInstanceId(s.netId), out var ni) && ni != null && !ni.isServer) ni.ApplyState(s.state, true);
         }
 
-        // The server's copy ran the RPC already where this process is the host.
         internal static void OnRpc(NetworkMessage m)
         {
             var c = m.ReadMessage<CommandMessage>();
-            if (objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) && ni != null && !ni.isServer) ni.Run(c.cmd, c.args);
+            if (objects.TryGetValue(new NetworkInstanceId(c.netId), out var ni) && ni != null) ni.Run(c.cmd, c.args);
         }
 
         static GameObject Prefab(string key)

@@ -137,14 +137,14 @@ namespace UnityEngine.Networking
         }
     }
 
-    // The main-loop inbox: socket threads and the server's sends to the local client post here; drained at the start of each frame.
+    // The main-loop inbox: socket threads and the server's sends to the local client post here; drained at each frame's network update.
     internal static class NetHub
     {
         static readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action>();
         internal static event Action Resetting;
         static NetHub()
         {
-            Engine.BeforeUpdate += Pump;
+            Engine.NetworkUpdate += Pump;
             Engine.Resetting += () =>
             {
                 try { Resetting?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
@@ -154,7 +154,7 @@ namespace UnityEngine.Networking
         internal static void Touch() { }
         internal static void Post(Action a) => inbox.Enqueue(a);
 
-        // The server's SyncVar changes of the last frame go out first. Only what was queued before this pump runs now; what
+        // The server's SyncVar changes since the last pump go out first. Only what was queued before this pump runs now; what
         // the handlers queue waits for the next frame.
         internal static void Pump()
         {

@@ -131,8 +131,9 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        // For the weaver's CallRpc_ members: on the server the call goes to every remote client's copy, and the caller runs
-        // it here for the host's own (true); on a client it does not run (false), as in UNet.
+        // For the weaver's CallRpc_ members: on the server the call goes to every remote client's copy, and to the host's own,
+        // which runs it at the next network update (false); elsewhere the caller runs it here (true). On a client it does
+        // not run (false), as in UNet.
         protected bool SendRpc(string rpcName, params object[] args)
         {
             var i = Id;
@@ -140,7 +141,7 @@ namespace UnityEngine.Networking
             if (!NetworkServer.active) { Debug.LogError("RPC Function " + rpcName + " called on client."); return false; }
             var msg = new CommandMessage { netId = i.netId.Value, cmd = rpcName, args = Pack(rpcName, args) };
             foreach (var c in i.spawnedTo.ToArray()) if (!c.closed) c.Send(MsgType.Rpc, msg);
-            return true;
+            return !(i.isClient && NetworkServer.localConnection != null && NetworkServer.localConnection.Send(MsgType.Rpc, msg));
         }
 
         byte[] Pack(string method, object[] args)
