@@ -15,10 +15,10 @@ public class SingleGameTests
     static LevelScene Level => Configure.Instance.CurrentLevel;
     static string Log => GameFixture.Log.ToString();
 
-    // Boot → main menu → Single game: the setup screen.
-    static SingleGameSetupScene OpenSetup()
+    // Boot (or a forfeit round's way back) → main menu → Single game: the setup screen.
+    static SingleGameSetupScene OpenSetup(bool boot = true)
     {
-        GameFixture.Boot();
+        if (boot) GameFixture.Boot();
         NetworkServer.dontListen = true;
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         ((MainMenuScene)Top()).OnSingleGame();
@@ -185,6 +185,27 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
     }
 
+    // An AI fisherman walking into an animal's trigger makes it flee too; an animal wandering by the terrain's corner stays on
+    // the terrain (its navmesh), the destinations it picks off the terrain brought onto it.
+    [Fact]
+    public void AnimalsFleeFromAIFishermenAndWanderOnTheTerrain()
+    {
+        var setup = OpenSetup();
+        UnityEngine.Random.InitState(3);
+        StartLevel(setup);
+        ScaredAnimal bear = UnityEngine.Object.FindObjectOfType<Bear>(), stag = UnityEngine.Object.FindObjectOfType<Stag>();
+        AIPlayer ai = Level.Players.OfType<AIPlayer>().First();
+        Assert.True(GameFixture.RunUntil(() => Vector3.Distance(ai.transform.position, Level.LocalPlayer.transform.position) > 30f, 300), Log);
+        bear.transform.position = ai.transform.position + ai.GetComponent<NavMeshAgent>().velocity.normalized * 15f;   // on its way
+        Assert.True(GameFixture.RunUntil(() => bear.GetComponent<NavMeshAgent>().speed == bear.fullSpeed, 100), Log);
+
+        Vector3 corner = new Vector3(1f, 0f, 1f);
+        stag.transform.position = corner;
+        Assert.False(GameFixture.RunUntil(() => stag.transform.position.x < 0f || stag.transform.position.z < 0f, 600), stag.transform.position.ToString());
+        Assert.True(Vector3.Distance(stag.transform.position, corner) > 5f, stag.transform.position.ToString());
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
     // Drills where the player stands and waits in the fishing scene until the jig is up.
     static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) AtTheHole()
     {
@@ -197,8 +218,8 @@ public class SingleGameTests
         return (me, scene, logic);
     }
 
-    // Drills at the start, lowers the jig (the fishing button), raises it a little with the wheel and jigs it with the
-    // pointer held down until the server's fish timer makes a fish bite; then a quick drag up pulls the line.
+    // Drills at the start, lowers the jig (the fishing button), raises it a little with the wheel and jigs it by dragging a
+    // touch up and down until the server's fish timer makes a fish bite; then a quick swipe up pulls the line.
     static (UserPlayer me, FishingScene scene, UserPlayerFishingLogic logic) HookAFish(int seed, int boutTimeStep = 0)
     {
         var setup = OpenSetup();
@@ -218,7 +239,7 @@ public class SingleGameTests
         Assert.InRange(logic.HookDepth, 1f, bottom - 0.5f);
         Vector3 pointer = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
         Input.SetMousePosition(pointer);
-        Input.SetMouseButton(0, true);
+        Input.SetTouch(true);
         int frame = 0;
         Assert.True(GameFixture.RunUntil(() =>
         {
@@ -226,15 +247,15 @@ public class SingleGameTests
             Input.SetMousePosition(pointer);
             return logic.FishTimer > PlayerFishingLogic.FISH_EAT_LIMIT;
         }, 1500), Log);
-        pointer.y = Screen.height;                                          // a drag up over 40 % of the screen pulls
+        pointer.y = Screen.height;                                          // a swipe up over 40 % of the screen pulls
         Input.SetMousePosition(pointer);
-        Input.SetMouseButton(0, false);
+        Input.SetTouch(false);
         GameFixture.Frames(1);
         Assert.True(logic.fishFighting, Log);
         return (me, scene, logic);
     }
 
-    // Reels while the line's tension allows it and lets the line go when it rises too high, until the fight ends.
+    // Reels by holding a touch while the line's tension allows it and lets go when it rises too high, until the fight ends.
     static void Fight(FishingScene scene, UserPlayerFishingLogic logic)
     {
         bool reeling = true;
@@ -242,10 +263,10 @@ public class SingleGameTests
         {
             if (scene.Tension.Tension > 0.7f) reeling = false;
             else if (scene.Tension.Tension < 0.2f) reeling = true;
-            Input.SetMouseButton(0, reeling);
+            Input.SetTouch(reeling);
             return !logic.fishFighting;
         }, 1500), Log);
-        Input.SetMouseButton(0, false);
+        Input.SetTouch(false);
     }
 
     // The level UI's drill panel equips another owned drill (the hole is as wide); at the hole the lure button is off with no
@@ -386,6 +407,28 @@ public class SingleGameTests
         GameFixture.Boot(folder);
         Assert.True(GameFixture.RunUntil(() => Top() is MainMenuScene m && m.active), Log);
         Assert.Equal(money + prize, UserPlayerConfigure.Instance.UserInventory.Money);
+    }
+
+    // A round's lake starts from the default lighting: after a Night round (its dark ambient), forfeited, a Morning round has
+    // the default ambient.
+    [Fact]
+    public void AMorningRoundAfterANightRoundHasTheDefaultAmbient()
+    {
+        var setup = OpenSetup();
+        setup.OnBoutDaytimeChange(1);                                       // Evening → Night
+        StartLevel(setup);
+        Assert.NotEqual(Color.gray, RenderSettings.ambientSkyColor);
+        Level.OnBackButton();
+        Assert.True(GameFixture.RunUntil(() => Top() is PauseScene p && p.active, 5), Log);
+        ((PauseScene)Top()).OnExit();
+        Assert.True(GameFixture.RunUntil(() => Top() is PopupScreen p && p.name == "PopupOkCancel", 5), Log);
+        ((PopupScreen)Top()).ClosePopup(true);
+        setup = OpenSetup(boot: false);
+        setup.OnBoutDaytimeChange(-2);                                      // Evening → Morning
+        StartLevel(setup);
+        Assert.Equal(TimeOfDay.Morning, Game.CurrentCompetition.timeOfDay);
+        Assert.Equal(Color.gray, RenderSettings.ambientSkyColor);
+        Assert.DoesNotContain("Exception:", Log);
     }
 
     static void Press(KeyCode key)

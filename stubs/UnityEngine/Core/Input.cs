@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input (engine host, not rebuilt): no device; all up or zero unless a test or the start sets state
-// (keys, mouse buttons and pointer, axes, one touch at the pointer, acceleration).
+// (keys, mouse buttons and pointer, axes, one touch at the pointer, acceleration). A held touch is also mouse button 0
+// (simulateMouseWithTouches, Unity's default).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,7 @@ namespace UnityEngine
         {
             lastHeld.Clear(); lastHeld.UnionWith(frameHeld);
             frameHeld.Clear(); frameHeld.UnionWith(held);
+            if (touchHeld) frameHeld.Add("k:" + KeyCode.Mouse0);
             frameString = pendingString; pendingString = "";
             bool touching = frameTouches.Length == 1 && frameTouches[0].phase != TouchPhase.Ended;
             TouchPhase phase = !touchHeld ? TouchPhase.Ended : !touching ? TouchPhase.Began : mouse != touchAt ? TouchPhase.Moved : TouchPhase.Stationary;

@@ -118,7 +118,10 @@ namespace UnityEngine.SceneManagement
         static void Load(string name, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
+            {
                 foreach (var s in loaded.ToArray()) Unload(s);
+                RenderSettings.Reset();
+            }
             var d = new SceneData { name = name, buildIndex = AssetList.SceneIndex(name) };
             loaded.Add(d);
             if (mode == LoadSceneMode.Single || active == null) { active = d; Time.levelLoadTime = Time.time; }

@@ -28,10 +28,17 @@ namespace UnityEngine
 
     public class ReflectionProbe : Behaviour { }
 
+    // A scene loaded on its own (not additively) starts from these defaults.
     public static class RenderSettings
     {
-        public static Material skybox = new Material { name = "Default-Skybox" };   // a scene's lighting has its default skybox
-        public static Color fogColor = Color.gray, ambientSkyColor = Color.gray, ambientEquatorColor = Color.gray, ambientGroundColor = Color.gray;
+        public static Material skybox;   // a scene's lighting has its default skybox
+        public static Color fogColor, ambientSkyColor, ambientEquatorColor, ambientGroundColor;
+        static RenderSettings() => Reset();
+        internal static void Reset()
+        {
+            skybox = new Material { name = "Default-Skybox" };
+            fogColor = ambientSkyColor = ambientEquatorColor = ambientGroundColor = Color.gray;
+        }
     }
 
     public static class QualitySettings

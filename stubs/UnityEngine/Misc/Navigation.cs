@@ -1,4 +1,5 @@
-// Stand-in for Unity's navigation (engine host, not rebuilt): an agent walks straight toward its destination at its speed.
+// Stand-in for Unity's navigation (engine host, not rebuilt): an agent walks straight toward its destination at its speed, on
+// a navmesh that is the active terrain's extent.
 namespace UnityEngine
 {
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -20,8 +21,18 @@ namespace UnityEngine
         public const int AllAreas = -1;
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = areaMask, hit = true };
-            return true;
+            Vector3 p = Nearest(sourcePosition);
+            hit = new NavMeshHit { position = p, normal = Vector3.up, mask = areaMask, hit = Vector3.Distance(p, sourcePosition) <= maxDistance };
+            return hit.hit;
+        }
+
+        // The nearest point on the navmesh: x and z clamped to the active terrain's bounds (anywhere without a terrain).
+        internal static Vector3 Nearest(Vector3 p)
+        {
+            Terrain t = Terrain.activeTerrain;
+            if (t == null) return p;
+            Vector3 min = t.transform.position, max = min + t.terrainData.size;
+            return new Vector3(Mathf.Clamp(p.x, min.x, max.x), p.y, Mathf.Clamp(p.z, min.z, max.z));
         }
     }
 
@@ -41,7 +52,7 @@ namespace UnityEngine
         public Vector3 destination { get => pathSet ? dest : transform.position; set => SetDestination(value); }
         public float remainingDistance => pathSet ? Vector3.Distance(transform.position, dest) : 0f;
 
-        public bool SetDestination(Vector3 target) { dest = target; pathSet = true; return true; }
+        public bool SetDestination(Vector3 target) { dest = NavMesh.Nearest(target); pathSet = true; return true; }
         public void ResetPath() { pathSet = false; velocity = Vector3.zero; }
         public void Stop() { isStopped = true; velocity = Vector3.zero; }
         public void Resume() { isStopped = false; }
