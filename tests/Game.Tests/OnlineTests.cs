@@ -330,9 +330,10 @@ public class OnlineTests
     });
 
     // In the round, Bob's player drills (Cmd_SpawnHole): the server spawns the hole on Bob's side, then runs the client RPC
-    // there (Rpc_ImDrilling) and on its own copy.
+    // there (Rpc_ImDrilling) and on its own copy. The lake's hut, placed in the scene, reached Bob with its network id when
+    // he became ready, and his entering it (Cmd_EnterHut) occupies it on the server and on his side.
     [Fact]
-    public void AHoleDrilledForARemotePlayerAppearsOnItsClientWithTheRpc() => Online((manager, seen) =>
+    public void AHoleDrilledForARemotePlayerAppearsOnItsClientWithTheRpcAndTheHutHeEntersIsOccupied() => Online((manager, seen) =>
     {
         var bob = new Joiner("");
         bob.AddPlayer();
@@ -350,6 +351,12 @@ public class OnlineTests
         Assert.True(Until(() => bob.seen.Contains((MsgType.ObjectSpawn, hole, ""))), GameFixture.Log.ToString());
         Assert.True(Until(() => bob.seen.Contains((MsgType.Rpc, bobs.netId.Value, "Rpc_ImDrilling"))), GameFixture.Log.ToString());
         Assert.True(bob.seen.IndexOf((MsgType.ObjectSpawn, hole, "")) < bob.seen.IndexOf((MsgType.Rpc, bobs.netId.Value, "Rpc_ImDrilling")));
+
+        var hut = UnityEngine.Object.FindObjectOfType<FishingHut>();
+        Assert.Contains((MsgType.ObjectSpawn, hut.netId.Value, ""), bob.seen);
+        bob.Command(bobs, "Cmd_EnterHut", w => { w.Write(hut.netId); w.Write(true); });
+        Assert.True(Until(() => hut.occupied), GameFixture.Log.ToString());
+        Assert.True(Until(() => bob.seen.Contains((MsgType.UpdateVars, hut.netId.Value, ""))), GameFixture.Log.ToString());
         Assert.DoesNotContain("Exception:", GameFixture.Log.ToString());
     });
 }

@@ -109,6 +109,8 @@ namespace UnityEngine
             var e = Scenes.FirstOrDefault(x => x.name == sceneName) ?? Scenes.FirstOrDefault(x => x.name.EndsWith("/" + sceneName));
             if (e == null) return null;
             var root = BuildTemplate(e);
+            uint sceneId = 0;
+            foreach (var ni in root.GetComponentsInChildren<Networking.NetworkIdentity>(true)) ni.sceneId = ++sceneId;
             Cloner.Promote(root, scene);
             return root;
         }

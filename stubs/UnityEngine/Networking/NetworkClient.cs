@@ -236,10 +236,20 @@ namespace UnityEngine.Networking
             var s = m.ReadMessage<OwnerSpawnMessage>();
             var id = new NetworkInstanceId(s.netId);
             if (objects.TryGetValue(id, out var old) && old != null) return;
-            var prefab = Prefab(s.prefab);
-            if (prefab == null) { Debug.LogError("ClientScene: no prefab '" + s.prefab + "' to spawn netId " + s.netId); return; }
-            var go = (GameObject)Object.Instantiate(prefab, s.position, s.rotation);
-            var ni = go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
+            NetworkIdentity ni;
+            if (s.sceneId != 0)
+            {
+                ni = Engine.LiveObjects().Select(g => g.GetComponent<NetworkIdentity>()).FirstOrDefault(n => n != null && n.sceneId == s.sceneId && !n.isClient);
+                if (ni == null) { Debug.LogWarning("ClientScene: no scene object " + s.sceneId + " to spawn netId " + s.netId); return; }
+                ni.sceneObject = true;
+            }
+            else
+            {
+                var prefab = Prefab(s.prefab);
+                if (prefab == null) { Debug.LogError("ClientScene: no prefab '" + s.prefab + "' to spawn netId " + s.netId); return; }
+                var go = (GameObject)Object.Instantiate(prefab, s.position, s.rotation);
+                ni = go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
+            }
             ni.netId = id;
             ni.isServer = false;
             ni.ApplyState(s.state, false);

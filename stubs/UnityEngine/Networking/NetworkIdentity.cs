@@ -20,6 +20,7 @@ namespace UnityEngine.Networking
         public short playerControllerId { get; internal set; } = -1;
         internal HashSet<NetworkConnection> observers = new HashSet<NetworkConnection>();
         internal bool sceneObject;
+        internal uint sceneId;                                                      // placed in a scene: its number there, the same in every process
         internal string prefabKey;                                                  // how a remote client finds the prefab
         internal HashSet<NetworkConnection> spawnedTo = new HashSet<NetworkConnection>(); // remote connections holding a copy
         internal byte[] sentState;                                                  // the SyncVar values the copies have

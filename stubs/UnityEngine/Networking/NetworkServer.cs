@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
 {
     internal class AddPlayerMessage : MessageBase { public short playerControllerId; public byte[] msgData; }
     internal class RemovePlayerMessage : MessageBase { public short playerControllerId; }
-    internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; public bool owner; public byte[] state; }
+    internal class OwnerSpawnMessage : MessageBase { public uint netId; public short playerControllerId; public string prefab; public Vector3 position; public Quaternion rotation; public bool owner; public byte[] state; public uint sceneId; }
     internal class StateMessage : MessageBase { public uint netId; public byte[] state; }
     internal class CommandMessage : MessageBase { public uint netId; public string cmd; public byte[] args; } // a command, or a client RPC
 
@@ -185,9 +185,9 @@ namespace UnityEngine.Networking
             PlayerController.Put(conn.playerControllers, new PlayerController(player, playerControllerId));
             conn.isReady = true;
             if (conn == localConnection) ClientScene.StartLocalPlayer(ni, playerControllerId, ClientScene.localClientConnection);
-            // A ready connection gets the objects it has no copy of yet; the player goes to every ready connection, and the
-            // owner's copy is its local player.
-            if (Observes(conn)) foreach (var o in objects.Values.ToArray()) if (o != null && o != ni && o.prefabKey != null && !o.spawnedTo.Contains(conn)) SpawnFor(o, conn);
+            // A ready connection gets the objects it has no copy of yet (a scene object by its scene id); the player goes to
+            // every ready connection, and the owner's copy is its local player.
+            if (Observes(conn)) foreach (var o in objects.Values.ToArray()) if (o != null && o != ni && (o.prefabKey != null || o.sceneId != 0) && !o.spawnedTo.Contains(conn)) SpawnFor(o, conn);
             foreach (var c in conns.ToArray()) if (Observes(c)) SpawnFor(ni, c);
             return true;
         }
@@ -197,7 +197,7 @@ namespace UnityEngine.Networking
             ni.spawnedTo.Add(c);
             var state = ni.State();
             ni.sentState ??= state;
-            c.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = ni.playerControllerId, prefab = ni.prefabKey, position = ni.transform.position, rotation = ni.transform.rotation, owner = ni.connectionToClient == c, state = state });
+            c.Send(MsgType.ObjectSpawn, new OwnerSpawnMessage { netId = ni.netId.Value, playerControllerId = ni.playerControllerId, prefab = ni.prefabKey, position = ni.transform.position, rotation = ni.transform.rotation, owner = ni.connectionToClient == c, state = state, sceneId = ni.prefabKey == null ? ni.sceneId : 0 });
         }
 
         // A remote owner's command runs on the server's copy.
@@ -243,6 +243,7 @@ namespace UnityEngine.Networking
         {
             if (conn == null || !conn.isReady) return;
             conn.isReady = false;
+            foreach (var o in objects.Values) o?.spawnedTo.Remove(conn);   // ready again, it gets every object again
             conn.Send(MsgType.NotReady, new EmptyMessage());
         }
 
