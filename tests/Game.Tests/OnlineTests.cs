@@ -359,4 +359,28 @@ public class OnlineTests
         Assert.True(Until(() => bob.seen.Contains((MsgType.UpdateVars, hut.netId.Value, ""))), GameFixture.Log.ToString());
         Assert.DoesNotContain("Exception:", GameFixture.Log.ToString());
     });
+
+    // Five seconds into a timed round every process asks the server for the time left (message 213), the host's own client
+    // too, which has no handler for the answer: its in-process link drops it without a word. A client process gets the
+    // server's time left; a type that no handler takes, read from a client's connection, is still reported.
+    [Fact]
+    public void TheTimeLeftReachesAClientAndOnlyAnUnknownMessageFromTheNetworkIsReported() => Online((manager, seen) =>
+    {
+        var bob = new Joiner("");
+        bob.AddPlayer();
+        Joined(manager, "Bob");
+        int told = -1;
+        bob.client.RegisterHandler(213, m => told = m.ReadMessage<IntegerMessage>().value);
+        manager.SendChatMessage("/start");
+        Assert.True(Until(() => Configure.Instance.CurrentLevel != null), GameFixture.Log.ToString());
+        Assert.NotEqual(CompetitionType.Free, Game.CurrentCompetition.competitionType);
+        for (int i = 0; i < 40; i++) Engine.Step(0.25f);        // past the level's five-second wait
+        bob.client.Send(213, new EmptyMessage());
+        Assert.True(Until(() => told >= 0), GameFixture.Log.ToString());
+        Assert.InRange(told / 10000f, Game.CurrentCompetition.timeLeft - 1f, Game.CurrentCompetition.timeLeft + 1f);
+        Assert.DoesNotContain("Unknown message ID", GameFixture.Log.ToString());
+
+        bob.client.Send(300, new EmptyMessage());
+        Assert.True(Until(() => GameFixture.Log.ToString().Contains("Unknown message ID 300 connId:1")), GameFixture.Log.ToString());
+    });
 }

@@ -54,7 +54,8 @@ namespace UnityEngine.Networking
         {
             if (handlers == null || !handlers.TryGetValue(msgType, out var h) || h == null)
             {
-                if (msgType > MsgType.Highest || msgType <= MsgType.InternalHighest) Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId);
+                // Only a message read from the network is reported; the host's in-process link drops it without a word.
+                if (tcp != null && (msgType > MsgType.Highest || msgType <= MsgType.InternalHighest)) Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId);
                 return false;
             }
             try { h(new NetworkMessage { msgType = msgType, conn = this, reader = reader }); }
