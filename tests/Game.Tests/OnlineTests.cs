@@ -374,7 +374,7 @@ public class OnlineTests
         manager.SendChatMessage("/start");
         Assert.True(Until(() => Configure.Instance.CurrentLevel != null), GameFixture.Log.ToString());
         Assert.NotEqual(CompetitionType.Free, Game.CurrentCompetition.competitionType);
-        for (int i = 0; i < 40; i++) Engine.Step(0.25f);        // past the level's five-second wait
+        GameFixture.Frames(40, 0.25f);                      // past the level's five-second wait
         bob.client.Send(213, new EmptyMessage());
         Assert.True(Until(() => told >= 0), GameFixture.Log.ToString());
         Assert.InRange(told / 10000f, Game.CurrentCompetition.timeLeft - 1f, Game.CurrentCompetition.timeLeft + 1f);
