@@ -65,7 +65,7 @@ public class AIPlayer : Player
 
         float rand = UnityEngine.Random.value;
         int bait = 0;
-        if (rand < MIN_WATER_DEPTH)
+        if (rand < 0.2f)
         {
             bait = ItemManager.JIG_MORMUSHKA;
         }
@@ -246,6 +246,10 @@ public class AIPlayer : Player
             {
                 fishingAreaIndex -= FishingPosition.Instance.AreasAmount;
             }
+            else if (fishingAreaIndex < 0)
+            {
+                fishingAreaIndex += FishingPosition.Instance.AreasAmount;
+            }
         }
 
         DrillHole newHole = UnityEngine.Random.Range(0f, 1f) < 0.15f ? null : FishingPosition.Instance.GetAvailableHole(fishingAreaIndex);
@@ -337,6 +341,10 @@ public class AIPlayer : Player
             {
                 navigation.enabled = false;
                 Drill();
+            }
+            else
+            {
+                startDrillingOnStop = false;
             }
         }
         else if(startDrillingOnStop)
