@@ -17,6 +17,15 @@ public class ActiveOn_LureButton : ActiveOnRodState
 		SetState(PlayerFishingLogic.RodState.InTransition);
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (inv != null)
+		{
+			inv.onLureUsed -= CheckState;
+		}
+	}
+
 
 	void CheckState(ItemManager.Item item)
 	{
