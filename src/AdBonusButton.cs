@@ -49,13 +49,13 @@ public class AdBonusButton : MonoBehaviour {
 		{
 			StopCoroutine(showMeCoroutine);
 		}
+		// A normalized time of 1 jumps to the end of the Hide animation, so the button starts
+		// hidden without playing the animation.
+		Hide(1.0f);
 		if(!visible)
 		{
 			showMeCoroutine = StartCoroutine(WaitForShowAd());
 		}
-		// A normalized time of 1 jumps to the end of the Hide animation, so the button starts
-		// hidden without playing the animation.
-		Hide(1.0f);
 	}
 
 	IEnumerator WaitForShowAd()
@@ -69,7 +69,10 @@ public class AdBonusButton : MonoBehaviour {
 			if(AdManager.ShouldShowExtraAd(true) || limitAdWatching == false)
 			{
 				Show(string.Empty);
-				break;
+				if(visible)
+				{
+					break;
+				}
 			}
 		}
 		showMeCoroutine = null;
