@@ -11,6 +11,7 @@ public class BackgroundVR : MonoBehaviour
     GameObject bg;
     GameObject controllerRight;
     GameObject controllerLeft;
+    static Material skyInstance; // shared sky material copy
 
     void Start()
     {
@@ -27,7 +28,14 @@ public class BackgroundVR : MonoBehaviour
         bg.transform.SetParent(ScreenManager.Instance.transform);
         controllerLeft = bg.GetComponent<VRControllerHolder>().controllerLeft; // cached controller
         controllerRight = bg.GetComponent<VRControllerHolder>().controllerRight; // cached controller
-        RenderSettings.skybox = Instantiate(Resources.Load<Material>("VR/VR_Sky"));
+        if (skyInstance == null)
+        {
+            var sky = Resources.Load<Material>("VR/VR_Sky");
+            if (sky != null)
+                skyInstance = Instantiate(sky);
+        }
+        if (skyInstance != null)
+            RenderSettings.skybox = skyInstance;
         SteamVR_Render.instance.SetExternalCamera(bg.transform.GetComponentFromChildrenRecursive<SteamVR_Camera>());
         StartCoroutine(RotateCameraRig());
 
