@@ -31,6 +31,7 @@ public class CharacterMeshRandomizer : MonoBehaviour
 	}
 
 	private GameObject rodObject;
+	private Material instancedMaterial;
 	private Transform headBone;
 	private GameObject hat;
 
@@ -119,12 +120,22 @@ public class CharacterMeshRandomizer : MonoBehaviour
                 counter -= randomizeTime;
                 bool isMale = Random.value < 0.5f;
                 myRenderer.sharedMesh = isMale? maleMesh: femaleMesh;
+                Material previousMaterial = instancedMaterial;
                 myRenderer.material = CharacterSetup.Instance.GetMaterial(isMale, -1);
-                myRenderer.material.SetColor ("_Color", Game.characterSetup.GetColor (Random.Range (0, Game.characterSetup.ColorCount)));
+                instancedMaterial = myRenderer.material;
+                instancedMaterial.SetColor ("_Color", Game.characterSetup.GetColor (Random.Range (0, Game.characterSetup.ColorCount)));
+                if (previousMaterial != null)
+                    Destroy(previousMaterial);
                 SetHat ();
             }
 		}
 	}
+
+    private void OnDestroy()
+    {
+        if (instancedMaterial != null)
+            Destroy(instancedMaterial);
+    }
 
     public virtual void SetHat()
     {
