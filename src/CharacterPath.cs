@@ -46,7 +46,7 @@ public class CharacterPath : MonoBehaviour {
 			{
 				pathIndex ++;
                 // After the last waypoint the index wraps to 0 when looping. Otherwise walking
-                // stops and the index stays past the end.
+                // stops and the index returns to 0.
                 if (loopPath && pathIndex == path.Length)
                 {
                     pathIndex = 0;
@@ -60,6 +60,7 @@ public class CharacterPath : MonoBehaviour {
                     else
                     {
                         running = false;
+                        pathIndex = 0;
                     }
                 }
             }
