@@ -343,7 +343,7 @@ public class ChatField : MonoBehaviour {
             if (fadeFieldCoroutine != null) {
                 StopCoroutine(fadeFieldCoroutine);
             }
-            StartCoroutine(FadeChatBG(1f));
+            fadeInputCoroutine = StartCoroutine(FadeChatBG(1f));
             fadeFieldCoroutine = StartCoroutine(FadeField());
         }
     }
@@ -367,7 +367,7 @@ public class ChatField : MonoBehaviour {
             if (fadeInputCoroutine != null) {
                 StopCoroutine(fadeInputCoroutine);
             }
-            StartCoroutine(FadeChatBG(0f));
+            fadeInputCoroutine = StartCoroutine(FadeChatBG(0f));
         }
     }
 
@@ -428,6 +428,7 @@ public class ChatField : MonoBehaviour {
         // accept press in this frame gets past here.
         if (Input.GetKeyDown(KeyBindings.Instance.GetKeyCode("escape"))) {
             chatInput.text = string.Empty;
+            msg = string.Empty;
             chatInput.OnDeselect(new BaseEventData(ScreenManager.Instance.EventSystem));
         } else if (!Input.GetKeyDown(KeyBindings.Instance.GetKeyCode("accept"))) {
             return;
