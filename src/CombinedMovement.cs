@@ -213,6 +213,10 @@ public class CombinedMovement : UserMovement
                         return;
                     }
                 }
+                if (hit.transform == null)
+                {
+                    return;
+                }
                 this.player.MoveToMouse(hit);
                 this.player.DestinationMarker.SetMoveMaterial();
                 this.player.DestinationMarker.SetPosition(hit.point);
