@@ -97,7 +97,9 @@ public class CommandLineScene : MonoBehaviour {
 
 	private void Connect(string ip, string strPort) {
 		int port = LobbyManager.DEFAULT_PORT;
-		int.TryParse(strPort,out port);
+		if (!int.TryParse(strPort,out port)) {
+			port = LobbyManager.DEFAULT_PORT;
+		}
 
 		MainMenuScene.onMainMenuLoaded += delegate {
 			Configure.Instance.IsOnline = true;
@@ -114,8 +116,6 @@ public class CommandLineScene : MonoBehaviour {
 			//connect
 			networkManager.CreateClient(game);
 		};
-
-		SceneManager.LoadScene("SplashScreen");
 
 	}
 }
