@@ -128,8 +128,16 @@ public class DatabaseConnection {
 		}
 		catch(SQLiteException)
 		{
-			Debug.LogWarning("Couldn't insert to table, Reseting Database");
-			CreateTable();
+			Debug.LogWarning("Couldn't insert to table, verifying table and retrying");
+			try
+			{
+				_connection.CreateTable<FishStatistic>();
+				_connection.Insert(stat);
+			}
+			catch(System.Exception retryException)
+			{
+				Debug.LogError("Error inserting to table\n" + retryException.Message);
+			}
 		}
 		catch(System.Exception exception)
 		{
