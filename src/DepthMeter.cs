@@ -59,8 +59,8 @@ public class DepthMeter : MonoBehaviour {
 	private void Update() {
 		float distToMove = moveSpeed;
 		// Converts moveSpeed from metres to UI units per frame: speed 1, bar 300, hook 20 and
-		// maxDepth 15 give about 21.3 units per second.
-		distToMove *= Time.deltaTime * (myTransform.rect.height + hookImgHeight) / maxDepth;
+		// maxDepth 15 give about 18.7 units per second.
+		distToMove *= Time.deltaTime * (myTransform.rect.height - hookImgHeight) / maxDepth;
 
 		targetDepthLine.anchoredPosition = Vector2.up * targetDepth;
 
