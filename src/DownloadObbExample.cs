@@ -165,6 +165,7 @@ public class DownloadObbExample : MonoBehaviour
 				
 				ScreenManager.Instance.ReplaceScene(nextScene);
 			}
+			www.Dispose();
 		}  
 	}
 	

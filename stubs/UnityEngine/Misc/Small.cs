@@ -24,7 +24,7 @@ namespace UnityEngine
     }
 
     // Every request finishes at once with no data, as there is no network here.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, System.IDisposable
     {
         public WWW(string url) { this.url = url; }
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
@@ -35,6 +35,7 @@ namespace UnityEngine
         public string text => "";
         public string error => "no network: " + url;
         public override bool keepWaiting => false;
+        public void Dispose() { }
     }
 }
 
