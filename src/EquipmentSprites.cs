@@ -28,7 +28,7 @@ public class EquipmentSprites {
 		for (int i = 0; i < list.Length; i++)
 		{
 			arr[i] = list[i].name;
-			dict.Add(arr[i], list[i]);
+			dict[arr[i]] = list[i];
 		}
 	}
 }
