@@ -81,7 +81,7 @@ public class Fish
 		if (depth < myDepth.optimal){
 			scale = ProjectedValue(myDepth.min, myDepth.optimal, size.min, Scale(size.weightAtPrefDepth), depth);
 		}else{
-			scale = ProjectedValue(myDepth.min, myDepth.max, size.min, size.max, depth);
+			scale = ProjectedValue(myDepth.optimal, myDepth.max, Scale(size.weightAtPrefDepth), size.max, depth);
 		}
 
 		// Get some random variance in scale
