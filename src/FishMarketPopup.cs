@@ -77,12 +77,14 @@ public class FishMarketPopup : PopupWithOkSubmit
 		this.buyPopup = ScreenManager.Instance.PushPopup("MarketBuyPopup", string.Empty, string.Empty, string.Empty);
 		if (Configure.Instance.VR)
 		{
+			this.player.onSetDestination -= new PlayerStateChangeEvent(this.CloseBuyPopup);
 			this.player.onSetDestination += new PlayerStateChangeEvent(this.CloseBuyPopup);
 		}
 	}
 
 	private void CloseBuyPopup(Player player, Player.PlayerState state)
 	{
+		this.player.onSetDestination -= new PlayerStateChangeEvent(this.CloseBuyPopup);
 		if (this.buyPopup)
 		{
 			this.buyPopup.ClosePopup(false);
