@@ -133,17 +133,17 @@ public class FishSizeTweaker : MonoBehaviour, System.IComparable<FishSizeTweaker
 		key = "#FISH_" + myType.ToString().ToUpper();
 
 		result += key + ",";
-		result += minDepth + ",";
-		result += preferredDepth + ",";
-		result += maxDepth + ",";
-		result += minSize + ",";
-		result += maxSize + ",";
-		result += weightAtScale1 + ",";
-		result += minSizeVariance + ",";
-		result += maxSizeVariance + ",";
-		result += catchPercentAtPreferredDepth + ",";
-		result += weightAtPreferredDepth + ",";
-		result += nightMultiplier;
+		result += minDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += preferredDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += maxDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += minSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += maxSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += weightAtScale1.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += minSizeVariance.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += maxSizeVariance.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += catchPercentAtPreferredDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += weightAtPreferredDepth.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
+		result += nightMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return result;
 	}
 
