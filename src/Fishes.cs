@@ -123,7 +123,7 @@ public class FishStats
 	private static float ParseFloat(string number, float defaultValue = -1f)
 	{
 		float result = -1f;
-		if (!float.TryParse(number, System.Globalization.NumberStyles.Any, CultureInfo.CurrentCulture, out result))
+		if (!float.TryParse(number, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out result))
 		{
 			if(!float.TryParse(number, System.Globalization.NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out result))
 			{

@@ -39,8 +39,8 @@ public static class GameFixture
 
     // A new process starts without the game's static state, which outlives Engine.Reset (it runs no OnDisable or
     // OnDestroy): the lazy singletons (settings, user configuration, key bindings with the hotkey handlers of earlier
-    // players, the running tournament, the server's settings), the open database connections, the level's static events and flags and the
-    // equipment panels' shared flags and events.
+    // players, the running tournament, the server's settings), the fish data (read under the process's culture), the open
+    // database connections, the level's static events and flags and the equipment panels' shared flags and events.
     public static void ForgetStaticState()
     {
         const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
@@ -49,6 +49,7 @@ public static class GameFixture
         typeof(KeyBindings).GetField("instance", S).SetValue(null, null);
         typeof(TournamentSetup).GetField("instance", S).SetValue(null, null);
         typeof(ServerConfig).GetField("instance", S).SetValue(null, null);
+        typeof(FishStats).GetField("initialized", S).SetValue(null, false);
         Game.CurrentTournament = null;
         ((IDictionary)typeof(DatabaseConnection).GetField("databases", S).GetValue(null)).Clear();
         foreach (var f in typeof(LevelScene).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

@@ -346,6 +346,32 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
     }
 
+    // On a machine whose culture writes decimals with a comma, FishData's and ItemData's dot decimals read as anywhere else:
+    // the same seed, depth and bait give the same fish, of the same weight.
+    [Fact]
+    public void ACommaDecimalMachineGetsTheSameFish()
+    {
+        static CaughtFish Bite()
+        {
+            var setup = OpenSetup();
+            UnityEngine.Random.InitState(5);
+            StartLevel(setup);
+            var logic = (PlayerFishingLogic)Level.LocalPlayer.FishingLogic;
+            logic.HookDepth = 3f;
+            logic.CallCmd_SetEquippedBait(2);
+            return logic.PeekCaughtFish();
+        }
+        CaughtFish dot = Bite();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            CaughtFish comma = Bite();
+            Assert.Equal((dot.Type, dot.Size), (comma.Type, comma.Size));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     [Fact]
     public void AFishIsLostWhenTheReeledLineBreaks()
     {
