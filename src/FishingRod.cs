@@ -259,7 +259,8 @@ public class FishingRod : MonoBehaviour {
 			mustRotateDirection = Mathf.Sign(reelRotationTarget - reelRotation);
 			var rotateThisFrame = 360 * revolutionsPerSecond * Time.deltaTime * mustRotateDirection;
 			var rotateThisFrameAbs = Mathf.Abs(reelRotationTarget - reelRotation);
-			reelRotation += Mathf.Clamp(rotateThisFrame, -rotateThisFrameAbs, rotateThisFrameAbs);
+			rotateThisFrame = Mathf.Clamp(rotateThisFrame, -rotateThisFrameAbs, rotateThisFrameAbs);
+			reelRotation += rotateThisFrame;
 			reel.Rotate(reelRotationAxel, rotateThisFrame);
 		} else if (Configure.Instance.VR && mustRotate) { // rotate reel if it's fixed rate
 			var rotateThisFrame = 360 * revolutionsPerSecond * Time.deltaTime * mustRotateDirection;
