@@ -49,6 +49,7 @@ public class FishingSceneTimer:MonoBehaviour
 		}
 		instance.text.text=text;
 		instance.fillImage.fillAmount=0f;
+		instance.StopAllCoroutines();
 		instance.StartCoroutine(instance.Display(time));
 	}
 	private IEnumerator Display(float time)
