@@ -35,6 +35,7 @@ public class HostListObject : MonoBehaviour {
         Map = host.map;
         // A mode code outside the translation table shows an error text instead of throwing.
         if(host.gameMode >= 0 && host.gameMode < CompetitionSetup.Instance.COMPETITION_TRANSLATIONS.Length) {
+            this.host.gameMode = host.gameMode;
             GameMode = CompetitionSetup.Instance.COMPETITION_TRANSLATIONS[host.gameMode];
         } else {
             GameMode = "ERROR PARSING GAMEMODE";
