@@ -15,6 +15,7 @@ public class InfoPopupHandler : MonoBehaviour {
 		if (instance.btnOk != null) {
 			instance.btnOk.gameObject.SetActive(false);
 		}
+		instance.StopAllCoroutines();
 		instance.StartCoroutine(instance.ShowTextShortly(text, timeToShow, delay)); 
 		return true;
 	}
