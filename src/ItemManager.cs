@@ -271,7 +271,7 @@ public class ItemManager {
 
 	public Item GetItem(string key) {
 		if(!string.IsNullOrEmpty(key)) {
-			for (int i = 0; i < items.Count; i++) {
+			for (int i = 0; i <= JIG_SPINNER; i++) {
 				if(items.ContainsKey(i)) {
 					List<Item> l = items[i];
 					for (int j = 0; j < l.Count; j++) {
@@ -463,9 +463,9 @@ public class ItemManager {
 		if(item.details.Length <= arrIndex) {
 			Debug.LogWarning ("Item: " + item + " Fish Index: " + arrIndex + " details length " + item.details.Length);
 		} else {
-			if(!float.TryParse (item.details[arrIndex], out mult)) {
-				if(!float.TryParse (item.details[arrIndex], System.Globalization.NumberStyles.Float,
+			if(!float.TryParse (item.details[arrIndex], System.Globalization.NumberStyles.Float,
                    System.Globalization.CultureInfo.InvariantCulture, out mult)) {
+				if(!float.TryParse (item.details[arrIndex], out mult)) {
 					Debug.LogWarning ("Error: Float parse failed: " + item.details[arrIndex]);
 				}
 			}
