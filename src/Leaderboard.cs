@@ -235,6 +235,12 @@ public class Leaderboard : GameScreen
         {
             return;
         }
+        if (populatingBoard != null)
+        {
+            StopCoroutine(populatingBoard);
+            populatingBoard = null;
+        }
+        ClearBoard();
         loading.SetActive(false);
         if (entries.Length == 0)
         {
