@@ -187,6 +187,11 @@ public class LevelScene : GameScreen
     private bool trigger15SecondsLeft = false;
 
     /// <summary>
+    /// Bool to prevent multiple countdown starts
+    /// </summary>
+    private bool triggeredStartCountDown = false;
+
+    /// <summary>
     /// True if competition is interrupted by external force like offline duration or network disconnection
     /// </summary>
     public bool competitionInterrupted = false;
@@ -440,7 +445,7 @@ public class LevelScene : GameScreen
                 Timer.text = Game.CurrentCompetition.TimeLeftString;
 
                 //If everyone is ready, let the game begin!
-                if (Configure.Instance.IsOnline && (!HasStarted || NetworkServer.active))
+                if (Configure.Instance.IsOnline && !triggeredStartCountDown && (!HasStarted || NetworkServer.active))
                 {
                     if(timeToWaitOnlinePlayers > 0.0f)
                     {
@@ -457,6 +462,7 @@ public class LevelScene : GameScreen
                     }
 
                     HasStarted = true;
+                    triggeredStartCountDown = true;
                     if (OnStartCountDown != null)
                     {
                         OnStartCountDown();
