@@ -62,7 +62,10 @@ public abstract class LineControllerBase : MonoBehaviour
 	public virtual void SetLineStart(GameObject lineStart)
 	{
 		this.lineStart = lineStart;
-		lineStartPosition = lineStart.transform.localPosition;
+		if ((bool)lineStart)
+		{
+			lineStartPosition = lineStart.transform.localPosition;
+		}
 		if ((bool)this.lineStart)
 		{
 			hasLineStart = true;
