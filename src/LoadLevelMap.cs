@@ -27,6 +27,9 @@ public class LoadLevelMap : MonoBehaviour {
             return;
 		}
 
+		if(defaultMap) {
+			Destroy(defaultMap);
+		}
 		defaultMap = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         if(image.sprite) {
             UnityEngine.Resources.UnloadAsset(image.sprite.texture);
@@ -50,7 +53,11 @@ public class LoadLevelMap : MonoBehaviour {
             UnityEngine.Resources.UnloadAsset(depthImage.sprite.texture);
         }
 
-		depthImage.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+		if(depthMap) {
+			Destroy(depthMap);
+		}
+		depthMap = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+		depthImage.sprite = depthMap;
 		
 		Toggle(DepthMapButton.ShowingDepthMap);
 	}
