@@ -65,8 +65,11 @@ public class MainMenuScene : GameScreen
             NetworkTransport.Disconnect(NetworkManager.singleton.client.connection.hostId, NetworkManager.singleton.client.connection.connectionId, out error);
             Debug.Log("Disconnect error " + error);
         }
-        NetworkManager.singleton.StopHost ();
-        NetworkManager.singleton.StopClient ();
+        if ( NetworkManager.singleton )
+        {
+            NetworkManager.singleton.StopHost ();
+            NetworkManager.singleton.StopClient ();
+        }
 
         if ( LobbyManager.Instance )
         {
@@ -80,7 +83,7 @@ public class MainMenuScene : GameScreen
             NetworkServer.Shutdown();
         }
 
-        if (NetworkManager.singleton.IsClientConnected())
+        if (NetworkManager.singleton && NetworkManager.singleton.IsClientConnected())
         {
             NetworkClient.ShutdownAll();
         }
