@@ -19,7 +19,11 @@ public class MapData : MonoBehaviour {
 	public void OnEnable() {
 		// A second MapData destroys its own object, so the first enabled one stays the instance.
 		if (instance != null && instance != this) {
-			Destroy(gameObject);
+			if (Application.isPlaying) {
+				Destroy(gameObject);
+			} else {
+				DestroyImmediate(gameObject);
+			}
 		} else {
 			instance = this;
 			instance.RefreshGradient();
