@@ -78,6 +78,7 @@ public class MapGenerator : MonoBehaviour {
 
 		mapTexture.SetPixels(newColors);
 		mapTexture.Apply();
+		Destroy(tmp);
 
 		// A pivot of Vector2.zero places the sprite origin at its bottom-left corner.
 		targetImage.sprite = Sprite.Create(mapTexture, new Rect(0, 0, mapResolution, mapResolution), Vector2.zero);
