@@ -127,6 +127,8 @@ public class MapPanelController : MonoBehaviour
     {
         DepthMapButton.onDepthMapToggle -= Toggle;
         LevelScene.OnAIPlayersCreated -= MakeAIMarkers;
+        LevelScene.onPlayerJoined -= AddEnemy;
+        LevelScene.onPlayerleft -= RemoveEnemy;
     }
 
     private void MakeAIMarkers()
@@ -153,12 +155,12 @@ public class MapPanelController : MonoBehaviour
     {
         if (initialized) yield break;
 
-        initialized = true;
-
         while (!Configure.Instance.CurrentLevel.LocalPlayer)
             yield return null;
 
         player = Configure.Instance.CurrentLevel.LocalPlayer.transform;
+
+        initialized = true;
     }
 
     public void ToggleDisplay()
