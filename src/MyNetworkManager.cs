@@ -246,6 +246,7 @@ public class MyNetworkManager : NetworkManager
 		for (int i=0; i<playerList.Count; i++) {
 			if (playerList [i] == null) {
 				playerList.RemoveAt (i);
+				i--;
 				continue;
 			}
 			if (playerList [i].myID == steamID && playerList [i] != playerManager) {
@@ -918,7 +919,9 @@ public class MyNetworkManager : NetworkManager
 			user.transform.parent = ScreenManager.Instance.transform;
 		}		
 		CompetitionSetupMessage msg = netMsg.ReadMessage<CompetitionSetupMessage> ();
-		playerManager.NetworkfishFights = msg.fishFights;
+		if (playerManager != null) {
+			playerManager.NetworkfishFights = msg.fishFights;
+		}
 		Configure.Instance.ActiveLevel = msg.level;
 		Game.CurrentCompetition = new Competition (msg.level, msg.timeOfDay, msg.competitionType, msg.season, msg.competitionTime, false);
 		LevelScene.HasStarted = msg.hasStarted;
@@ -1009,7 +1012,7 @@ public class MyNetworkManager : NetworkManager
             {
                 if(players[p].playerName == syncPlayerMsg.playerNames[i])
                 {
-                    if ((syncPlayerMsg.playerFishingFlag & (1 << p)) > 0)
+                    if ((syncPlayerMsg.playerFishingFlag & (1 << i)) != 0)
                     {
                         UserPlayer userPlayer = (UserPlayer)player;
                         userPlayer.myAnimator.Play("IdleSitting", 0, 0f);
