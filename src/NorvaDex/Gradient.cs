@@ -64,6 +64,7 @@ namespace NorvaDex
                 list[i] = v;
             }
 
+            helper.Clear();
             helper.AddUIVertexTriangleStream(list);
         }
     }
