@@ -62,9 +62,10 @@ namespace NorvaDex
 				while((line = reader.ReadLine()) != null)
 				{
 					string[] entries = SplitCsvLine(line);
+					if(entries.Length <= languageColumn) continue;
 					// A later row with the same key overwrites an earlier one. The two characters
-					// backslash and n become a real newline. Each row needs at least
-					// languageColumn + 1 fields, or the index throws.
+					// backslash and n become a real newline. Rows with fewer than
+					// languageColumn + 1 fields are skipped.
 					translations[entries[0]] = entries[languageColumn].Replace("\\n", "\n").Trim(new char[] {'"'});
 
 				}
