@@ -235,7 +235,7 @@ public class OnlineLobby : GameScreen
         label_MapName.text = CompetitionSetup.Instance.GetMapByID(mapID).mapName;
         label_Season.text = CompetitionSetup.Instance.SEASONS[(int)season];
         label_TimeOfDay.text = CompetitionSetup.Instance.DAY_TIME[(int)timeOfDay].ToString();
-        label_FishFights.text = Translate.String(networkManager.playerManager.fishFights ? "#ON_PROPER" : "#OFF_PROPER");
+        label_FishFights.text = Translate.String(fishFights ? "#ON_PROPER" : "#OFF_PROPER");
 
         Game.CurrentCompetition.competitionTime = boutTime;
         Game.CurrentCompetition.competitionType = gameMode;
@@ -249,6 +249,8 @@ public class OnlineLobby : GameScreen
         mapLoader.LoadMapImage(Configure.Instance.ActiveLevel);
     }
 
+    Coroutine refreshPlayers;
+
     void RefreshPlayersList(OnlinePlayerManager player)
     {
         if (!gameObject.activeInHierarchy)
@@ -261,7 +263,9 @@ public class OnlineLobby : GameScreen
             Destroy(chld.gameObject);
         }
 
-        StartCoroutine(RefreshPlayersCoroutine());
+        if (refreshPlayers != null)
+            StopCoroutine(refreshPlayers);
+        refreshPlayers = StartCoroutine(RefreshPlayersCoroutine());
     }
 
     IEnumerator RefreshPlayersCoroutine()

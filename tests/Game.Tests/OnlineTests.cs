@@ -155,6 +155,20 @@ public class OnlineTests
         Assert.False(OnlineLobby.InLobby);
     });
 
+    // Players joining one after another before the first name arrives are each listed once in the lobby.
+    [Fact]
+    public void PlayersJoiningTogetherAreListedOnceInTheLobby() => Online((manager, seen) =>
+    {
+        var joiners = new[] { new Joiner(""), new Joiner(""), new Joiner("") };
+        foreach (var j in joiners) j.AddPlayer();
+        Assert.True(Until(() => manager.PlayerList.Length == 4), GameFixture.Log.ToString());
+        foreach (var p in manager.PlayerList.Where(p => p.connectionToClient.hostId != -1)) p.NetworkName = "Joiner" + p.connectionToClient.connectionId;
+        var lobby = (OnlineLobby)Top();
+        Assert.True(Until(() => lobby.GetComponentsInChildren<LobbyPlayerLabel>().Count(l => l.Label.StartsWith("Joiner")) >= 3), GameFixture.Log.ToString());
+        Engine.Step(0.02f);
+        Assert.Equal(4, lobby.GetComponentsInChildren<LobbyPlayerLabel>().Length);
+    });
+
     // A host on this machine is heard by UDP on loopback and listed; joining it from the list, or by the IP dialog, with
     // nobody listening on its port ends in the connection error popup.
     [Fact]
