@@ -36,7 +36,10 @@ public class OnlineMenu : GameScreen
     public void DirectJoin()
     {
         selectedHost.ip = directJoinIP.text;
-        selectedHost.port = int.Parse(directJoinPort.text);
+        int port;
+        if (!int.TryParse(directJoinPort.text, out port))
+            return;
+        selectedHost.port = port;
         StartConnecting(string.Empty);
     }
 
@@ -121,7 +124,7 @@ public class OnlineMenu : GameScreen
     private IEnumerator WaitForRefresh()
     {
         float coolDown = Time.time + 5f;
-        while (coolDown > Time.time + 3f || !LobbyManager.Instance.CanRefresh && coolDown > Time.time)
+        while (coolDown > Time.time + 3f || LobbyManager.Instance && !LobbyManager.Instance.CanRefresh && coolDown > Time.time)
         {
             yield return null;
         }
@@ -266,7 +269,7 @@ public class OnlineMenu : GameScreen
                 MyNetworkManager man = (MyNetworkManager)NetworkManager.singleton;
                 var host = new HostData()
                 {
-                    ip = ip,
+                    ip = selectedHost.ip,
                     port = port
                 };
                 LobbyManager.Instance.OpenConnectingPopup();
