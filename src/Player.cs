@@ -101,6 +101,7 @@ public abstract class Player : NetworkBehaviour
         if (!holeFound)
         {
             Debug.LogError("Failed to find object with netID " + netID);
+            return;
         }
         else
         {
@@ -603,13 +604,14 @@ public abstract class Player : NetworkBehaviour
             if (rodObject != null)
                 Destroy(rodObject);
 
-            prevRodObject = rodPrefab;
-            rodObject = Instantiate(Resources.Load(ItemManager.Instance.GetItem(rodPrefab).prefabPath + "_lowPoly") as GameObject);   
-            if (rodObject == null)
+            GameObject lowPolyRod = Resources.Load(ItemManager.Instance.GetItem(rodPrefab).prefabPath + "_lowPoly") as GameObject;
+            if (lowPolyRod == null)
             {
                 Debug.LogWarning("Can't find low poly rod for:" + rodPrefab);
                 return;
             }
+            prevRodObject = rodPrefab;
+            rodObject = Instantiate(lowPolyRod);
             rodObject.transform.SetParent(transform.FindChildRecursive("right_lower_arm"), false);
         }
         rodObject.SetActive(active);
