@@ -182,11 +182,14 @@ public class PlayerFishingLogic : NetworkBehaviour
     }
 
     public void CallCmd_StartFishTimer() { if (!SendCommand("Cmd_StartFishTimer")) Cmd_StartFishTimer(); }
+    private Coroutine fishTimerRoutine;
+
     [Command] private void Cmd_StartFishTimer()
     {
         fishTimer = 0;
         fishSchool = SchoolOfFish.Instance.GetSchool(player.transform.position);
-        StartCoroutine(FishTimerUpdate());
+        if (fishTimerRoutine != null) StopCoroutine(fishTimerRoutine);
+        fishTimerRoutine = StartCoroutine(FishTimerUpdate());
     }
 
     public virtual void Awake()
@@ -379,6 +382,7 @@ public class PlayerFishingLogic : NetworkBehaviour
                     {
                         fishTimer = 0f;
                         yield return fishingWaitInterval;
+                        continue;
                     }
 
                     nibbleForce = Mathf.Clamp(nibblingFish.Size, NIBBLE_FISH_MIN_LIMIT, float.MaxValue) / 200f;
@@ -670,7 +674,7 @@ public class PlayerFishingLogic : NetworkBehaviour
 
         if (Mathf.Abs(nibbleHookDepth - depth) > 4f)
         {
-            nibbleHookDepth = hookDepth;
+            nibbleHookDepth = depth;
             nibblingFish.Size = -1f;
             nibbleForce = 0f;
         }

@@ -329,6 +329,39 @@ public class SingleGameTests
         Assert.DoesNotContain("Exception:", Log);
     }
 
+    // Leaving the hole and fishing at it again runs one fish timer, not the old one beside a new one: with the jig down and
+    // jigged alike, the timer rises no faster than the first time.
+    [Fact]
+    public void TheFishTimerRisesNoFasterAfterLeavingTheHoleAndComingBack()
+    {
+        StartLevel(OpenSetup());
+        float Rise()
+        {
+            var (me, scene, logic) = AtTheHole();
+            Assert.True(GameFixture.RunUntil(() => scene.fishingUI.activeSelf && !scene.InDrillAnimation      // back at the hole
+                && logic.MyRodState == PlayerFishingLogic.RodState.Up, 300), Log);
+            scene.OnChangeState();
+            Assert.True(GameFixture.RunUntil(() => logic.MyRodState == PlayerFishingLogic.RodState.Down, 100), Log);
+            Vector3 pointer = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+            Input.SetTouch(true);
+            for (int frame = 0; frame < 60; frame++)
+            {
+                pointer.y = Screen.height / 2 + (frame % 2 == 0 ? 60 : -60);
+                Input.SetMousePosition(pointer);
+                GameFixture.Frames(1);
+            }
+            Input.SetTouch(false);
+            float rise = logic.FishTimer;                                   // from 0 when fishing started
+            scene.LeaveScene();
+            Assert.True(GameFixture.RunUntil(() => me.CurrentState == Player.PlayerState.Idle && me.drill.myState == Drill.DrillingState.Idle, 200), Log);
+            return rise;
+        }
+        float first = Rise();
+        Assert.True(first > 0f);
+        Assert.InRange(Rise(), first * 0.5f, first * 1.5f);
+        Assert.DoesNotContain("Exception:", Log);
+    }
+
     [Fact]
     public void AFishBitesIsFoughtAndLanded()
     {
