@@ -56,7 +56,7 @@ public class PlayerInventory {
 
 		switch (ItemManager.Instance.GetItemType(key)) {
 		case ItemManager.DRILL:
-			if(string.IsNullOrEmpty(EquippedDrill) && ItemManager.Instance.GetItem(key) != null) {
+			if(string.IsNullOrEmpty(equippedDrill) && ItemManager.Instance.GetItem(key) != null) {
 				EquippedDrill = key;
 			}
 			break;
