@@ -44,7 +44,7 @@ public class PlayerNamesCanvas : MonoBehaviour {
 			return;
 		}
 		
-		Destroy(names[player.transform]);
+		Destroy(names[player.transform].gameObject);
 		names.Remove(player.transform);
 	}
 
