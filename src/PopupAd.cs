@@ -86,6 +86,7 @@ public class PopupAd : NorvaDex.PopupScreen
     {
         if (waiting) return;
 
+        Time.timeScale = 1;
         base.OnBackButton();
     }
 

@@ -333,6 +333,14 @@ public class ShopAndTournamentTests : System.IDisposable
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(money, Inventory.Money);
         Assert.Equal(baits, Inventory.GetConsumableAmount(bait));
+        // Closed with the back button once the countdown is over, the popup lets the game run again too.
+        adButton.PlayAd();
+        WaitTop<PopupAd>();
+        GameFixture.Frames(56);
+        ScreenManager.Instance.Back();
+        GameFixture.Frames(2);
+        Assert.Same(shop, Top());
+        Assert.Equal(1f, Time.timeScale);
 
         // A finished ad reaches GiveReward: the item, the money or the luck timer, and the save. (The shop draws a new bait
         // for the button each time it comes back on top.)
