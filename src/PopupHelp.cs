@@ -338,8 +338,8 @@ public class PopupHelp : PopupScreen
 
     public void TurnPage(int direction)
     {
-        // Does nothing until a guide has been opened once.
-        if (!activeCategoryHolder)
+        // Does nothing while no guide is open.
+        if (!activeCategoryHolder || activeCategory == -1)
         {
             return;
         }
