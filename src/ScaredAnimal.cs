@@ -29,6 +29,7 @@ public abstract class ScaredAnimal : MonoBehaviour {
     public float safeDistance = 25;
 
     Coroutine running;
+    Coroutine idleRunning;
 
     public float fullSpeed = 8;
     public float slowSpeed = 2;
@@ -55,11 +56,14 @@ public abstract class ScaredAnimal : MonoBehaviour {
     protected virtual void Start() { }
 
     protected virtual void OnEnable() {
-        StartCoroutine(IdleMovement());
+        idleRunning = StartCoroutine(IdleMovement());
     }
 
     protected virtual void OnDisable() {
-        StopCoroutine(IdleMovement());
+        if (idleRunning != null) {
+            StopCoroutine(idleRunning);
+            idleRunning = null;
+        }
     }
 
     protected virtual void OnTriggerEnter(Collider other) {
