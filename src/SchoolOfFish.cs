@@ -121,12 +121,15 @@ public class SchoolOfFish : MonoBehaviour {
     }
     void OnEnable() {
         instance = this;
-        // Rebuilds both lists on every enable with all indices marked disabled. Schools still
+        // Rebuilds both lists on every enable to mirror each school's enabled flag. Schools still
         // flagged enabled are then switched off, and each of them starts a cooldown.
         enabledIndexes = new List<int>();
         disabledIndexes = new List<int>();
         for(int i = 0; i < schools.Length; i++) {
-            disabledIndexes.Add(i);
+            if(schools[i].isEnabled)
+                enabledIndexes.Add(i);
+            else
+                disabledIndexes.Add(i);
         }
         for(int i = 0; i < SchoolsAmount; i++) {
             schools[i].SetActive(false);
@@ -142,17 +145,14 @@ public class SchoolOfFish : MonoBehaviour {
                 return;
             }
         }
-        // When the request covers every disabled school, all indices move to the enabled list and
-        // every school not yet flagged is activated.
+        // When the request covers every disabled school, every school not yet flagged is
+        // activated, and SetActive moves each in-season index to the enabled list.
         if(amount >= disabledIndexes.Count) {
-            while(disabledIndexes.Count > 0) {
-                enabledIndexes.Add(disabledIndexes[0]);
-                disabledIndexes.RemoveAt(0);
-            }
-            for(int i = 0; i < enabledIndexes.Count; i++) {
+            List<int> pending = new List<int>(disabledIndexes);
+            for(int i = 0; i < pending.Count; i++) {
                 
-                if(!schools[enabledIndexes[i]].isEnabled)
-                    schools[enabledIndexes[i]].SetActive(true);
+                if(!schools[pending[i]].isEnabled)
+                    schools[pending[i]].SetActive(true);
             }
             return;
         }
