@@ -92,7 +92,7 @@ public class ScreenToVR : MonoBehaviour
 	private void PostInitShow(Canvas parentCanvas = null)
 	{
         // colllider has to be for the screen canvas
-        if (!GetComponent<BoxCollider>()) {
+        if (!screenCanvas.GetComponent<BoxCollider>()) {
             BoxCollider col = screenCanvas.gameObject.AddComponent<BoxCollider> ();
             RectTransform rect = screenCanvas.GetComponent<RectTransform> ();
             col.size = new Vector3 (rect.rect.width, rect.rect.height, 1);
@@ -152,7 +152,7 @@ public class ScreenToVR : MonoBehaviour
 			screenCanvas.transform.position = parentTr.position;
 			screenCanvas.transform.rotation = parentTr.rotation;
 			screenCanvas.transform.localScale = parentTr.lossyScale;
-			screenCanvas.transform.Translate( -screenCanvas.transform.forward * screenCanvas.transform.lossyScale.y);
+			screenCanvas.transform.Translate( -screenCanvas.transform.forward * screenCanvas.transform.lossyScale.y, Space.World);
 		}
 		else
 		{
