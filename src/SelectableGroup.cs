@@ -74,7 +74,7 @@ public class SelectableGroup : MonoBehaviour
         {
             if (groupObjects[i])
             {
-                SelectObject(groupObjects[i].GetComponent<Button>());
+                SelectObject(groupObjects[i]);
                 break;
             }
         }
@@ -194,6 +194,7 @@ public class SelectableGroup : MonoBehaviour
                 oldOverride.ShouldBeHighlighted = false;
             }
             ExecuteEvents.Execute<IDeselectHandler>(selected, new BaseEventData(EventSystem.current), ExecuteEvents.deselectHandler);
+            selected = null;
         }
 
         // Only objects that belong to the group become selected, and the first matching entry is
