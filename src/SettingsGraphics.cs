@@ -278,15 +278,15 @@ public class SettingsGraphics : SettingsBase
 		{
 		case 0:
 			resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions169.Count - 1);
-			labelResolution.text = resolutions169[resolutionIndex].width + "x" + resolutions169[resolutionIndex].height;
+			labelResolution.text = (resolutions169.Count > 0) ? (resolutions169[resolutionIndex].width + "x" + resolutions169[resolutionIndex].height) : string.Empty;
 			break;
 		case 2:
 			resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions1610.Count - 1);
-			labelResolution.text = resolutions1610[resolutionIndex].width + "x" + resolutions1610[resolutionIndex].height;
+			labelResolution.text = (resolutions1610.Count > 0) ? (resolutions1610[resolutionIndex].width + "x" + resolutions1610[resolutionIndex].height) : string.Empty;
 			break;
 		case 4:
 			resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions43.Count - 1);
-			labelResolution.text = resolutions43[resolutionIndex].width + "x" + resolutions43[resolutionIndex].height;
+			labelResolution.text = (resolutions43.Count > 0) ? (resolutions43[resolutionIndex].width + "x" + resolutions43[resolutionIndex].height) : string.Empty;
 			break;
 		}
 		labelFullScreen.text = NorvaDex.Translate.String((!fullscreen) ? "#OFF" : "#ON");
@@ -446,10 +446,10 @@ public class SettingsGraphics : SettingsBase
 			return -1;
 		}
 		int i = 0;
-		for (; i < list.Count && Screen.width >= list[i].width && Screen.height >= list[i].height; i++)
+		for (; i < list.Count && width >= list[i].width && height >= list[i].height; i++)
 		{
 		}
-		return i;
+		return Mathf.Max(i - 1, 0);
 	}
 
 	public static int GetAspectRatioIndex(int width, int height)

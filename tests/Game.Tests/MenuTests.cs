@@ -280,10 +280,14 @@ public class MenuTests
         DataManager.Instance.Save();
         Assert.Equal((2, 1, 1, 15, 0), (PlayerPrefs.GetInt("ShadowQuality"), PlayerPrefs.GetInt("MusicIngame"), PlayerPrefs.GetInt("TemperatureInFahrenheit"), PlayerPrefs.GetInt("ChatTimeout"), PlayerPrefs.GetInt("RTSCamera")));
 
+        Screen.SetResolution(1600, 900, true);                               // the reset keeps the screen's own resolution
         graphics.Reset();
         audio.Reset();
         misc.Reset();
         Assert.Equal((3, true, 0, 0.25f, 20, false), (c.ShadowQuality, c.VSync, c.AntiAlias, c.MusicVolume, c.ChatTimeout, c.WeightInLBs));
+        Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        graphics.OnAspectRatio(1);                                           // 16:10, for which the screen has no resolution
+        Assert.Equal(string.Empty, graphics.labelResolution.text);
         NoException();
     }
 
