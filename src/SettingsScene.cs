@@ -136,6 +136,7 @@ public class SettingsScene : PopupScreen
             {
                 if (ok)
                 {
+                    bool toMainMenu = string.IsNullOrEmpty(Configure.Instance.ActiveLevel) && mobileSettings.LanguageChanged;
                     mobileSettings.Save();
                     DataManager.Instance.Save();
                     if (CheckGameReset())
@@ -143,8 +144,19 @@ public class SettingsScene : PopupScreen
                         var prompt = ScreenManager.Instance.PushPopup("PopupOk", string.Empty, "#POPUP_RESET_GAME_APPLY_CHANGES", string.Empty);
                         prompt.OnClose += delegate (bool ok2)
                         {
-                            ExitScene();
+                            if (toMainMenu)
+                            {
+                                ScreenManager.Instance.ReplaceScene("MainMenuScene");
+                            }
+                            else
+                            {
+                                ExitScene();
+                            }
                         };
+                    }
+                    else if (toMainMenu)
+                    {
+                        ScreenManager.Instance.ReplaceScene("MainMenuScene");
                     }
                     else
                     {
