@@ -19,10 +19,8 @@ public class ShopEquipmentPanel : EquipmentPanel
         yield return new WaitForEndOfFrame();
         if (clickBlocker != null)
         {
-            clickBlocker.onClick.AddListener(() =>
-            {
-                CloseWindow();
-            });
+            clickBlocker.onClick.RemoveListener(OnClickBlockerClicked);
+            clickBlocker.onClick.AddListener(OnClickBlockerClicked);
             clickBlocker.gameObject.SetActive(false);
         }
         switch (myType)
@@ -52,6 +50,11 @@ public class ShopEquipmentPanel : EquipmentPanel
         }
 
         UserPlayerConfigure.Instance.UserInventory.onConsumableGain += SetDirty;
+    }
+
+    private void OnClickBlockerClicked()
+    {
+        CloseWindow();
     }
     /// <summary>
     /// Clear and populate the rows of items from the ItemManager.
