@@ -13,6 +13,7 @@ public class SlushScoop : MonoBehaviour, Clickable, ITutorial
     PlayerFishingLogic player;
     WaitForSeconds wait = new WaitForSeconds(0.5f);
     bool tutorial;
+    Coroutine tutorialRoutine;
     public static bool TutorialVisible { get; private set; }
     void Awake()
 	{
@@ -66,7 +67,7 @@ public class SlushScoop : MonoBehaviour, Clickable, ITutorial
 
         animator.SetBool("InHut", inHut);
         tutorial = true;
-        StartCoroutine(SlushTutorial());
+        tutorialRoutine = StartCoroutine(SlushTutorial());
         scoopTutorialAnimator.gameObject.SetActive(!Configure.Instance.VR);
         TutorialVisible = false;
         scoopTutorialAnimator.Play("Hide", 0, 1);
@@ -76,7 +77,9 @@ public class SlushScoop : MonoBehaviour, Clickable, ITutorial
         scoopTutorialAnimator.Play("Hide", 0, 1);
         tutorial = false;
         TutorialVisible = false;
-        StopCoroutine(SlushTutorial());
+        if (tutorialRoutine != null)
+            StopCoroutine(tutorialRoutine);
+        tutorialRoutine = null;
         HideTutorial(1);
         if (Configure.Instance.VR)
         {
