@@ -53,6 +53,7 @@ public class SnowingController : MonoBehaviour {
         snowEmitRate /= 2;
         heavySnowEmitRate /= 2;
         maxHeavySnowParticles /= 2;
+        particles.maxParticles = maxHeavySnowParticles;
 
         OnWeatherChange((short)currentSky);
     }
