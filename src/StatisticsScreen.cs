@@ -304,8 +304,8 @@ public class StatisticsScreen : GameScreen
 			if (article.CoordX < 0 || article.CoordX > 1 || article.CoordY < 0 || article.CoordY > 1)
 				continue;
 
-			int arrayX = (int)(article.CoordX * mapAccuracy);
-			int arrayY = (int)(article.CoordY * mapAccuracy);
+			int arrayX = Mathf.Min((int)(article.CoordX * mapAccuracy), mapAccuracy - 1);
+			int arrayY = Mathf.Min((int)(article.CoordY * mapAccuracy), mapAccuracy - 1);
 
 			int at = arrayX + mapAccuracy * arrayY;
 			areas [at] += 1;
@@ -348,8 +348,8 @@ public class StatisticsScreen : GameScreen
 			float opacity = (float)areas [i] / (float)maxCount;
 			for (int j = 0; j < col.Length; j++) {
 
-				int x = (int)(j / (pixelsPerArea * extraRange) - middle);
-				int y = (int)(j % (pixelsPerArea * extraRange) - middle);
+				int x = (int)(j / (int)(pixelsPerArea * extraMult) - middle);
+				int y = (int)(j % (int)(pixelsPerArea * extraMult) - middle);
 
 				int distSqr = x * x + y * y;
 
@@ -410,8 +410,8 @@ public class StatisticsScreen : GameScreen
 
 	void ClearContainer (Transform container)
 	{
-		if(fishList.GetComponent<SelectableGroup> ())
-			fishList.GetComponent<SelectableGroup> ().Clear (-1);
+		if(container.GetComponent<SelectableGroup> ())
+			container.GetComponent<SelectableGroup> ().Clear (-1);
 
 		for (int i = 0; i < container.childCount; i++) {
 			Destroy (container.GetChild (i).gameObject);
