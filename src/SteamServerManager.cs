@@ -343,7 +343,7 @@ public class SteamServerManager : LobbyManager
         uint ip;
         if (networkManager.IP == "-")
         {
-            ip = SteamGameServer.GetPublicIP();
+            ip = (uint)IPAddress.HostToNetworkOrder((int)SteamGameServer.GetPublicIP());
         }
         else
         {
@@ -424,6 +424,8 @@ public class SteamServerManager : LobbyManager
     {
         SteamMatchmakingServers.CancelQuery((HServerListRequest)m_ServerListRequest);
         SteamMatchmakingServers.CancelQuery((HServerListRequest)m_LanServerListRequest);
+        SteamMatchmakingServers.ReleaseRequest((HServerListRequest)m_ServerListRequest);
+        SteamMatchmakingServers.ReleaseRequest((HServerListRequest)m_LanServerListRequest);
         m_ServerListResponse = new ISteamMatchmakingServerListResponse(ServerResponded,
                                                                        ServerFailedToRespond, RefreshComplete);
         MatchMakingKeyValuePair_t[] filter = new MatchMakingKeyValuePair_t[]

@@ -153,6 +153,7 @@ namespace Steamworks
         public static HServerListRequest RequestLANServerList(AppId_t iApp, ISteamMatchmakingServerListResponse pRequestServersResponse) { return default(HServerListRequest); }
         public static gameserveritem_t GetServerDetails(HServerListRequest hRequest, int iServer) { return new gameserveritem_t(); }
         public static void CancelQuery(HServerListRequest hRequest) { }
+        public static void ReleaseRequest(HServerListRequest hServerListRequest) { }
     }
 
     public static class SteamUtils
