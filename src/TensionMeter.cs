@@ -27,7 +27,7 @@ public abstract class TensionMeter : MonoBehaviour {
         if (tutorial)
         {
             int tutorialShownCount = PlayerPrefs.GetInt("TensionMeterTutorialShown", 0);
-            bool showTutorial = Configure.Instance.Tutorials && (tutorialShownCount <= 5 || !tutorialShownThisPlaySession);
+            bool showTutorial = Configure.Instance.Tutorials && tutorialShownCount <= 5 && !tutorialShownThisPlaySession;
             tutorial.SetActive(showTutorial);
             if(showTutorial)
             {
