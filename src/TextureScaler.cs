@@ -17,6 +17,10 @@ public class TextureScaler {
 		result.Resize(width, height);
 		// Reads from the render target that _gpu_scale left active, not from src.
 		result.ReadPixels(texR, 0, 0, true);
+		RenderTexture rtt = RenderTexture.active;
+		RenderTexture.active = null;
+		rtt.Release();
+		result.Apply(true);
 		return result;
 	}
 
@@ -27,6 +31,9 @@ public class TextureScaler {
 		// Update new texture
 		tex.Resize(width, height);
 		tex.ReadPixels(texR, 0, 0, true);
+		RenderTexture rtt = RenderTexture.active;
+		RenderTexture.active = null;
+		rtt.Release();
 		// Uploads the read pixels and rebuilds the mipmaps, so the resized texture can be drawn.
 		tex.Apply(true);
 	}

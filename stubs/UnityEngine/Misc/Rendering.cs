@@ -114,6 +114,7 @@ namespace UnityEngine
         public int depth;
         public RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; }
+        public void Release() { }
     }
 
     public class Sprite : Object
