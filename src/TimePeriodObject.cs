@@ -35,7 +35,7 @@ public class TimePeriodObject : MonoBehaviour {
             DateTime start = new DateTime(now.Year, date.startMonth, date.startDay, 0, 0, 0, now.Kind);
             DateTime end = new DateTime(now.Year, date.endMonth, date.endDay, 23, 59, 59, now.Kind);
 
-            if (now >= start && now <= end) {
+            if (start <= end ? (now >= start && now <= end) : (now >= start || now <= end)) {
                 setactive = true;
                 break;
             }
