@@ -238,7 +238,7 @@ public class Tournament
 
 	public Competition GetCurrentCompetition()
 	{
-		if(CurrentCompetitionIndex < 0 || CurrentCompetitionIndex > competitions.Count)
+		if(CurrentCompetitionIndex < 0 || CurrentCompetitionIndex >= competitions.Count)
 			CurrentCompetitionIndex = 0;
 
 		return competitions[CurrentCompetitionIndex];
@@ -246,7 +246,7 @@ public class Tournament
 
 	/// <summary>
 	/// Has to be called before each competition so that its end is recorded. Both handlers are
-	/// removed again once the competition is quit.
+	/// removed again once the competition ends or is quit.
 	/// </summary>
 	public void StartCompetition()
 	{
@@ -268,6 +268,7 @@ public class Tournament
 	private void CompetitionComplete()
 	{
 		LevelScene.OnCompetitionEnd -= CompetitionComplete;
+		LevelScene.OnCompetitionQuit -= CompetitionQuit;
 
 		Player[] players = Configure.Instance.CurrentLevel.Players;
 		for (int i = 0; i < players.Length; i++)
