@@ -71,6 +71,9 @@ public class TournamentDataManager {
                 }
             }
 
+            if (iii == allTournaments.Count)
+                return;
+
             // These three reads come after the score list and before the difficulty list, the same
             // order Save writes them.
             allTournaments[iii].BiggestFishOwner = storage.ReadString(string.Empty);
