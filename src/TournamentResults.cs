@@ -157,6 +157,19 @@ public class TournamentResults : GameScreen
             if (isPlayer)
             {
                 playerReward.text = Formatter.Money(reward);
+                playerPoints.text = score[i].ToString();
+
+                if (tournament.record <= 0)
+                {
+                    tournament.record = rank;
+                }
+                else
+                {
+                    if(rank < tournament.record)
+                    {
+                        tournament.record = rank;
+                    }
+                }
 
                 string ordNo = string.Empty;
 
@@ -184,7 +197,7 @@ public class TournamentResults : GameScreen
 
 
 
-            if (i > listAmount) continue;
+            if (i >= listAmount) continue;
 
             GameObject listObject = (GameObject)Instantiate(listObjectPrefab);
             ResultsListObject listComp = listObject.GetComponent<ResultsListObject>();
@@ -192,19 +205,6 @@ public class TournamentResults : GameScreen
             if (isPlayer)
             {
                 listComp.Hilight();
-
-                if (tournament.record <= 0)
-                {
-                    tournament.record = rank;
-                }
-                else
-                {
-                    if(rank < tournament.record)
-                    {
-                        tournament.record = rank;
-                    }
-                }
-
             }
            
             listComp.Init((string.Empty + rank), playerName, string.Empty, reward + (string.Empty), score[i] + " " + Translate.String("#POINTS_TOURN"));

@@ -273,6 +273,7 @@ public class ShopAndTournamentTests : System.IDisposable
         var end = WaitTop<TournamentResults>();
         Assert.Equal(money + t.Rewards[0], Inventory.Money);
         Assert.Equal(1, t.record);
+        Assert.Equal(4, end.GetComponentsInChildren<ResultsListObject>(true).Length);   // the best four of the eight
         end.OnBackButton();
         WaitTop<MainMenuScene>();
         Assert.Null(Game.CurrentTournament);
