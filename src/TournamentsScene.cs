@@ -107,6 +107,7 @@ public class TournamentsScene : NorvaDex.GameScreen
 		if (Input.GetMouseButtonDown (0)) 
 		{
 			dragAmount = 0;
+			dragging = false;
 			prevMouse = Input.mousePosition;
 		}
 		
@@ -116,7 +117,7 @@ public class TournamentsScene : NorvaDex.GameScreen
 			// pixels right gives about 0.21, which passes 0.2 and turns to the previous page.
 			// ChangePage then resets the amount, so one drag turns one page.
 			dragAmount += ((Input.mousePosition.x - prevMouse.x) / Screen.width);
-			dragging = Mathf.Abs(dragAmount) >= 0.05f;
+			dragging = dragging || Mathf.Abs(dragAmount) >= 0.05f;
 			
 			if(dragAmount > 0.2f)
 			{
@@ -135,6 +136,11 @@ public class TournamentsScene : NorvaDex.GameScreen
 	{
 		if (Configure.Instance.VR) {
 			vrController.PadClicked -= VRPadClicked;
+			if (Configure.Instance.Oculus) {
+				VRTK_ControllerEvents oculusControllerEvents = vrController.GetComponent<VRTK_ControllerEvents>();
+				if (oculusControllerEvents)
+					oculusControllerEvents.TouchpadAxisChanged -= TouchJoysticChanged;
+			}
 		}
 	}
 
