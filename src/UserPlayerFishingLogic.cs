@@ -112,6 +112,7 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
         if (player && player.Inventory != null)
         {
             player.Inventory.onBaitUsed -= OnBaitUsed;
+            player.Inventory.onJigEquipped -= ResetFishTimer;
         }
     }
 
@@ -468,9 +469,9 @@ public class UserPlayerFishingLogic : PlayerFishingLogic
             //The fish got away when out of bounds since it was eating before
             ResetNibblingFish();
         }
-        moveBonus.Update();
         if (moveBonus != null)
         {
+            moveBonus.Update();
             miscBonus = moveBonus.GetMoveBonus();
         }
         else
