@@ -102,6 +102,8 @@ public class VRControllerBase : MonoBehaviour
     public void SetTooltip(Tooltip tooltip, bool active)
     {
         GameObject tooltipObject = null;
+        if (!uiController)
+            return;
         switch (tooltip)
         {
             case Tooltip.Menu:
@@ -145,7 +147,7 @@ public class VRControllerBase : MonoBehaviour
             SteamVR_Controller.Input((int)trackedController.controllerIndex).TriggerHapticPulse((ushort)Mathf.Lerp(0, MAX_VIBRATION_STR, strength), Valve.VR.EVRButtonId.k_EButton_Axis0);
             if (controllerActions)
             {
-                controllerActions.TriggerHapticPulse(MAX_VIBRATION_STR);
+                controllerActions.TriggerHapticPulse((ushort)Mathf.Lerp(0, MAX_VIBRATION_STR, strength));
             }
             yield return null;
         }
