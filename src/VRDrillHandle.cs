@@ -64,7 +64,10 @@ public class VRDrillHandle : MonoBehaviour
             {
                 rotationArrow.SetActive(false);
             }
-            meshRenderer.enabled = false;
+            if (meshRenderer)
+            {
+                meshRenderer.enabled = false;
+            }
             return;
         }
 
