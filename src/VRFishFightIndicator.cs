@@ -32,6 +32,10 @@ public class VRFishFightIndicator : MonoBehaviour
     {
         gameObject.SetActive(true);
 
+        if (gradientCoroutine != null)
+        {
+            StopCoroutine(gradientCoroutine);
+        }
         SetColor(0f);
         gradientCoroutine = StartCoroutine(GradientFade(timeToFail));
 
