@@ -134,7 +134,7 @@ public class VRIngameUI : MonoBehaviour
         while (!goggles)
         {
             yield return null;
-            goggles = SteamVR_Render.Top().head;
+            goggles = SteamVR_Render.Top() ? SteamVR_Render.Top().head : null;
         }
 
         while (!player)
