@@ -44,6 +44,7 @@ public class VRTutorial : MonoBehaviour, ITutorial
 
     private void OnDisable()
     {
+        hideCoroutine = null;
         if (activeInstance == this)
         {
             HideTutorial(1f);
