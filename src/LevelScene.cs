@@ -677,7 +677,7 @@ public class LevelScene : GameScreen
 
         float depthX = Mathf.Clamp(xPosition / TerrainSize.x, 0.0f, 1.0f);
         float depthZ = Mathf.Clamp(zPosition / TerrainSize.z, 0.0f, 1.0f);
-        Color depthColor = depthMap.GetPixel((int)(depthX * depthMap.width), (int)(depthZ * depthMap.height));
+        Color depthColor = depthMap.GetPixel(Mathf.Min((int)(depthX * depthMap.width), depthMap.width - 1), Mathf.Min((int)(depthZ * depthMap.height), depthMap.height - 1));
 
         return depthColor.r * maxDepth;
     }

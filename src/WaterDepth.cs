@@ -39,9 +39,9 @@ public class WaterDepth : MonoBehaviour
 
         // Convert world pos bounds to pixel space.
         int x = (int)worldPos.x;
-        if(x > depthMap.width)
+        if(x > depthMap.width - 1)
         {
-            x = depthMap.width;
+            x = depthMap.width - 1;
         }
         if(x < 0)
         {
@@ -49,9 +49,9 @@ public class WaterDepth : MonoBehaviour
         }
 
         int z = (int)worldPos.z;
-        if(z > depthMap.height)
+        if(z > depthMap.height - 1)
         {
-            z = depthMap.height;
+            z = depthMap.height - 1;
         }
         if(z < 0)
         {
