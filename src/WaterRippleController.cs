@@ -47,9 +47,9 @@ public class WaterRippleController : MonoBehaviour
 		{
 			Emit(pos, strength);
 			Emit(pos + new Vector3(Random.value - 0.5f, 0, Random.value - 0.5f)*3, strength);
-			float waitTime = Random.Range(0f, 0.1f);
-			time -= waitTime;
+			float stepStart = Time.time;
 			yield return emitInterval;
+			time -= Time.time - stepStart;
 		}
 	}
 
