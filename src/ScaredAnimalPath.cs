@@ -69,6 +69,7 @@ public class ScaredAnimalPath : CharacterPath
                     else
                     {
                         running = false;
+                        pathIndex = 0;
                     }
                 }
             }
