@@ -189,11 +189,8 @@ public class EquipmentPanel : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		if (clickBlocker != null)
 		{
-			clickBlocker.onClick.AddListener(() =>
-			{
-				windowClose = null;
-				CloseWindow();
-			});
+			clickBlocker.onClick.RemoveListener(OnClickBlockerClicked);
+			clickBlocker.onClick.AddListener(OnClickBlockerClicked);
 		}
 		switch (myType)
 		{
@@ -235,6 +232,12 @@ public class EquipmentPanel : MonoBehaviour
 		UserPlayerConfigure.Instance.UserInventory.onItemGain += SetDirty;
 		UserPlayerConfigure.Instance.UserInventory.onConsumableGain += SetDirty;
 		PanelDisplaying = false;
+	}
+
+	private void OnClickBlockerClicked()
+	{
+		windowClose = null;
+		CloseWindow();
 	}
 
 	protected void SetDirty(ItemManager.Item item)
