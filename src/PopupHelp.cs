@@ -111,6 +111,14 @@ public class PopupHelp : PopupScreen
         if (Configure.Instance.VR)
         {
             vrController.PadClicked -= VRPadClicked;
+            if (Configure.Instance.Oculus)
+            {
+                VRTK.VRTK_ControllerEvents vrtk_controller = vrController.GetComponent<VRTK.VRTK_ControllerEvents>();
+                if (vrtk_controller)
+                {
+                    vrtk_controller.TouchpadAxisChanged -= TouchJoysticChanged;
+                }
+            }
         }
     }
 
