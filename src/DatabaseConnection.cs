@@ -59,6 +59,7 @@ public class DatabaseConnection {
 			while(!loadDb.isDone) {} 
 			// then save to Application.persistentDataPath
 			File.WriteAllBytes(path, loadDb.bytes);
+			loadDb.Dispose();
 			Debug.Log("Database written");
 		}
 		return path;
