@@ -12,27 +12,27 @@ public class FishMarket : MonoBehaviour, Clickable
 
 	private void SetMesh(Season season, bool isOpen)
 	{
-		GameObject gameObject;
+		GameObject meshSource;
 		if (isOpen)
 		{
 			if (season == Season.Winter)
 			{
-				gameObject = this.winter_open;
+				meshSource = this.winter_open;
 			}
 			else
 			{
-				gameObject = this.spring_open;
+				meshSource = this.spring_open;
 			}
 		}
 		else if (season == Season.Winter)
 		{
-			gameObject = this.winter_closed;
+			meshSource = this.winter_closed;
 		}
 		else
 		{
-			gameObject = this.spring_closed;
+			meshSource = this.spring_closed;
 		}
-		if (!gameObject)
+		if (!meshSource)
 		{
 			Debug.LogError(string.Concat(new object[]
 			{
@@ -44,8 +44,8 @@ public class FishMarket : MonoBehaviour, Clickable
 			}));
 			return;
 		}
-		base.GetComponent<MeshFilter>().mesh = gameObject.GetComponent<MeshFilter>().sharedMesh;
-		base.GetComponent<MeshRenderer>().materials = gameObject.GetComponent<MeshRenderer>().sharedMaterials;
+		base.GetComponent<MeshFilter>().mesh = meshSource.GetComponent<MeshFilter>().sharedMesh;
+		base.GetComponent<MeshRenderer>().materials = meshSource.GetComponent<MeshRenderer>().sharedMaterials;
 	}
 
 	private void OnMouseEnter()
@@ -70,8 +70,8 @@ public class FishMarket : MonoBehaviour, Clickable
 			return;
 		}
 		userPlayer.SetMyHole(null);
-		float num = Vector3.Distance(userPlayer.transform.position, base.transform.position + this.shopEntrance);
-		if (num < 1.5f)
+		float distance = Vector3.Distance(userPlayer.transform.position, base.transform.position + this.shopEntrance);
+		if (distance < 1.5f)
 		{
 			this.EnterShop(userPlayer, Player.PlayerState.Idle);
 			this.TeleportToShop(userPlayer, Player.PlayerState.Idle);
@@ -101,9 +101,9 @@ public class FishMarket : MonoBehaviour, Clickable
 			return;
 		}
 		player.onSetDestination -= new PlayerStateChangeEvent(this.AllowTeleport);
-		FollowCamera component = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
-		component.SetVRZoom(1, false);
-		component.TeleportTo(base.transform.position + this.shopEntrance * (1.5f + component.transform.lossyScale.y), base.transform.position - (base.transform.position + this.shopEntrance));
+		FollowCamera followCamera = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
+		followCamera.SetVRZoom(1, false);
+		followCamera.TeleportTo(base.transform.position + this.shopEntrance * (1.5f + followCamera.transform.lossyScale.y), base.transform.position - (base.transform.position + this.shopEntrance));
 	}
 
 	private void EnterShop(Player player, Player.PlayerState state)
@@ -113,8 +113,8 @@ public class FishMarket : MonoBehaviour, Clickable
 			return;
 		}
 		this.popupDisplaying = true;
-		float num = Vector3.Distance(player.transform.position, base.transform.position + this.shopEntrance);
-		if (num > 1.5f)
+		float distance = Vector3.Distance(player.transform.position, base.transform.position + this.shopEntrance);
+		if (distance > 1.5f)
 		{
 			this.popupDisplaying = false;
 			return;
@@ -146,10 +146,10 @@ public class FishMarket : MonoBehaviour, Clickable
 		}
 		if (Configure.Instance.VR)
 		{
-			ScreenToVR componentFromChildrenRecursive = this.marketPopup.transform.root.GetComponentFromChildrenRecursive<ScreenToVR>();
-			componentFromChildrenRecursive.manualPosition = base.transform.position + base.transform.TransformDirection(new Vector3(0f, 1.2f, 6f));
-			componentFromChildrenRecursive.manualScale = 0.0075f;
-			componentFromChildrenRecursive.manualRotationQuat = Quaternion.LookRotation(-base.transform.up, Vector3.up);
+			ScreenToVR screenToVR = this.marketPopup.transform.root.GetComponentFromChildrenRecursive<ScreenToVR>();
+			screenToVR.manualPosition = base.transform.position + base.transform.TransformDirection(new Vector3(0f, 1.2f, 6f));
+			screenToVR.manualScale = 0.0075f;
+			screenToVR.manualRotationQuat = Quaternion.LookRotation(-base.transform.up, Vector3.up);
 			player.onSetDestination += new PlayerStateChangeEvent(this.ClosePopup);
 		}
 	}
