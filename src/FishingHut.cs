@@ -42,8 +42,8 @@ public class FishingHut : NetworkBehaviour, Clickable
 		{
 			return;
 		}
-		NetworkIdentity component = base.GetComponent<NetworkIdentity>();
-		component.RebuildObservers(true);
+		NetworkIdentity identity = base.GetComponent<NetworkIdentity>();
+		identity.RebuildObservers(true);
 	}
 
 	private void OnMouseEnter()
@@ -61,9 +61,9 @@ public class FishingHut : NetworkBehaviour, Clickable
 
 	public void PlayAudioClip(string clip, float delay = 0f)
 	{
-		AudioClipInfo clip2 = SoundTable.GetClip(clip);
-		this.audioSource.clip = clip2.clip;
-		this.audioSource.volume = clip2.volume;
+		AudioClipInfo clipInfo = SoundTable.GetClip(clip);
+		this.audioSource.clip = clipInfo.clip;
+		this.audioSource.volume = clipInfo.volume;
 		this.audioSource.PlayDelayed(delay);
 	}
 
@@ -83,11 +83,11 @@ public class FishingHut : NetworkBehaviour, Clickable
 
 	public override bool OnRebuildObservers(HashSet<NetworkConnection> observers, bool initialize)
 	{
-		foreach (NetworkConnection item in NetworkServer.connections)
+		foreach (NetworkConnection connection in NetworkServer.connections)
 		{
-			if (item != null)
+			if (connection != null)
 			{
-				observers.Add(item);
+				observers.Add(connection);
 			}
 		}
 		return true;
@@ -162,9 +162,9 @@ public class FishingHut : NetworkBehaviour, Clickable
 		{
 			if (Configure.Instance.VR)
 			{
-				FollowCamera component = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
-				component.SetVRZoom(2, true);
-				component.TeleportNear(player.transform.position);
+				FollowCamera followCamera = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
+				followCamera.SetVRZoom(2, true);
+				followCamera.TeleportNear(player.transform.position);
 			}
 			if (this.hutHole != null)
 			{
@@ -185,9 +185,9 @@ public class FishingHut : NetworkBehaviour, Clickable
 		player.SetMyHole(null);
 		if (Configure.Instance.VR)
 		{
-			FollowCamera component = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
-			component.SetVRZoom(2, true);
-			component.TeleportNear(player.transform.position);
+			FollowCamera followCamera = Configure.Instance.CurrentLevel.levelCamera.GetComponent<FollowCamera>();
+			followCamera.SetVRZoom(2, true);
+			followCamera.TeleportNear(player.transform.position);
 		}
 		base.StartCoroutine(this.WaitForIdle(player));
 	}
