@@ -66,12 +66,12 @@ public class DaytimeLightController : MonoBehaviour
 		this.lightMorning.enabled = false;
 		this.lightDay.enabled = false;
 		this.lightEvening.enabled = false;
-		int num = this.lightShowing;
-		if (num != 0)
+		int showing = this.lightShowing;
+		if (showing != 0)
 		{
-			if (num != 1)
+			if (showing != 1)
 			{
-				if (num == 2)
+				if (showing == 2)
 				{
 					LightTransition.SimpleLerp(from, to, time);
 					this.lightShowing = 0;
