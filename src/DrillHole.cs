@@ -73,9 +73,7 @@ public class DrillHole : NetworkBehaviour
 			waitCount--;
 			yield return this.wait;
 		}
-		DrillHole drillHole = this;
-		DrillHole drillHole2 = this;
-		drillHole.fishAmount = (byte)Mathf.Clamp((int)(drillHole2.fishAmount += 1), 0, 10);
+		this.fishAmount = (byte)Mathf.Clamp((int)(this.fishAmount += 1), 0, MAX_FISH);
 		this.increasingFishes = false;
 		yield break;
 	}
@@ -118,8 +116,7 @@ public class DrillHole : NetworkBehaviour
 		while (base.transform.position.y < this.maxY)
 		{
 			move = Mathf.Clamp(Time.deltaTime / 40f, 0f, this.maxY - base.transform.position.y);
-			Transform transform = base.transform;
-			transform.position += Vector3.up * move;
+			base.transform.position += Vector3.up * move;
 			yield return null;
 		}
 		yield break;
