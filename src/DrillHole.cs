@@ -100,7 +100,7 @@ public class DrillHole : NetworkBehaviour
 		}
 		else
 		{
-			this.fishMask &= (int)(~(int)fishType);
+			this.fishMask &= ~(int)fishType;
 		}
 	}
 
@@ -126,7 +126,7 @@ public class DrillHole : NetworkBehaviour
 	{
 		if (OnlineGameManager.Instance)
 		{
-			this.freezeTime = Time.time + (float)(60 + OnlineGameManager.Instance.Temperature) * UnityEngine.Random.Range(2.1f, 2.6f);
+			this.freezeTime = Time.time + (60 + OnlineGameManager.Instance.Temperature) * UnityEngine.Random.Range(2.1f, 2.6f);
 		}
 	}
 
