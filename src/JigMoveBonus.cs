@@ -16,7 +16,7 @@ public abstract class JigMoveBonus
 	public virtual void Update()
 	{
 		rodMoveAccumulation *= 1f - Time.deltaTime;
-		float num = 0.1f * Time.deltaTime * TimeSinceMove;
-		rodMoveAccumulation = Mathf.Clamp(rodMoveAccumulation - num, -0.1f, float.MaxValue);
+		float decay = 0.1f * Time.deltaTime * TimeSinceMove;
+		rodMoveAccumulation = Mathf.Clamp(rodMoveAccumulation - decay, -0.1f, float.MaxValue);
 	}
 }
