@@ -15,22 +15,22 @@ public class MormushkaMoveBonus : JigMoveBonus
 
 	public override float GetMoveBonus()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float bonus = 0f;
+		float baitBonus = 0f;
 		if (playerLogic.BaitState != 0)
 		{
-			num2 = 0.5f / (float)playerLogic.BaitState;
+			baitBonus = 0.5f / playerLogic.BaitState;
 		}
 		if (rodMoveAccumulation > 0.1f)
 		{
-			num = (2f - TimeSinceMove) / (1f + 2f * rodMoveAccumulation);
+			bonus = (2f - TimeSinceMove) / (1f + 2f * rodMoveAccumulation);
 		}
 		else
 		{
-			num = Mathf.Clamp(1f / TimeSinceMove, 0f, 0.5f);
-			num2 *= 0.33f;
+			bonus = Mathf.Clamp(1f / TimeSinceMove, 0f, 0.5f);
+			baitBonus *= 0.33f;
 		}
-		num += num2;
-		return num;
+		bonus += baitBonus;
+		return bonus;
 	}
 }
