@@ -11,7 +11,7 @@ public class SpinnerMoveBonus : JigMoveBonus
 
 	public override float GetMoveBonus()
 	{
-		float num = 0f;
+		float bonus = 0f;
 		if (isResting)
 		{
 			if (rodMoveAccumulation < 0.2f)
@@ -19,11 +19,11 @@ public class SpinnerMoveBonus : JigMoveBonus
 				restTimer = Mathf.Clamp(restTimer - Time.deltaTime, 0f, float.MaxValue);
 				if (TimeSinceMove < 5f && restTimer > 0f)
 				{
-					num = Mathf.Clamp(TimeSinceMove * 1.2f, 0f, 4f);
+					bonus = Mathf.Clamp(TimeSinceMove * 1.2f, 0f, 4f);
 				}
 				else if (TimeSinceMove > 6f)
 				{
-					num = 4f / TimeSinceMove;
+					bonus = 4f / TimeSinceMove;
 				}
 			}
 			else
@@ -47,9 +47,9 @@ public class SpinnerMoveBonus : JigMoveBonus
 				restTimer += Time.deltaTime * 2.5f;
 			}
 
-			num = Mathf.Clamp(TimeSinceMove, 0f, 1f);
+			bonus = Mathf.Clamp(TimeSinceMove, 0f, 1f);
 		}
 
-		return num;
+		return bonus;
 	}
 }
