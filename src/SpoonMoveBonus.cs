@@ -8,15 +8,15 @@ public class SpoonMoveBonus : JigMoveBonus
 
 	public override float GetMoveBonus()
 	{
-		float num = 0f;
+		float bonus = 0f;
 		if (TimeSinceMove < 1.5f)
 		{
-			num = Mathf.Pow(1.9f, TimeSinceMove);
+			bonus = Mathf.Pow(1.9f, TimeSinceMove);
 		}
 		else if (TimeSinceMove < 8f)
 		{
-			num = 6f / (6f + TimeSinceMove);
+			bonus = 6f / (6f + TimeSinceMove);
 		}
-		return num;
+		return bonus;
 	}
 }
