@@ -12,7 +12,7 @@ public class VerticalMoveBonus : JigMoveBonus
 
 	public override float GetMoveBonus()
 	{
-		float num = 0f;
+		float bonus = 0f;
 		if (isResting)
 		{
 			if (rodMoveAccumulation > 0.1f)
@@ -32,13 +32,13 @@ public class VerticalMoveBonus : JigMoveBonus
 		else if (pulledTime > 0f)
 		{
 			pulledTime -= Time.deltaTime;
-			num = 1.5f * pulledTime;
+			bonus = 1.5f * pulledTime;
 		}
 		else
 		{
-			num = 2f / (TimeSinceMove + 1.5f);
+			bonus = 2f / (TimeSinceMove + 1.5f);
 		}
 
-		return num;
+		return bonus;
 	}
 }
