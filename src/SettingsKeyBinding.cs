@@ -22,23 +22,23 @@ public class SettingsKeyBinding : SettingsBase
 
 	public override void Refresh()
 	{
-		for (int num = listContent.transform.childCount - 1; num >= 0; num--)
+		for (int childIndex = listContent.transform.childCount - 1; childIndex >= 0; childIndex--)
 		{
-			UnityEngine.Object.Destroy(listContent.transform.GetChild(num).gameObject);
+			UnityEngine.Object.Destroy(listContent.transform.GetChild(childIndex).gameObject);
 		}
 		foreach (KeyBindings.ActionKey key in KeyBindings.Instance.Keys)
 		{
 			if (key.Rebindable)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(listObjectPrefab);
-				KeyBindButton btn = gameObject.GetComponent<KeyBindButton>();
+				GameObject listObject = (GameObject)UnityEngine.Object.Instantiate(listObjectPrefab);
+				KeyBindButton btn = listObject.GetComponent<KeyBindButton>();
 				btn.button.onClick.AddListener(delegate
 				{
 					ChangeKey(btn);
 				});
 				btn.ID = key.id;
 				btn.Key = key.key;
-				gameObject.transform.SetParent(listContent.transform, false);
+				listObject.transform.SetParent(listContent.transform, false);
 			}
 		}
 	}
