@@ -50,7 +50,7 @@ public class CharacterSetup : MonoBehaviour
 		if (hats[index] == null)
 			return null;
 		
-		return (GameObject)Instantiate(hats[Mathf.Clamp(index, 0, hats.Length - 1)]);
+		return Instantiate(hats[Mathf.Clamp(index, 0, hats.Length - 1)]);
 	}
 	public Material GetMaterial(bool isMale, int index = -1)
 	{

@@ -30,7 +30,7 @@ public class SettingsKeyBinding : SettingsBase
 		{
 			if (key.Rebindable)
 			{
-				GameObject listObject = (GameObject)UnityEngine.Object.Instantiate(listObjectPrefab);
+				GameObject listObject = UnityEngine.Object.Instantiate(listObjectPrefab);
 				KeyBindButton btn = listObject.GetComponent<KeyBindButton>();
 				btn.button.onClick.AddListener(delegate
 				{

@@ -76,7 +76,7 @@ public class VRControllerLeft : VRControllerBase
 			enemyMarkers = new RectTransform[ ( (MyNetworkManager)NetworkManager.singleton ).matchSize - 1 ];
 			for ( int i = 0; i < enemyMarkers.Length; ++i )
 			{
-				GameObject marker = (GameObject)Instantiate(enemyMarkerPrefab);
+				GameObject marker = Instantiate(enemyMarkerPrefab);
 				marker.transform.SetParent(locationMarker.transform.parent, false);
 				marker.transform.localPosition = Vector3.up * -10000;
 				marker.transform.localScale    = Vector3.one * 0.3f;
@@ -384,7 +384,7 @@ public class VRControllerLeft : VRControllerBase
 			enemies = new Transform[enemyMarkers.Length];
 			for(int i = 1; i < enemyMarkers.Length; ++i)
 			{
-				GameObject marker = (GameObject) Instantiate(enemyMarkerPrefab);
+				GameObject marker = Instantiate(enemyMarkerPrefab);
 				marker.transform.SetParent(locationMarker.transform.parent, false);
 				marker.transform.localPosition = Vector3.up * -10000;
 				enemyMarkers[i] = marker.GetComponent<RectTransform>();
