@@ -26,11 +26,11 @@ public class ObjectPositionResetter : MonoBehaviour
 		transform.parent = originalParent;
 		transform.position = startPos;
 		transform.rotation = startRot;
-		Rigidbody component = gameObject.GetComponent<Rigidbody>();
-		if ((bool)component)
+		Rigidbody body = gameObject.GetComponent<Rigidbody>();
+		if (body)
 		{
-			component.velocity = Vector3.zero;
-			component.angularVelocity = Vector3.zero;
+			body.velocity = Vector3.zero;
+			body.angularVelocity = Vector3.zero;
 		}
 	}
 }
