@@ -55,11 +55,11 @@ public class EquipmentButton : MonoBehaviour
 		set
 		{
 			consumableAmount = value;
-			if ((bool)checkMark)
+			if (checkMark)
 			{
 				checkMark.enabled = false;
 			}
-			if ((bool)amountLabel)
+			if (amountLabel)
 			{
 				amountLabel.text = string.Empty + consumableAmount;
 			}

@@ -28,7 +28,7 @@ public class ObjectAsButton : MonoBehaviour, Clickable
 
 	private void OnDestroy()
 	{
-		if ((bool)buttonActive)
+		if (buttonActive)
 		{
 			buttonActive.stateChanged -= SetActive;
 		}
