@@ -20,8 +20,7 @@ public class PopupKeyBind : PopupScreen {
 
 			foreach (KeyCode code in System.Enum.GetValues(typeof(KeyCode))) {
 				if (Input.GetKeyDown (code) && KeyBindings.IsLegalKey(code)) {
-					KeyCode code2 = code;
-					KeyChangePopup(code2);
+					KeyChangePopup(code);
 					break;
 				}
 			}
