@@ -9,10 +9,10 @@ public class AIFishingLogic : PlayerFishingLogic
 
 	public static AIFishingLogic AttachToPlayer(Player player, float miscBonus)
 	{
-		AIFishingLogic aIFishingLogic = player.gameObject.AddComponent<AIFishingLogic>();
-		aIFishingLogic.SetPlayer(player);
-		aIFishingLogic.miscBonus = miscBonus;
-		return aIFishingLogic;
+		AIFishingLogic fishingLogic = player.gameObject.AddComponent<AIFishingLogic>();
+		fishingLogic.SetPlayer(player);
+		fishingLogic.miscBonus = miscBonus;
+		return fishingLogic;
 	}
 
 	public static float GetMiscBonus()
@@ -32,7 +32,7 @@ public class AIFishingLogic : PlayerFishingLogic
 		base.StartFishing(holeSize);
 		Fishes fishType = (player as AIPlayer).WantedFish;
 		Fish fish = FishStats.GetFish(fishType);
-		float b = fish.myDepth.max * 0.95f;
+		float targetDepth = fish.myDepth.max * 0.95f;
 		switch (Game.CurrentCompetition.competitionType)
 		{
 			case CompetitionType.Total_Amount:
@@ -42,10 +42,10 @@ public class AIFishingLogic : PlayerFishingLogic
 			case CompetitionType.Most_Species:
 			case CompetitionType.Only_Smelt:
 			case CompetitionType.Total_Amount_Smelt:
-				b = fish.myDepth.optimal;
+				targetDepth = fish.myDepth.optimal;
 				break;
 		}
-		HookDepth = Mathf.Clamp(b, 0f, player.WaterDepth);
+		HookDepth = Mathf.Clamp(targetDepth, 0f, player.WaterDepth);
 		MyRodState = PlayerFishingLogic.RodState.Down;
 	}
 
