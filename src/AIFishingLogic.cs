@@ -72,34 +72,34 @@ public class AIFishingLogic : PlayerFishingLogic
 		}
 		else if (rod.HasDetail("medium"))
 		{
-			weightLimit = 2500f;
+			weightLimit = LINE_BREAK_MEDIUM;
 		}
 		if (fish.Size > weightLimit)
 		{
 			ResetNibblingFish();
-			EndFishFight(4, fish);
+			EndFishFight(LINE_BROKE, fish);
 			yield break;
 		}
-		else if (HoleSize == 1 && fish.Size > 2500f || HoleSize == 2 && fish.Size > MEDIUM_HOLE_SIZE_LIMIT)
+		else if (HoleSize == 1 && fish.Size > SMALL_HOLE_SIZE_LIMIT || HoleSize == 2 && fish.Size > MEDIUM_HOLE_SIZE_LIMIT)
 		{
 			ResetNibblingFish();
-			EndFishFight(3, fish);
+			EndFishFight(HOLE_TOO_SMALL, fish);
 			yield break;
 		}
 		else if (fish.Size < 0f)
 		{
 			ResetNibblingFish();
-			EndFishFight(0, fish);
+			EndFishFight(NO_FISH, fish);
 			yield break;
 		}
 
-		EndFishFight(1, fish);
+		EndFishFight(GOT_FISH, fish);
 		yield break;
 	}
 
 	protected override void EndFishFight(int result, CaughtFish fish)
 	{
-		if (result == 1)
+		if (result == GOT_FISH)
 		{
 			GotFish(fish);
 		}
