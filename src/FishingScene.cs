@@ -1258,7 +1258,7 @@ public class FishingScene : MonoBehaviour, ITutorial
     IEnumerator PullRodDown(float pullStrength)
     {
         float timer = 0f;
-        float str = pullStrength;
+        float downForce = pullStrength;
         float lastVibration = 0;
 
         if (fishBiteTime == 0) {
@@ -1276,9 +1276,9 @@ public class FishingScene : MonoBehaviour, ITutorial
                 float stifnessMultiplier = 1 - Mathf.Clamp01(Mathf.Pow(1.75f * rodMovement.rodStifness, 2));
                 vrController.TriggerPulse(1, 0.1f, 0.1f, pullStrength * 0.1f * stifnessMultiplier);
             }
-            this.rodMovement.AddDownForce(str);
+            this.rodMovement.AddDownForce(downForce);
 
-            str = pullStrength - pullStrength * timer;
+            downForce = pullStrength - pullStrength * timer;
             timer += Time.deltaTime * ( 1 / fishBiteTime);
 
             yield return null;
