@@ -457,9 +457,9 @@ public class FishingScene : MonoBehaviour, ITutorial
             {
                 ITEM jigItem = ItemManager.Instance.GetItem(playerLogic.player.Inventory.EquippedJig);
 
-                if (jigItem.type == 1)
+                if (jigItem.type == ItemManager.JIG_BALANCE)
                 {
-                    ITEM defaultJig = ItemManager.Instance.GetItem(0, 1);
+                    ITEM defaultJig = ItemManager.Instance.GetItem(ItemManager.JIG_MORMUSHKA, ItemManager.DEFAULT_MORMUSHKA);
                     playerLogic.player.Inventory.EquipItem(defaultJig.id);
                     JigControls.ModifyCurrentJig(JigData.GetJigMesh(defaultJig.id), JigData.GetJigMaterial(defaultJig.id), defaultJig.type);
                 }
@@ -1268,7 +1268,7 @@ public class FishingScene : MonoBehaviour, ITutorial
 
         while (timer < 1f)
         {
-            if (!Configure.Instance.IsOnline && playerLogic.FishTimer < 1.75f)
+            if (!Configure.Instance.IsOnline && playerLogic.FishTimer < PlayerFishingLogic.FISH_EAT_LIMIT)
                 yield break;
             if (Configure.Instance.VR && lastVibration < Time.time)
             {
@@ -1435,7 +1435,7 @@ public class FishingScene : MonoBehaviour, ITutorial
 
         PullUp(false);
 
-        if(pullUpResult == 3)
+        if(pullUpResult == PlayerFishingLogic.HOLE_TOO_SMALL)
         {
 			message = "#HOLE_TOO_SMALL";
             while(lineController.lineEnd.transform.position.y < 0f)
