@@ -155,7 +155,7 @@ public class VRControllerFishingLeft : VRControllerBase
         }
         if (heightChangeTotal > 20)
         {
-            if (player.MyRodState == PlayerFishingLogic.RodState.Down && !lineController.isBusy && player.FishTimer >= 1.75f)
+            if (player.MyRodState == PlayerFishingLogic.RodState.Down && !lineController.isBusy && player.FishTimer >= PlayerFishingLogic.FISH_EAT_LIMIT)
             {
                 player.PullUp();
                 scene.depthMeter.PullUp();
