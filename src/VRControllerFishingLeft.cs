@@ -226,12 +226,12 @@ public class VRControllerFishingLeft : VRControllerBase
                 uiController.trigger.SetActive(true);
                 break;
             case PlayerFishingLogic.RodState.Up:
-                string str = "#CONTROLLER_LOWER_JIG";
+                string labelKey = "#CONTROLLER_LOWER_JIG";
                 if (scene.HasFishHanging)
                 {
-                    str = "#RELEASE_FISH";
+                    labelKey = "#RELEASE_FISH";
                 }
-                uiController.trigger.GetComponentInChildren<TextMesh>().text = str.String();
+                uiController.trigger.GetComponentInChildren<TextMesh>().text = labelKey.String();
                 uiController.trigger.SetActive(true);
                 break;
             default:
