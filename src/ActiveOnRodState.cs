@@ -81,8 +81,8 @@ public class ActiveOnRodState: ButtonToggler
             case ItemManager.JIG_BALANCE: jigActive = onJigBalanced; break;
             case ItemManager.JIG_MORMUSHKA: jigActive = onJigMor; break;
             case ItemManager.JIG_VERTICAL: jigActive = onJigVertical; break;
-            case 8: jigActive = onJigSpoon; break;
-            case 9: jigActive = onJigSpinner; break;
+            case ItemManager.JIG_SPOON: jigActive = onJigSpoon; break;
+            case ItemManager.JIG_SPINNER: jigActive = onJigSpinner; break;
         }
 
 		bool rodActive = false;
