@@ -46,8 +46,8 @@ public class RefreshBaitButtonController : ActiveOnRodState
             case ItemManager.JIG_BALANCE: jigActive = onJigBalanced; break;
             case ItemManager.JIG_MORMUSHKA: jigActive = onJigMor; break;
             case ItemManager.JIG_VERTICAL: jigActive = onJigVertical; break;
-            case 8: jigActive = onJigSpoon; break;
-            case 9: jigActive = onJigSpinner; break;
+            case ItemManager.JIG_SPOON: jigActive = onJigSpoon; break;
+            case ItemManager.JIG_SPINNER: jigActive = onJigSpinner; break;
         }
 
 		jigActive = jigActive && baitsLeft > 0;
