@@ -56,27 +56,27 @@ public class ButtonIconChanger : MonoBehaviour {
         int itemType = -1;
         switch (this.itemType) {
             case EquipmentPanel.EquipmentType.Drill:
-                itemType = 5;
+                itemType = ItemManager.DRILL;
                 break;
             case EquipmentPanel.EquipmentType.Bait:
-                itemType = 3;
+                itemType = ItemManager.BAIT;
                 break;
             case EquipmentPanel.EquipmentType.Hook:
-                itemType = 7;
+                itemType = ItemManager.HOOK;
                 break;
             case EquipmentPanel.EquipmentType.Rod:
-                itemType = 6;
+                itemType = ItemManager.ROD;
                 break;
             case EquipmentPanel.EquipmentType.Lure:
-                itemType = 4;
+                itemType = ItemManager.LURE;
                 break;
             case EquipmentPanel.EquipmentType.Jig:
                 switch (item.type) {
-                    case 0:
-                    case 1:
-                    case 2:
-                    case 8:
-                    case 9:
+                    case ItemManager.JIG_MORMUSHKA:
+                    case ItemManager.JIG_BALANCE:
+                    case ItemManager.JIG_VERTICAL:
+                    case ItemManager.JIG_SPOON:
+                    case ItemManager.JIG_SPINNER:
                         itemType = item.type;
                         break;
                 }
