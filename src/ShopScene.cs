@@ -11,10 +11,10 @@ public class ShopScene : GameScreen {
     {
         base.OnActivate();
         this.SetVRTKRaycaster(true);
-        List<ItemManager.Item> baits = ItemManager.Instance.GetItemList(3);
+        List<ItemManager.Item> baits = ItemManager.Instance.GetItemList(ItemManager.BAIT);
         ItemManager.Item item = baits[Random.Range(0, baits.Count)];
         showAdButton.rewardType = AdManager.RewardType.Item;
-        showAdButton.SetItemReward(3, item.index, showAdButton.consumablesCount);
+        showAdButton.SetItemReward(ItemManager.BAIT, item.index, showAdButton.consumablesCount);
 	}
 
     public override void OnDeactivate()
