@@ -284,9 +284,9 @@ public partial class UserPlayer : Player {
         }
 
         if (Configure.Instance.VR) {
-            GameObject obj = Instantiate(Resources.Load("Prefabs/Effects/VRPlayerProjector")) as GameObject;
-            obj.transform.parent = transform;
-            obj.transform.localPosition = Vector3.up * 10;
+            GameObject projector = Instantiate(Resources.Load("Prefabs/Effects/VRPlayerProjector")) as GameObject;
+            projector.transform.parent = transform;
+            projector.transform.localPosition = Vector3.up * 10;
         }
     }
 
