@@ -175,16 +175,16 @@ public partial class UserPlayer : Player {
         if (type == CompetitionType.Only_Balanced) {
             ItemManager.Item rod = ItemManager.Instance.GetItem(Inventory.EquippedRod);
             if (rod.HasDetail("ultralight")) {
-                Inventory.EquipItem(ItemManager.Instance.GetItemID(6, 3));
+                Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.ROD, ItemManager.DEFAULT_ROD));
             }
 
-            if (drill.type != 1) {
-                Inventory.EquipItem(ItemManager.Instance.GetItemID(1, 1));
+            if (drill.type != ItemManager.JIG_BALANCE) {
+                Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.JIG_BALANCE, ItemManager.DEFAULT_BALANCED));
             }
         }
 
-        if (type == CompetitionType.Only_Mormushka && drill.type != 0) {
-            Inventory.EquipItem(ItemManager.Instance.GetItemID(0,1));
+        if (type == CompetitionType.Only_Mormushka && drill.type != ItemManager.JIG_MORMUSHKA) {
+            Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.JIG_MORMUSHKA, ItemManager.DEFAULT_MORMUSHKA));
         }
 
         if (Configure.Instance.IsOnline) {
