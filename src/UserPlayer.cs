@@ -246,7 +246,7 @@ public partial class UserPlayer : Player {
         //Server may be already running. Send acknowledge message to 
         //start the level for ourself if the level is already running.
         if (LevelScene.HasStarted) {
-            NetworkManager.singleton.client.Send(206, new EmptyMessage());
+            NetworkManager.singleton.client.Send(NetMessageType.CLIENT_PLAYER_NEED_SYNCING, new EmptyMessage());
         }
 
         SkyboxController.Init(this);
@@ -276,11 +276,11 @@ public partial class UserPlayer : Player {
         //Sync equipment between other players in multiplayer.
         Inventory = UserPlayerConfigure.Instance.UserInventory;
         if (!isServer) {
-            NetworkManager.singleton.client.Send(209, new StringMessage(Inventory.EquippedDrill));
-            NetworkManager.singleton.client.Send(209, new StringMessage(Inventory.EquippedHook));
-            NetworkManager.singleton.client.Send(209, new StringMessage(Inventory.EquippedJig));
-            NetworkManager.singleton.client.Send(209, new StringMessage(Inventory.EquippedLure));
-            NetworkManager.singleton.client.Send(209, new StringMessage(Inventory.EquippedRod));
+            NetworkManager.singleton.client.Send(NetMessageType.EQUIP_ITEM, new StringMessage(Inventory.EquippedDrill));
+            NetworkManager.singleton.client.Send(NetMessageType.EQUIP_ITEM, new StringMessage(Inventory.EquippedHook));
+            NetworkManager.singleton.client.Send(NetMessageType.EQUIP_ITEM, new StringMessage(Inventory.EquippedJig));
+            NetworkManager.singleton.client.Send(NetMessageType.EQUIP_ITEM, new StringMessage(Inventory.EquippedLure));
+            NetworkManager.singleton.client.Send(NetMessageType.EQUIP_ITEM, new StringMessage(Inventory.EquippedRod));
         }
 
         if (Configure.Instance.VR) {
