@@ -31,12 +31,12 @@ public class OnlineGameManager : NetworkBehaviour
 
         if (!isServer)
         {
-            NetworkManager.singleton.client.RegisterHandler(213, Client_SyncGameTime);
+            NetworkManager.singleton.client.RegisterHandler(NetMessageType.SYNC_COMPETITION_TIME, Client_SyncGameTime);
             StartCoroutine(GameTimeSync());
         }
         else
         {
-            NetworkServer.RegisterHandler(213, Server_SyncGameTime);
+            NetworkServer.RegisterHandler(NetMessageType.SYNC_COMPETITION_TIME, Server_SyncGameTime);
         }
     }
 
@@ -49,7 +49,7 @@ public class OnlineGameManager : NetworkBehaviour
         if (Game.CurrentCompetition.competitionType != CompetitionType.Free)
         {
             syncTimeStart = Time.time;
-            NetworkManager.singleton.client.Send(213, new NetworkSystem.EmptyMessage());
+            NetworkManager.singleton.client.Send(NetMessageType.SYNC_COMPETITION_TIME, new NetworkSystem.EmptyMessage());
         }
         else
         {
@@ -81,7 +81,7 @@ public class OnlineGameManager : NetworkBehaviour
     {
         NetworkSystem.IntegerMessage msg = new NetworkSystem.IntegerMessage();
         msg.value = (int)(Game.CurrentCompetition.timeLeft * TIME_SYNC_PRECISION);
-        NetworkServer.SendToClient(netMsg.conn.connectionId, 213, msg);
+        NetworkServer.SendToClient(netMsg.conn.connectionId, NetMessageType.SYNC_COMPETITION_TIME, msg);
     }
 
     void OnDestroy()
