@@ -94,7 +94,7 @@ public class OnlinePlayerManager : NetworkBehaviour
 
             CallCmd_SetLobbyReady(ready);
             LobbyReadyMessage message = new LobbyReadyMessage { playerNetID = this.netId.Value, ready = ready };
-            networkManager.client.Send(211, message);
+            networkManager.client.Send(NetMessageType.LOBBY_PLAYER_READY, message);
         }
     }
 
@@ -153,7 +153,7 @@ public class OnlinePlayerManager : NetworkBehaviour
         CallCmd_MyNameChanged(Name);
 
         if (networkManager.client != null)
-            networkManager.client.RegisterHandler(202, MessageHandler_ReplaceScene);
+            networkManager.client.RegisterHandler(NetMessageType.REPLACE_SCENE, MessageHandler_ReplaceScene);
     }
 
     public void MessageHandler_ReplaceScene(NetworkMessage msg)
