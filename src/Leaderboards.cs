@@ -38,7 +38,7 @@ public class LeaderboardListItem : MonoBehaviour
     {
         rank.text = entry.rank + ".";
         user.text = entry.user;
-        date.text = string.Format("{0}.{1}.{2}", entry.date % 100, ((int)(entry.date / 100)) % 100, (int)entry.date / 10000);
+        date.text = string.Format("{0}.{1}.{2}", entry.date % 100, (entry.date / 100) % 100, entry.date / 10000);
         if (entryType == Leaderboard.FISH)
         {
             map.text = CompetitionSetup.Instance.GetMapByID(entry.map).mapName;
