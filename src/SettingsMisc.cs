@@ -81,7 +81,7 @@ public class SettingsMisc : SettingsBase
 
 	public void OnZoomSpeed(int direction)
 	{
-		zoomSlider.value += 0.1f * (float)direction;
+		zoomSlider.value += 0.1f * direction;
 	}
 
 	public void OnLanguage(int direction)

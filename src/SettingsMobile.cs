@@ -120,12 +120,12 @@ public class SettingsMobile : SettingsBase
 
 	public void OnAudioVolume(int direction)
 	{
-		audioVolume.value = Mathf.Clamp(audioVolume.value + 0.1f * (float)direction, 0f, 1f);
+		audioVolume.value = Mathf.Clamp(audioVolume.value + 0.1f * direction, 0f, 1f);
 	}
 
 	public void OnMusicVolume(int direction)
 	{
-		musicVolume.value = Mathf.Clamp(musicVolume.value + 0.1f * (float)direction, 0f, 1f);
+		musicVolume.value = Mathf.Clamp(musicVolume.value + 0.1f * direction, 0f, 1f);
 	}
 
 	public void ToggleMute()
