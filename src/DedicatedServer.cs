@@ -79,12 +79,12 @@ public class DedicatedServer : MonoBehaviour
         StartCoroutine(InitNetworkManager());
     }
     
-    void Input_OnInputText(string obj)
+    void Input_OnInputText(string line)
     {
-        if(string.IsNullOrEmpty(obj))
+        if(string.IsNullOrEmpty(line))
         { return; }
 
-        ((MyNetworkManager)MyNetworkManager.singleton).SendChatMessage(obj, ChatMessageType.Chat);
+        ((MyNetworkManager)MyNetworkManager.singleton).SendChatMessage(line, ChatMessageType.Chat);
     }
 
     void ChatReceived(ChatMessage msg)
