@@ -152,13 +152,13 @@ public class CurrentTournamentScene : GameScreen {
 		Competition[] arr = currentTournament.GetCompetitions();
 
 		for(int i = 0; i < arr.Length; i++) {
-			GameObject obj = Instantiate<GameObject>(competitionPrefab);
-			CompetitionListObject kek = obj.GetComponent<CompetitionListObject>();
-			kek.Init(arr[i].mapInfo.mapName, (i - currentTournament.CurrentCompetitionIndex));
-			obj.transform.SetParent(competitionsContent);
+			GameObject competitionRow = Instantiate<GameObject>(competitionPrefab);
+			CompetitionListObject listObject = competitionRow.GetComponent<CompetitionListObject>();
+			listObject.Init(arr[i].mapInfo.mapName, (i - currentTournament.CurrentCompetitionIndex));
+			competitionRow.transform.SetParent(competitionsContent);
 			// Resets the scale after parenting, because SetParent keeps the world scale and so
 			// changes the local scale under the UI container.
-			obj.transform.localScale = Vector3.one;
+			competitionRow.transform.localScale = Vector3.one;
 		}
 	}
 
@@ -186,8 +186,8 @@ public class CurrentTournamentScene : GameScreen {
 				rank = i + 1;
 			}
 
-			GameObject obj = Instantiate<GameObject>(rankingsObjectPrefab);
-			RankingListObject rankingObject = obj.GetComponent<RankingListObject>();
+			GameObject rankingRow = Instantiate<GameObject>(rankingsObjectPrefab);
+			RankingListObject rankingObject = rankingRow.GetComponent<RankingListObject>();
 			string playerName = sortedDict[i].Key;
 			rankingObject.Init(rank, playerName, sortedDict[i].Value);
 
@@ -195,8 +195,8 @@ public class CurrentTournamentScene : GameScreen {
 				rankingObject.Hilight();
 			}
 
-			obj.transform.SetParent(rankingsContent);
-			obj.transform.localScale = Vector3.one;
+			rankingRow.transform.SetParent(rankingsContent);
+			rankingRow.transform.localScale = Vector3.one;
 		}
 
 	}
