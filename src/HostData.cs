@@ -33,19 +33,19 @@ public struct HostData
     {
         string hash = string.IsNullOrEmpty(password) ? string.Empty : Extensions.ToHash(password);
 
-        string str;
+        string timeText;
 
         if (gameMode == 1)
         {
-            str = "-";
+            timeText = "-";
         }
         else
         {
-            str = LevelScene.HasStarted ? ((int)Game.CurrentCompetition.timeLeft / 60) + "/" + time : time;
+            timeText = LevelScene.HasStarted ? ((int)Game.CurrentCompetition.timeLeft / 60) + "/" + time : time;
         }
 
         return string.Format("{0}:{1}:{2}:{3}:{4}:{5}:{6}:{7}:{8}:{9}:{10}:{11}:{12}:",
-            ip, name, map, gameMode, season, dayTime, players, maxPlayers, str, port, id, hash, version);
+            ip, name, map, gameMode, season, dayTime, players, maxPlayers, timeText, port, id, hash, version);
     }
 
     public string ToStringExtended()
