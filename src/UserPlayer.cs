@@ -167,7 +167,7 @@ public partial class UserPlayer : Player {
             }
         }
 
-        ItemManager.Item drill = ItemManager.Instance.GetItem(Inventory.EquippedJig);
+        ItemManager.Item jig = ItemManager.Instance.GetItem(Inventory.EquippedJig);
         CompetitionType type = Game.CurrentCompetition.competitionType;
         InitDrill();
 
@@ -178,12 +178,12 @@ public partial class UserPlayer : Player {
                 Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.ROD, ItemManager.DEFAULT_ROD));
             }
 
-            if (drill.type != ItemManager.JIG_BALANCE) {
+            if (jig.type != ItemManager.JIG_BALANCE) {
                 Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.JIG_BALANCE, ItemManager.DEFAULT_BALANCED));
             }
         }
 
-        if (type == CompetitionType.Only_Mormushka && drill.type != ItemManager.JIG_MORMUSHKA) {
+        if (type == CompetitionType.Only_Mormushka && jig.type != ItemManager.JIG_MORMUSHKA) {
             Inventory.EquipItem(ItemManager.Instance.GetItemID(ItemManager.JIG_MORMUSHKA, ItemManager.DEFAULT_MORMUSHKA));
         }
 
