@@ -1,4 +1,4 @@
-// The start (issue 3): boot to the main menu, open every main-menu screen and come back, and reload saved data.
+// The start: boot to the main menu, open every main-menu screen and come back, and reload saved data.
 using System;
 using NorvaDex;
 using UnityEngine;

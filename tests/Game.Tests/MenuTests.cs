@@ -1,4 +1,4 @@
-// The menu jobs 6-13 of issue 6 through the game's own screens: statistics, player profile, achievements, leaderboards,
+// The menus through the game's own screens: statistics, player profile, achievements, leaderboards,
 // settings, key rebinding, help and the demo menu.
 using System;
 using System.Collections;

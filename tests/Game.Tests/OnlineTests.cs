@@ -1,4 +1,4 @@
-// The online jobs (issue 4) through the game's own classes: host a game from the menus, a TCP client joining it on a
+// Online play through the game's own classes: host a game from the menus, a TCP client joining it on a
 // free loopback port with the password and version handshake, chat both ways, admin commands from a client, /kick.
 using System;
 using System.Collections.Generic;

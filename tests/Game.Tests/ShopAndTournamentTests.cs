@@ -1,4 +1,4 @@
-// Shop, equipment, fish market and hut, rewarded ads, tournaments (issue 6 jobs 1-5) through the game's own classes.
+// Shop, equipment, fish market and hut, rewarded ads, tournaments through the game's own classes.
 using System.Linq;
 using System.Reflection;
 using NorvaDex;

@@ -1,4 +1,4 @@
-// The single game (issue 5) through the game's own classes: the setup screen builds the competition, the level starts with
+// The single game through the game's own classes: the setup screen builds the competition, the level starts with
 // the user and the AI rivals, a hole is drilled, fish are hooked, landed and lost, and the results pay the prize money.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Tests for the filled bodies of issue 9, each through the game's own caller.
+// Small components of the world and the screens, each through the game's own caller.
 using System;
 using System.IO;
 using System.Reflection;
@@ -8,9 +8,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class EmptyBodiesTests
+public class ComponentTests
 {
-    public EmptyBodiesTests()
+    public ComponentTests()
     {
         Engine.Reset();
         Engine.DataPath = GameFixture.NewDataFolder();
