@@ -102,16 +102,16 @@ public class SettingsGraphics : SettingsBase
 			resolutions1610 = new List<Resolution>();
 			resolutions169 = new List<Resolution>();
 			resolutions43 = new List<Resolution>();
-			Resolution[] array = Screen.resolutions;
-			for (int i = 0; i < array.Length; i++)
+			Resolution[] screenResolutions = Screen.resolutions;
+			for (int i = 0; i < screenResolutions.Length; i++)
 			{
-				Resolution item = array[i];
-				float num = (float)item.width / (float)item.height;
-				if (num > 1.7f)
+				Resolution item = screenResolutions[i];
+				float aspectRatio = (float)item.width / item.height;
+				if (aspectRatio > 1.7f)
 				{
 					resolutions169.Add(item);
 				}
-				else if (num > 1.4f)
+				else if (aspectRatio > 1.4f)
 				{
 					resolutions1610.Add(item);
 				}
@@ -146,44 +146,44 @@ public class SettingsGraphics : SettingsBase
 		{
 			aspectIndex = 0;
 		}
-		int num = 0;
+		int resolutionCount = 0;
 		switch (aspectIndex)
 		{
 		case 0:
-			num = resolutions169.Count;
+			resolutionCount = resolutions169.Count;
 			break;
 		case 2:
-			num = resolutions1610.Count;
+			resolutionCount = resolutions1610.Count;
 			break;
 		case 4:
-			num = resolutions43.Count;
+			resolutionCount = resolutions43.Count;
 			break;
 		}
-		resolutionIndex = Mathf.Clamp(resolutionIndex, 0, num - 1);
+		resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutionCount - 1);
 		Refresh();
 	}
 
 	public void OnResolution(int direction)
 	{
 		resolutionIndex += direction;
-		int num = 0;
+		int resolutionCount = 0;
 		switch (aspectIndex)
 		{
 		case 0:
-			num = resolutions169.Count;
+			resolutionCount = resolutions169.Count;
 			break;
 		case 2:
-			num = resolutions1610.Count;
+			resolutionCount = resolutions1610.Count;
 			break;
 		case 4:
-			num = resolutions43.Count;
+			resolutionCount = resolutions43.Count;
 			break;
 		}
 		if (resolutionIndex < 0)
 		{
-			resolutionIndex = num - 1;
+			resolutionIndex = resolutionCount - 1;
 		}
-		else if (resolutionIndex >= num)
+		else if (resolutionIndex >= resolutionCount)
 		{
 			resolutionIndex = 0;
 		}
@@ -293,23 +293,21 @@ public class SettingsGraphics : SettingsBase
 		labelVSync.text = NorvaDex.Translate.String((!vsync) ? "#OFF" : "#ON");
 		labelAO.text = NorvaDex.Translate.String((!ambientOcculsion) ? "#OFF" : "#ON");
 		labelTiltShif.text = NorvaDex.Translate.String((!tiltShift) ? "#OFF" : "#ON");
-		Text text = labelAA;
 		if (antiAlias > 0)
 		{
-			text.text = antiAliasTable[antiAlias] + " X";
+			labelAA.text = antiAliasTable[antiAlias] + " X";
 		}
 		else
 		{
-			text.text = NorvaDex.Translate.String("#OFF");
+			labelAA.text = NorvaDex.Translate.String("#OFF");
 		}
-		Text text2 = labelAniso;
 		if (aniso > 0)
 		{
-			text2.text = anisoLevels[aniso] + " X";
+			labelAniso.text = anisoLevels[aniso] + " X";
 		}
 		else
 		{
-			text2.text = NorvaDex.Translate.String("#OFF");
+			labelAniso.text = NorvaDex.Translate.String("#OFF");
 		}
 		string arg = string.Empty;
 		switch (textureQuality)
@@ -454,12 +452,12 @@ public class SettingsGraphics : SettingsBase
 
 	public static int GetAspectRatioIndex(int width, int height)
 	{
-		float num = (float)width / (float)height;
-		if (num > 1.7f)
+		float aspectRatio = (float)width / height;
+		if (aspectRatio > 1.7f)
 		{
 			return 0;
 		}
-		if (num > 1.4f)
+		if (aspectRatio > 1.4f)
 		{
 			return 2;
 		}
@@ -469,8 +467,8 @@ public class SettingsGraphics : SettingsBase
 	public static Vector2 GetResolution(int aspectIndex, int resolutionIndex)
 	{
 		InitResolutionLists();
-		float num = 0f;
-		float num2 = 0f;
+		float width = 0f;
+		float height = 0f;
 		if (aspectIndex >= 0 && resolutionIndex >= 0)
 		{
 			switch (aspectIndex)
@@ -479,30 +477,30 @@ public class SettingsGraphics : SettingsBase
 				if (resolutions169 != null && resolutions169.Count > 0)
 				{
 					resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions169.Count - 1);
-					num = resolutions169[resolutionIndex].width;
-					num2 = resolutions169[resolutionIndex].height;
+					width = resolutions169[resolutionIndex].width;
+					height = resolutions169[resolutionIndex].height;
 				}
 				break;
 			case 2:
 				if (resolutions1610 != null && resolutions1610.Count > 0)
 				{
 					resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions1610.Count - 1);
-					num = resolutions1610[resolutionIndex].width;
-					num2 = resolutions1610[resolutionIndex].height;
+					width = resolutions1610[resolutionIndex].width;
+					height = resolutions1610[resolutionIndex].height;
 				}
 				break;
 			case 4:
 				if (resolutions43 != null && resolutions43.Count > 0)
 				{
 					resolutionIndex = Mathf.Clamp(resolutionIndex, 0, resolutions43.Count - 1);
-					num = resolutions43[resolutionIndex].width;
-					num2 = resolutions43[resolutionIndex].height;
+					width = resolutions43[resolutionIndex].width;
+					height = resolutions43[resolutionIndex].height;
 				}
 				break;
 			}
 		}
-		num = Mathf.Clamp(num, 800f, 3.40282347E+38f);
-		num2 = Mathf.Clamp(num2, 640f, 3.40282347E+38f);
-		return new Vector2(num, num2);
+		width = Mathf.Clamp(width, 800f, float.MaxValue);
+		height = Mathf.Clamp(height, 640f, float.MaxValue);
+		return new Vector2(width, height);
 	}
 }
