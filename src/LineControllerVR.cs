@@ -6,7 +6,7 @@ public class LineControllerVR : LineControllerBase
 	public const float DEFAULT_DISTANCE = 5f;
 	private bool goingDown;
 	private bool inHole;
-	private float distance = 5f;
+	private float distance = DEFAULT_DISTANCE;
 	private bool checkHoleCollision = true;
 	private Vector3 velocity = Vector3.zero;
 
@@ -87,8 +87,8 @@ public class LineControllerVR : LineControllerBase
 			else if (lineEnd.transform.position.y < iceRimHeight && checkHoleCollision)
 			{
 				checkHoleCollision = false;
-				float num = Vector2.Distance(new Vector2(holeCenter.x, holeCenter.z), new Vector2(lineEnd.transform.position.x, lineEnd.transform.position.z));
-				if (num > iceRimRadius)
+				float distanceFromCenter = Vector2.Distance(new Vector2(holeCenter.x, holeCenter.z), new Vector2(lineEnd.transform.position.x, lineEnd.transform.position.z));
+				if (distanceFromCenter > iceRimRadius)
 				{
 					lineEnd.transform.position = new Vector3(lineEnd.transform.position.x, iceRimHeight + 0.1f, lineEnd.transform.position.z);
 					distance -= Time.deltaTime * scene.rodMovement.MetersPerSecond * 4f;
@@ -125,9 +125,9 @@ public class LineControllerVR : LineControllerBase
 				inHole = lineEnd.transform.position.y < iceRimHeight;
 			}
 
-			distance = Mathf.Clamp(distance - (Time.deltaTime * scene.rodMovement.MetersPerSecond * 2.5f), 5f, float.MaxValue);
+			distance = Mathf.Clamp(distance - (Time.deltaTime * scene.rodMovement.MetersPerSecond * 2.5f), DEFAULT_DISTANCE, float.MaxValue);
 			scene.rodMovement.PlayClip();
-			if (distance <= 5f && !scene.IsBusy)
+			if (distance <= DEFAULT_DISTANCE && !scene.IsBusy)
 			{
 				scene.SetRodState(PlayerFishingLogic.RodState.Up);
 			}
@@ -165,31 +165,31 @@ public class LineControllerVR : LineControllerBase
 
 	private void KeepLineInHole()
 	{
-		float num;
+		float fraction;
 		lineDown.x = lineStart.transform.position.x;
 		lineDown.z = lineStart.transform.position.z;
-		num = iceRimHeight;
-		num = (num - lineEnd.transform.position.y) / (lineStart.transform.position.y - lineEnd.transform.position.y);
-		Vector3 vector = Vector3.Lerp(lineEnd.transform.position, lineStart.transform.position, num);
-		vector.y = scene.water.transform.position.y;
-		Vector3 vector2 = Vector3.Lerp(lineMiddle.transform.position, vector, Time.deltaTime * 10f * (1f - slush.SlushPercent));
-		if (Vector3.Distance(vector2, scene.water.transform.position) > iceRimRadius)
+		fraction = iceRimHeight;
+		fraction = (fraction - lineEnd.transform.position.y) / (lineStart.transform.position.y - lineEnd.transform.position.y);
+		Vector3 rimPoint = Vector3.Lerp(lineEnd.transform.position, lineStart.transform.position, fraction);
+		rimPoint.y = scene.water.transform.position.y;
+		Vector3 position = Vector3.Lerp(lineMiddle.transform.position, rimPoint, Time.deltaTime * 10f * (1f - slush.SlushPercent));
+		if (Vector3.Distance(position, scene.water.transform.position) > iceRimRadius)
 		{
-			vector2 = scene.water.transform.position + (lineMiddle.transform.position - scene.water.transform.position).normalized * iceRimRadius;
+			position = scene.water.transform.position + (lineMiddle.transform.position - scene.water.transform.position).normalized * iceRimRadius;
 		}
-		vector2.y = scene.water.transform.position.y;
-		lineMiddle.transform.position = vector2;
-		num = (holeCenter.y - lineMiddle.transform.position.y) / (lineStart.transform.position.y - lineMiddle.transform.position.y);
-		vector2 = Vector3.Lerp(lineMiddle.transform.position, lineStart.transform.position, num);
-		if (Vector3.Distance(vector2, holeCenter) > iceRimRadius)
+		position.y = scene.water.transform.position.y;
+		lineMiddle.transform.position = position;
+		fraction = (holeCenter.y - lineMiddle.transform.position.y) / (lineStart.transform.position.y - lineMiddle.transform.position.y);
+		position = Vector3.Lerp(lineMiddle.transform.position, lineStart.transform.position, fraction);
+		if (Vector3.Distance(position, holeCenter) > iceRimRadius)
 		{
-			vector2 = holeCenter + (lineMiddle_high.transform.position - holeCenter).normalized * iceRimRadius;
+			position = holeCenter + (lineMiddle_high.transform.position - holeCenter).normalized * iceRimRadius;
 		}
 
-		lineMiddle_high.transform.position = vector2;
-		Vector3 vector3 = Vector3.Lerp(lineEnd.transform.position, lineMiddle.transform.position, Time.deltaTime * 2f);
-		vector3.y = lineEnd.transform.position.y;
-		lineEnd.transform.position = vector3;
+		lineMiddle_high.transform.position = position;
+		Vector3 endPosition = Vector3.Lerp(lineEnd.transform.position, lineMiddle.transform.position, Time.deltaTime * 2f);
+		endPosition.y = lineEnd.transform.position.y;
+		lineEnd.transform.position = endPosition;
 	}
 
 	protected override void Awake()
@@ -207,15 +207,15 @@ public class LineControllerVR : LineControllerBase
 		if (scene.playerLogic.MyRodState == PlayerFishingLogic.RodState.Up ||
 			scene.playerLogic.MyRodState == PlayerFishingLogic.RodState.InTransition && !inHole)
 		{
-			Vector3 a = lineMiddle.transform.position - lineEnd.transform.position;
-			Quaternion to = Quaternion.LookRotation(a, Vector3.forward);
-			float num = Time.fixedDeltaTime * 20f;
-			lineEnd.transform.rotation = Quaternion.Lerp(lineEnd.transform.rotation, to, num);
-			lineEndVisual.transform.rotation = Quaternion.Lerp(lineEnd.transform.rotation, to, num);
-			Vector3 a2 = Physics.gravity * 0.3f;
-			Vector3 b = a / distance * scene.vrController.transform.lossyScale.y;
-			a2 += b;
-			velocity += a2;
+			Vector3 toMiddle = lineMiddle.transform.position - lineEnd.transform.position;
+			Quaternion targetRotation = Quaternion.LookRotation(toMiddle, Vector3.forward);
+			float turnStep = Time.fixedDeltaTime * 20f;
+			lineEnd.transform.rotation = Quaternion.Lerp(lineEnd.transform.rotation, targetRotation, turnStep);
+			lineEndVisual.transform.rotation = Quaternion.Lerp(lineEnd.transform.rotation, targetRotation, turnStep);
+			Vector3 acceleration = Physics.gravity * 0.3f;
+			Vector3 pull = toMiddle / distance * scene.vrController.transform.lossyScale.y;
+			acceleration += pull;
+			velocity += acceleration;
 			velocity *= 1f - Time.fixedDeltaTime * 0.0002f;
 			if ((bool)scene.fish)
 			{
@@ -223,14 +223,14 @@ public class LineControllerVR : LineControllerBase
 			}
 
 			lineEnd.transform.position += velocity * Time.fixedDeltaTime / distance;
-			float num3 = Vector3.Distance(lineEnd.transform.position, lineMiddle.transform.position) - distance;
-			if (num3 > 0f)
+			float stretch = Vector3.Distance(lineEnd.transform.position, lineMiddle.transform.position) - distance;
+			if (stretch > 0f)
 			{
 				velocity += Vector3.up * Mathf.Clamp01(lineMiddle.transform.position.y - lineEnd.transform.position.y);
-				lineEnd.transform.position += (Vector3.up * num3 + a) * Mathf.Clamp(num3, 0f, float.MaxValue) * Time.fixedDeltaTime;
-				if (num3 > 100f)
+				lineEnd.transform.position += (Vector3.up * stretch + toMiddle) * Mathf.Clamp(stretch, 0f, float.MaxValue) * Time.fixedDeltaTime;
+				if (stretch > 100f)
 				{
-					lineEnd.transform.position = lineMiddle.transform.position - a;
+					lineEnd.transform.position = lineMiddle.transform.position - toMiddle;
 				}
 			}
 		}
@@ -238,7 +238,7 @@ public class LineControllerVR : LineControllerBase
 
 	public override void UpdateLineUp()
 	{
-		distance = Mathf.Clamp(distance - (Time.deltaTime * scene.rodMovement.MetersPerSecond * 3f), 5f, float.MaxValue);
+		distance = Mathf.Clamp(distance - (Time.deltaTime * scene.rodMovement.MetersPerSecond * 3f), DEFAULT_DISTANCE, float.MaxValue);
 		lineMiddle.transform.position = lineStart.transform.position;
 	}
 
@@ -265,7 +265,7 @@ public class LineControllerVR : LineControllerBase
 	{
 		isBusy = true;
 		goingDown = false;
-		while (distance > 5f)
+		while (distance > DEFAULT_DISTANCE)
 		{
 			yield return null;
 		}
