@@ -52,14 +52,14 @@ public class CommandLineScene : MonoBehaviour {
 					StartCoroutine(WaitForVR());
 					loadSplashscreen = false;
 				} else if (token == "+port" && (i+1) < args.Length) {
-					int num = -1;
-					if (int.TryParse(args[i+1],out num)) {
-						LobbyManager.DEFAULT_PORT = num;
+					int port = -1;
+					if (int.TryParse(args[i+1],out port)) {
+						LobbyManager.DEFAULT_PORT = port;
 					}
 				} else if (token == "+outport" && (i + 1) < args.Length) {
-					int num = -1;
-					if (int.TryParse(args[i+1],out num)) {
-						LobbyManager.OUT_PORT = num;
+					int outPort = -1;
+					if (int.TryParse(args[i+1],out outPort)) {
+						LobbyManager.OUT_PORT = outPort;
 					}
 				}
 			}
