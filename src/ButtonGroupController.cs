@@ -57,24 +57,24 @@ public class ButtonGroupController: MonoBehaviour
 
     public void ToggleObject(ButtonToggler obj, bool active)
     {
-        int flag = 0;
+        int objectBit = 0;
 
         for (int i = 0; i < objects.Count; ++i)
         {
             if (objects[i] == obj)
             {
-                flag = (1 << i);
+                objectBit = (1 << i);
 				break;
             }
         }
 
-		if (active && (flag & activeFlags) == 0)
+		if (active && (objectBit & activeFlags) == 0)
 		{
-			activeFlags += flag;
+			activeFlags += objectBit;
 		}
-		else if (!active && (flag & activeFlags) != 0)
+		else if (!active && (objectBit & activeFlags) != 0)
 		{
-			activeFlags -= flag;
+			activeFlags -= objectBit;
 		}
 
         if (displaying && activeFlags == 0)
