@@ -27,25 +27,25 @@ public class ShopEquipmentPanel : EquipmentPanel
         {
             case EquipmentType.Jig:
                 SetTitleText("#GEAR_JIG");
-                FetchItemGroup(0);
-                FetchItemGroup(1);
-                FetchItemGroup(2);
-                FetchItemGroup(8);
-                FetchItemGroup(9);
+                FetchItemGroup(ItemManager.JIG_MORMUSHKA);
+                FetchItemGroup(ItemManager.JIG_BALANCE);
+                FetchItemGroup(ItemManager.JIG_VERTICAL);
+                FetchItemGroup(ItemManager.JIG_SPOON);
+                FetchItemGroup(ItemManager.JIG_SPINNER);
                 break;
             case EquipmentType.Bait:
             case EquipmentType.Lure:
                 SetTitleText("#GEAR_BAIT");
-                FetchItemGroup(3);
-                FetchItemGroup(4);
-                FetchItemGroup(7);
+                FetchItemGroup(ItemManager.BAIT);
+                FetchItemGroup(ItemManager.LURE);
+                FetchItemGroup(ItemManager.HOOK);
                 break;
             case EquipmentType.Drill:
             case EquipmentType.Rod:
             case EquipmentType.Equipment:
                 SetTitleText("#GEAR_EQUIPMENT");
-                FetchItemGroup(5);
-                FetchItemGroup(6);
+                FetchItemGroup(ItemManager.DRILL);
+                FetchItemGroup(ItemManager.ROD);
                 break;
         }
 
@@ -125,7 +125,7 @@ public class ShopEquipmentPanel : EquipmentPanel
                 {
                     OnGearEquip(ittype, itindex, btnScript, null);
                 });
-                if (ittype == 5 && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
+                if (ittype == ItemManager.DRILL && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
                 {
                     btnPrefab.GetComponent<Button>().onClick.AddListener(() =>
                     {
@@ -203,9 +203,9 @@ public class ShopEquipmentPanel : EquipmentPanel
         }
     }
 
-    public void BuyGear(int type, int num, EquipmentButton btn)
+    public void BuyGear(int type, int index, EquipmentButton btn)
     {
-        string key = ItemManager.Instance.GetItemID(type, num);
+        string key = ItemManager.Instance.GetItemID(type, index);
         GearData.StoreItem item = GearData.GetItem(key);
         PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
         if (item.price <= inventory.Money)
@@ -214,19 +214,19 @@ public class ShopEquipmentPanel : EquipmentPanel
             inventory.AddGear(key);
             ((ShopItemButton)btn).ItemOwned();
             inventory.RemoveMoney(item.price);
-            if (type == 5 && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
+            if (type == ItemManager.DRILL && !string.IsNullOrEmpty(Configure.Instance.ActiveLevel))
             {
                 btn.GetComponent<Button>().onClick.AddListener(delegate {
-                    Configure.Instance.CurrentLevel.LocalPlayer.drill.EquipDrill(num);
+                    Configure.Instance.CurrentLevel.LocalPlayer.drill.EquipDrill(index);
                 });
             }
             UISoundEffects.Instance.PlayOneShot("store_buy", true);
         }
     }
     
-    public void BuyConsumable(int type, int num, EquipmentButton btn)
+    public void BuyConsumable(int type, int index, EquipmentButton btn)
     {
-        string key = ItemManager.Instance.GetItemID(type, num);
+        string key = ItemManager.Instance.GetItemID(type, index);
         GearData.StoreItem item = GearData.GetItem(key);
         PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
         
