@@ -62,23 +62,23 @@ public class TournamentDataManager {
                 compScoreDict.Add(competitionID, competitionScore);
             }
 
-            int iii = 0;
-            for (; iii < allTournaments.Count; iii++) {
-                if (allTournaments[iii].ID.Equals(tournID)) {
-                    allTournaments[iii].SetOngoing(competitionIndex);
-                    allTournaments[iii].scores = compScoreDict;
+            int tournamentIndex = 0;
+            for (; tournamentIndex < allTournaments.Count; tournamentIndex++) {
+                if (allTournaments[tournamentIndex].ID.Equals(tournID)) {
+                    allTournaments[tournamentIndex].SetOngoing(competitionIndex);
+                    allTournaments[tournamentIndex].scores = compScoreDict;
                     break;
                 }
             }
 
-            if (iii == allTournaments.Count)
+            if (tournamentIndex == allTournaments.Count)
                 return;
 
             // These three reads come after the score list and before the difficulty list, the same
             // order Save writes them.
-            allTournaments[iii].BiggestFishOwner = storage.ReadString(string.Empty);
-            allTournaments[iii].biggestFishID = storage.ReadInt(0);
-            allTournaments[iii].biggestFishSize = storage.ReadFloat(0);
+            allTournaments[tournamentIndex].BiggestFishOwner = storage.ReadString(string.Empty);
+            allTournaments[tournamentIndex].biggestFishID = storage.ReadInt(0);
+            allTournaments[tournamentIndex].biggestFishSize = storage.ReadFloat(0);
 
             for (int i = 0; i < count; i++) {
                 string id = storage.ReadString(string.Empty);
@@ -91,7 +91,7 @@ public class TournamentDataManager {
                     compAIDifficulty[id] = value;
             }
 
-            allTournaments[iii].aiDifficulties = compAIDifficulty;
+            allTournaments[tournamentIndex].aiDifficulties = compAIDifficulty;
         }
     }
 
