@@ -101,25 +101,25 @@ public class FishSizeTweaker : MonoBehaviour, System.IComparable<FishSizeTweaker
 
 	}
 
-	private void SetStats(Fish f) {
-		this.myType = f.FishType;
-		if (string.IsNullOrEmpty(f.Key)) {
-			this.key = "#FISH_" + f.FishType.ToString().ToUpper();
+	private void SetStats(Fish fish) {
+		this.myType = fish.FishType;
+		if (string.IsNullOrEmpty(fish.Key)) {
+			this.key = "#FISH_" + fish.FishType.ToString().ToUpper();
 
 		} else {
-			this.key = f.Key;
+			this.key = fish.Key;
 		}
-		minDepth = f.myDepth.min;
-		preferredDepth = f.myDepth.optimal;
-		maxDepth = f.myDepth.max;
-		minSize = f.size.min;
-		maxSize = f.size.max;
-		weightAtScale1 = f.size.defaultWeight;
-		minSizeVariance = f.size.minDiversion;
-		maxSizeVariance = f.size.maxDiversion;
-		weightAtPreferredDepth = f.size.weightAtPrefDepth;
-		catchPercentAtPreferredDepth = f.maxCatchChance;
-		nightMultiplier = f.nightMultiplier;
+		minDepth = fish.myDepth.min;
+		preferredDepth = fish.myDepth.optimal;
+		maxDepth = fish.myDepth.max;
+		minSize = fish.size.min;
+		maxSize = fish.size.max;
+		weightAtScale1 = fish.size.defaultWeight;
+		minSizeVariance = fish.size.minDiversion;
+		maxSizeVariance = fish.size.maxDiversion;
+		weightAtPreferredDepth = fish.size.weightAtPrefDepth;
+		catchPercentAtPreferredDepth = fish.maxCatchChance;
+		nightMultiplier = fish.nightMultiplier;
 	}
 
 	/// <summary>
@@ -150,11 +150,11 @@ public class FishSizeTweaker : MonoBehaviour, System.IComparable<FishSizeTweaker
 	/// <summary>
 	/// Orders tweakers by the numeric enum value; the same type compares as 0.
 	/// </summary>
-	public int CompareTo(FishSizeTweaker obj) {
-		Debug.Log("Comparing " + myType + " to " + obj.myType);
-		if (obj.myType == myType) {
+	public int CompareTo(FishSizeTweaker other) {
+		Debug.Log("Comparing " + myType + " to " + other.myType);
+		if (other.myType == myType) {
 			return 0;
 		}
-		return ((int)myType) > ((int)obj.myType) ? 1 : -1;
+		return ((int)myType) > ((int)other.myType) ? 1 : -1;
 	}
 }
