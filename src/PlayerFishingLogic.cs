@@ -316,24 +316,24 @@ public class PlayerFishingLogic : NetworkBehaviour
     /// <summary>
     /// Sets each value of the array passed in to the multiplier of the item for the matching fish of the level.
     /// </summary>
-    public virtual void SetMultipliers(ref float[] array, ItemManager.Item item)
+    public virtual void SetMultipliers(ref float[] multipliers, ItemManager.Item item)
     {
         if (item == null) return;
 
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < multipliers.Length; i++)
         {
-             array[i] = ItemManager.Instance.GetItemMultiplier(item, fishArray[i].FishType);
+             multipliers[i] = ItemManager.Instance.GetItemMultiplier(item, fishArray[i].FishType);
         }
     }
 
     /// <summary>
     /// Sets all values in the array passed in to 1
     /// </summary>
-    public virtual void NormalizeArray(ref float[] array)
+    public virtual void NormalizeArray(ref float[] multipliers)
     {
-        for(int i = 0; i < array.Length; i++)
+        for(int i = 0; i < multipliers.Length; i++)
         {
-            array[i] = 1f;
+            multipliers[i] = 1f;
         }
     }
 
