@@ -89,8 +89,8 @@ public class ServerConfig
 		// Before the start, the change takes effect at once: network settings, active level and a
 		// fresh Competition are replaced, and the current slot is overwritten to match.
 		if (!Game.CurrentCompetition.hasStarted) {
-			var m = (MyNetworkManager)NetworkManager.singleton;
-			m.ChangeCompetitionSettings (map.Level, (int)map.DayTime, (int)map.GameMode, (int)map.Season, map.TimeLimit, MaxPlayers, Password);
+			var networkManager = (MyNetworkManager)NetworkManager.singleton;
+			networkManager.ChangeCompetitionSettings (map.Level, (int)map.DayTime, (int)map.GameMode, (int)map.Season, map.TimeLimit, MaxPlayers, Password);
 			Configure.Instance.ActiveLevel = map.Level;
 			Game.CurrentCompetition = new Competition (map.Level, map.DayTime, map.GameMode, map.Season, map.TimeLimit, false);
 
@@ -120,16 +120,16 @@ public class ServerConfig
 	{
         INIParser config = new INIParser();
 
-		var f = "server.cfg";
+		var configFile = "server.cfg";
 
-		// If any exception occurs, f stays server.cfg; only the first -configure that has a value
+		// If any exception occurs, configFile stays server.cfg; only the first -configure that has a value
 		// after it is used.
 		try {
             var arguments = System.Environment.GetCommandLineArgs();
             Debug.Log(String.Join(" ", arguments));
 			for (var i = 0; i < arguments.Length; i++) {
 				if (arguments[i] == "-configure" && i + 1 < arguments.Length) {
-					f = arguments[i + 1];
+					configFile = arguments[i + 1];
 					break;
 				}
 			}
@@ -137,7 +137,7 @@ public class ServerConfig
 		}
 
 		var currentDir = Directory.GetCurrentDirectory ();
-		var configPath = Path.Combine (currentDir, f);
+		var configPath = Path.Combine (currentDir, configFile);
 		if (File.Exists (configPath)) {
 			config.Open (configPath);
 		} else {
@@ -168,7 +168,7 @@ public class ServerConfig
 		// Sections must be numbered without gaps from Map1; the loop stops at the first missing
 		// one, so Map1, Map2 and Map4 load two maps.
 		var mapSection = "Map1";
-		var m = 1;
+		var mapNumber = 1;
 		var mapsList = new System.Collections.Generic.List<ServerMapConfig> ();
 		while (config.IsSectionExists (mapSection)) {
 			var map = new ServerMapConfig ();
@@ -183,8 +183,8 @@ public class ServerConfig
 			map.Season = config.ReadValue (mapSection, "Season", Season.Winter);
 			map.DayTime = config.ReadValue (mapSection, "DayTime", TimeOfDay.Evening);
 			mapsList.Add (map);
-			m++;
-			mapSection = "Map" + m;
+			mapNumber++;
+			mapSection = "Map" + mapNumber;
 		}
 		// With no map sections, Maps keeps its previous array.
 		if (mapsList.Count > 0) {
