@@ -185,8 +185,8 @@ public class PlayerInventory {
 	}
 
 	public bool Contains(string key) {
-		bool r= ownedGear.Contains(key) || ((Consumables.ContainsKey (key)) && (Consumables[key] > 0));
-		return r;
+		bool owned= ownedGear.Contains(key) || ((Consumables.ContainsKey (key)) && (Consumables[key] > 0));
+		return owned;
 	}
 
 	public bool IsEquipped(string key) {
