@@ -187,9 +187,9 @@ public abstract class Player : NetworkBehaviour
         testPos.y = 100.0f;
         if(Physics.Raycast(testPos, Vector3.down, out htInfo))
         {
-            Vector3 p = htInfo.point;
-            p.y += 0.55f;
-            transform.position = p;
+            Vector3 groundPoint = htInfo.point;
+            groundPoint.y += 0.55f;
+            transform.position = groundPoint;
         }
 
         StartCoroutine(WaitForLevelLoad());
