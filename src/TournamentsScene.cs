@@ -98,10 +98,10 @@ public class TournamentsScene : NorvaDex.GameScreen
 
 		// Scrolling up (+1) moves to the next page and scrolling down to the previous one. Wheel
 		// input is ignored while a page animates.
-		Vector2 v = Input.mouseScrollDelta;
-		if (v != Vector2.zero && hidePage == null && showPage == null) 
+		Vector2 scrollDelta = Input.mouseScrollDelta;
+		if (scrollDelta != Vector2.zero && hidePage == null && showPage == null) 
 		{
-			ChangePage ((int)Mathf.Sign(v.y));
+			ChangePage ((int)Mathf.Sign(scrollDelta.y));
 		}
 		
 		if (Input.GetMouseButtonDown (0)) 
@@ -211,14 +211,14 @@ public class TournamentsScene : NorvaDex.GameScreen
 				grid.transform.localPosition = pos; 
 			}
 
-			GameObject o = Instantiate(tournamentSelectionButtonPrefab);
+			GameObject buttonObject = Instantiate(tournamentSelectionButtonPrefab);
 			// The id is copied into a local each iteration so each button's listener selects its
 			// own tournament.
 			string tournamentId = tournaments[i].ID;
-			TournamentButton tournamentButton = o.GetComponent<TournamentButton>();
+			TournamentButton tournamentButton = buttonObject.GetComponent<TournamentButton>();
 			tournamentButton.InitButton(tournaments[i], i);
 			tournamentButton.bigButton.onClick.AddListener (()=> OnTournamentSelected(tournamentId));
-			o.transform.SetParent(grid.transform, false);
+			buttonObject.transform.SetParent(grid.transform, false);
 			group.Add(tournamentButton.bigButton.gameObject);
 		}
 
