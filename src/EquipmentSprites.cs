@@ -24,11 +24,11 @@ public class EquipmentSprites {
 		initialized = true;
 		dict = new Dictionary<string, Sprite>();
 		var list = Resources.LoadAll<Sprite>("Sprites");
-		var arr = new string[list.Length];
+		var names = new string[list.Length];
 		for (int i = 0; i < list.Length; i++)
 		{
-			arr[i] = list[i].name;
-			dict[arr[i]] = list[i];
+			names[i] = list[i].name;
+			dict[names[i]] = list[i];
 		}
 	}
 }
