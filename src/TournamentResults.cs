@@ -145,8 +145,6 @@ public class TournamentResults : GameScreen
                 {
                     UserPlayerConfigure.Instance.UserInventory.AddMoney(reward);
 
-                    playerPoints.text = score[i].ToString();
-
                     if(score[i] == tournament.MaxPoints)
                     {
                         AchievementManager.Instance.PerfectTournament();
