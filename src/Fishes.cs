@@ -127,11 +127,8 @@ public class FishStats
 		{
 			if(!float.TryParse(number, System.Globalization.NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out result))
 			{
-				if(!float.TryParse(number, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out result))
-				{
-					Debug.LogError ("Failed to parse float from string:"+number);
-					return defaultValue;
-				}
+				Debug.LogError ("Failed to parse float from string:"+number);
+				return defaultValue;
 			}
 		}
 		return result;
