@@ -268,9 +268,6 @@ public class CompetitionStats
 			case CompetitionType.Only_Pike:
 			case CompetitionType.Only_Mormushka: 
 			case CompetitionType.Only_Balanced:
-			// Total_Amount_Smelt is ranked by smelt weight here, while Only_Smelt is ranked by
-			// smelt count below.
-			case CompetitionType.Total_Amount_Smelt:
 				return GetWeight(compType);
 			case CompetitionType.Total_Amount:
 			case CompetitionType.Only_Perch_Quantity:
@@ -278,6 +275,7 @@ public class CompetitionStats
 			case CompetitionType.Only_Pike_Quantity:
 			case CompetitionType.Most_Species:
 			case CompetitionType.Only_Smelt:
+			case CompetitionType.Total_Amount_Smelt:
 			case CompetitionType.Only_Perch_Bass:
 				return GetAmount(compType);
 			}

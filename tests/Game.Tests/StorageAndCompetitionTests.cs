@@ -44,6 +44,7 @@ public class StorageAndCompetitionTests
     [Theory]
     [InlineData(CompetitionType.Total_Weight, "Big")]
     [InlineData(CompetitionType.Total_Amount, "Many")]
+    [InlineData(CompetitionType.Total_Amount_Smelt, "Many")]
     public void CompetitionStatsRanksPlayersByTheCompetitionType(CompetitionType type, string winner)
     {
         Engine.Reset();
@@ -51,8 +52,8 @@ public class StorageAndCompetitionTests
         Game.CurrentCompetition = new Competition("Level_Forest_Lake", TimeOfDay.Noon, type, Season.Winter, 5, false);
         CompetitionStats stats = CompetitionStats.Instance;
         stats.Clear();
-        stats.AddPlayer("Many", Enumerable.Repeat(new CaughtFish(Fishes.Perch, 200f, 1.1f), 3).ToArray(), false);
-        stats.AddPlayer("Big", new[] { new CaughtFish(Fishes.Pike, 3000f, 1.3f) }, false);
+        stats.AddPlayer("Many", Enumerable.Repeat(new CaughtFish(Fishes.Smelt, 30f, 1.1f), 3).ToArray(), false);
+        stats.AddPlayer("Big", new[] { new CaughtFish(Fishes.Smelt, 100f, 1.3f) }, false);
         stats.AddPlayer("Gone", Enumerable.Repeat(new CaughtFish(Fishes.Pike, 9000f, 1.8f), 4).ToArray(), true);
 
         string[] ranking = stats.GetPlayerResults().Select(p => p.name).ToArray();
