@@ -45,6 +45,8 @@ public class EquipmentPanel : MonoBehaviour
 	private float lastClick;
 	private EquipmentButton lastClickedButton;
 	private EquipmentButton equippedItem;
+	// The inventory handlers that the current jig, bait and lure buttons added; they go with the buttons.
+	private readonly List<PlayerInventory.InventoryEvent> buttonHandlers = new List<PlayerInventory.InventoryEvent>();
 
 	[SerializeField]
 	private BoxCollider boxCollider;
@@ -117,6 +119,7 @@ public class EquipmentPanel : MonoBehaviour
 	{
 		UserPlayerConfigure.Instance.UserInventory.onItemGain -= SetDirty;
 		UserPlayerConfigure.Instance.UserInventory.onConsumableGain -= SetDirty;
+		RemoveButtonHandlers();
 		isDirty = true;
 		if (content)
 		{
@@ -131,8 +134,21 @@ public class EquipmentPanel : MonoBehaviour
 		}
 	}
 
+	private void RemoveButtonHandlers()
+	{
+		PlayerInventory inventory = UserPlayerConfigure.Instance.UserInventory;
+		foreach (PlayerInventory.InventoryEvent handler in buttonHandlers)
+		{
+			inventory.onRodEquipped -= handler;
+			inventory.onBaitUsed -= handler;
+			inventory.onLureUsed -= handler;
+		}
+		buttonHandlers.Clear();
+	}
+
 	private void OnDestroy()
 	{
+		RemoveButtonHandlers();
 		KeyBindings.ActionKey key = KeyBindings.Instance.GetKey("accept");
 		if (key != null)
 		{
@@ -570,7 +586,7 @@ public class EquipmentPanel : MonoBehaviour
 						Debug.LogError("Null Image or EquipmentButton: img("+img+") btnScrip:("+btnScript+")");
 					}
 				}
-				inventory.onRodEquipped += equippedRod => {
+				PlayerInventory.InventoryEvent onRodEquipped = equippedRod => {
 					if (button)
 					{
 						button.interactable = !equippedRod.HasDetail("ultralight");
@@ -585,6 +601,8 @@ public class EquipmentPanel : MonoBehaviour
 						defaultMormushka.Select();
 					}
 				};
+				buttonHandlers.Add(onRodEquipped);
+				inventory.onRodEquipped += onRodEquipped;
 			}
 		}
 		if (itemCount > 0)
@@ -628,7 +646,7 @@ public class EquipmentPanel : MonoBehaviour
 			{
 				btnScript.SetCheckedImage(false);
 			}
-			inventory.onBaitUsed += (usedItem) =>
+			PlayerInventory.InventoryEvent onBaitUsed = (usedItem) =>
 			{
 				if (usedItem.id == key)
 				{
@@ -642,6 +660,8 @@ public class EquipmentPanel : MonoBehaviour
 					}
 				}
 			};
+			buttonHandlers.Add(onBaitUsed);
+			inventory.onBaitUsed += onBaitUsed;
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				OnBaitEquip(ItemManager.BAIT, baitIndex, btnScript);
@@ -770,7 +790,7 @@ public class EquipmentPanel : MonoBehaviour
 			EquipmentButton btnScript = tmp.GetComponent<EquipmentButton>();
 			string key = manager.GetItemID(ItemManager.LURE, i);
 			InitButton(btnScript, key, lureString + i);
-			inventory.onLureUsed += (usedItem) =>
+			PlayerInventory.InventoryEvent onLureUsed = (usedItem) =>
 			{
 				if (usedItem.id == key)
 				{
@@ -784,6 +804,8 @@ public class EquipmentPanel : MonoBehaviour
 					}
 				}
 			};
+			buttonHandlers.Add(onLureUsed);
+			inventory.onLureUsed += onLureUsed;
 			int lureIndex = i;
 			tmp.GetComponent<Button>().onClick.AddListener(() =>
 			{

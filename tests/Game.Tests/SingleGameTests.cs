@@ -309,6 +309,18 @@ public class SingleGameTests
         Assert.NotEqual(jig, Multipliers("jigMultipliers"));
         Assert.NotEqual(hook, Multipliers("hookMultipliers"));
         Assert.Equal(4, inventory.GetConsumableAmount("#BAIT_2"));          // the new bait is on the hook
+
+        // Bait and a lure gained rebuild their lists at the next opening; the old buttons' handlers go with the buttons.
+        int baitHandlers = inventory.onBaitUsed.GetInvocationList().Length, lureHandlers = inventory.onLureUsed.GetInvocationList().Length;
+        inventory.AddConsumable("#BAIT_2", 1);
+        inventory.AddConsumable("#LURE_1", 1);
+        foreach (var panel in panels.Where(p => p.myType == EquipmentPanel.EquipmentType.Bait || p.myType == EquipmentPanel.EquipmentType.Lure))
+        {
+            panel.Display(panel.fadeTime);
+            GameFixture.Frames(5);
+            panel.CloseWindow();
+        }
+        Assert.Equal((baitHandlers, lureHandlers), (inventory.onBaitUsed.GetInvocationList().Length, inventory.onLureUsed.GetInvocationList().Length));
         Assert.DoesNotContain("Exception:", Log);
     }
 
